@@ -1,0 +1,10 @@
+/// <summary>
+/// TOTAL is the count of levels, not a level.
+/// </summary>
+public enum GraphicsLOD
+{
+	LOW,
+	MED,
+	HIGH,
+	TOTAL
+}

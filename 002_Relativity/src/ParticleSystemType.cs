@@ -1,0 +1,13 @@
+/// <summary>
+/// None means no particle system is attached.
+/// </summary>
+public enum ParticleSystemType
+{
+	None,
+	HabitablePlanet,
+	Sun,
+	ShipBackBooster,
+	ShipFrontBooster,
+	ShipSideBoosterLeft,
+	ShipSideBoosterRight
+}
