@@ -129,7 +129,7 @@ public class BuildPopupController : PopupController
 			multiButtonlabel.text = labelString;
 		
 		labelString = string.Empty;
-		labelString = labelString + previousBuildScreenCount + "/" + MAXIMUM_BUILD_QUEUE;
+		labelString = labelString + previousBuildScreenCount + "/" + PlayerPlanet.MaxBuildQueueSize;
 				
 		if(indicatorLabel.text != labelString)
 			indicatorLabel.text = labelString;
@@ -418,7 +418,7 @@ public class BuildPopupController : PopupController
 				
 				game.Log("Einsteinium_Spent");
 				
-				SoundManager.The().PlaySFX((int)SoundManager.SFX_MACRO.buildFinish_Skip);
+				SoundManager.The().PlaySFX(SoundManager.SFX_USED_E);
 			}
 			else
 			{
@@ -433,8 +433,8 @@ public class BuildPopupController : PopupController
 	void CheckButtonsActive()
 	{
 		// Disables the back button when the current flow does not allow leaving the build panel.
-		if(!game.CurrentFlowController.ActionAllowed((int)Models.FlowController.ACTION_ID.Build_Panel,
-										             (int)Models.FlowController.FLOW_ID.Build_Panel_ExitScreen))
+		if(!game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu,
+										             FlowController.Area_BuildMenu))
 		{
 			UIButton button = backEventHandler.GameObj.GetComponent<UIButton>();
 			button.isEnabled = false;

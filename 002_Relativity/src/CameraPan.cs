@@ -125,7 +125,7 @@ public class CameraPan : MonoBehaviour
 	void FixedUpdate()
 	{
 		// Zoom is frozen while a popup sets this flag.
-		if (game.MainScreen != null && (game.MainScreen.Flags & (int)MainScreenFlag.FlagToPreventCameraMoveWhenUiRendered) != 0)
+		if (game.MainScreen != null && (game.MainScreen.Flags & RelativityScreen.Flag_BlockCameraMovement) != 0)
 		{
 			return;
 		}
@@ -153,7 +153,7 @@ public class CameraPan : MonoBehaviour
 	//Update pan state
 	void Update()
 	{
-		if (game.MainScreen != null && (game.MainScreen.Flags & (int)MainScreenFlag.FlagToPreventCameraMoveWhenUiRendered) != 0)
+		if (game.MainScreen != null && (game.MainScreen.Flags & RelativityScreen.Flag_BlockCameraMovement) != 0)
 		{
 			delta = Vector2.zero;
 			return;
@@ -245,9 +245,9 @@ public class CameraPan : MonoBehaviour
 	        // if we did not hit a ngui control, then close the menu, as the player touched somewhere not an item in a menu.
 			if (!clickedCloseToWheel && game.MainScreen.CentralWheelMenu != null && game.MainScreen.CentralWheelMenu.addedToScene)
 			{
-				if (game.CurrentFlowController.ActionAllowed(SuggestedActions.CommedAction, (int)CommedActions.CloseMenu))
+				if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_CentralWheel))
 				{
-					SoundManager.The().PlaySFX((int)eSFX.commsCloseWheel);
+					SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 					game.MainScreen.CentralWheelMenu = null;
 				}
 			}

@@ -14,6 +14,11 @@ public class CampaignController : FlowController
     public int shipsDestroyed = 0;
 
     public const int NUM_TIPS = 10;
+    // Tips 3 and 9 have voices (Sounds/Voiceover/Tip3, Tip9) and show every time; tip 6 is fired
+    // from ShipDestroyed, as tipLevels[6] says.
+    public const int TIP_INITIATE_WEAPON = 3;
+    public const int TIP_TIMEOUT_SHIPS = 6;
+    public const int TIP_MONSTERS_BREED = 9;
 
     public int[] tipLevels = new int[NUM_TIPS];
     public float[] tipTimers = new float[NUM_TIPS];
@@ -455,7 +460,7 @@ public class CampaignController : FlowController
 
         for(RelativityObject ofind = game.TheGalaxy.HeavyObjectListHead; ofind != null; ofind = ofind.Next)
         {
-            if (ofind.Type == (int)Game.ObjectType.Planet && ofind.OwnerGod < 0)
+            if (ofind.Type == RelativityObject.ObjectType_Planet && ofind.OwnerGod < 0)
             {
                 // X is negated so that "leftmost" becomes "largest". Each free planet is
                 // insertion-sorted into a descending top-3 list. The -1 sentinel means only
@@ -503,10 +508,10 @@ public class CampaignController : FlowController
     {
         float frameTime = gameTime;
 
-        game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.BarriersAutomatic;
+        game.MainScreen.Flags |= RelativityScreen.Flag_BarriersAutomatic;
 
         if (level == 1 &&
-            (game.MainScreen.Flags & (int)MainScreen.MainScreenFlags.LockTipMessaging) == 0)
+            (game.MainScreen.Flags & RelativityScreen.Flag_LockTipMessaging) == 0)
         {
             // Level-1 tip chain driven by weaponTimer: above 30 it counts down to the weapon tip,
             // then to 0 for the breeding tip, then to -15. Outside of LevelOneAddSquisians it
@@ -516,8 +521,8 @@ public class CampaignController : FlowController
                 weaponTimer -= frameTime;
                 if (weaponTimer <= 30)
                 {
-                    game.MainScreen.Tip((int)Tips.InitiateWeaponTip);
-                    SoundManager.The().PlayTipVoice((int)Tips.InitiateWeaponTip);
+                    game.MainScreen.Tip(TIP_INITIATE_WEAPON);
+                    SoundManager.The().PlayTipVoice(TIP_INITIATE_WEAPON);
                 }
             }
             else if (weaponTimer > 0)
@@ -525,8 +530,8 @@ public class CampaignController : FlowController
                 weaponTimer -= frameTime;
                 if (weaponTimer <= 0)
                 {
-                    game.MainScreen.Tip((int)Tips.MonstersBreed);
-                    SoundManager.The().PlayTipVoice((int)Tips.MonstersBreed);
+                    game.MainScreen.Tip(TIP_MONSTERS_BREED);
+                    SoundManager.The().PlayTipVoice(TIP_MONSTERS_BREED);
                 }
             }
             else if (weaponTimer > -100)
@@ -536,7 +541,7 @@ public class CampaignController : FlowController
                     weaponTimer -= frameTime;
                     if (weaponTimer <= -15)
                     {
-                        game.MainScreen.FirstTimeBuilt((int)Tips.NumTips);
+                        game.MainScreen.FirstTimeBuilt(NUM_TIPS);
                     }
                 }
                 for (int i = 0; i < game.Gods[0].NumPlanets; i++)
@@ -554,7 +559,7 @@ public class CampaignController : FlowController
         // While LockTipMessaging is set (it is set here once a win is taken), all win, loss, tip
         // and level-change handling is skipped for this frame. The earlier base.Update has still
         // run.
-        if ((game.MainScreen.Flags & (int)MainScreen.MainScreenFlags.LockTipMessaging) != 0)
+        if ((game.MainScreen.Flags & RelativityScreen.Flag_LockTipMessaging) != 0)
         {
             return;
         }
@@ -591,7 +596,7 @@ public class CampaignController : FlowController
         if (!bChangeLevel && !IsLevelComplete && won)
         {
             bool win_f = true;
-            game.MainScreen.Flags |= (int)(MainScreen.MainScreenFlags.LockLeftButtons | MainScreen.MainScreenFlags.LockTipMessaging);
+            game.MainScreen.Flags |= (RelativityScreen.Flag_LockLeftButtons | RelativityScreen.Flag_LockTipMessaging);
             if (win_f)
             {
                 int lvlComp = PersistentData.GetInt("LevelsComplete", 0);
@@ -632,7 +637,7 @@ public class CampaignController : FlowController
         if (!bChangeLevel && !IsLevelFailed && game.Gods[0].NumPlanets < 1)
         {
             game.MainScreen.PausePopup = new PauseMenuPopup(false, true, 0, false);
-            game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.LockLeftButtons;
+            game.MainScreen.Flags |= RelativityScreen.Flag_LockLeftButtons;
             // also track progress for analytics
             game.Log("Level_Failed" + level);
 
@@ -647,7 +652,7 @@ public class CampaignController : FlowController
                 bool endEarly = (startBuildFlags[0] == 2);
 
                 game.MainScreen.PausePopup = new PauseMenuPopup(false, true, 0, endEarly);
-                game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.LockLeftButtons;
+                game.MainScreen.Flags |= RelativityScreen.Flag_LockLeftButtons;
             }
         }
 
@@ -689,15 +694,15 @@ public class CampaignController : FlowController
     {
         // A tip fires at most once: setting its tipLevels entry to -1 stops it from matching any
         // level again.
-        if (ship.ShipType == (int)Ship.ShipTypes.Timeout && ship.TimeRemaining > 0 && tipLevels[6] > 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.TimeRemaining > 0 && tipLevels[6] > 0)
         {
-            game.MainScreen.Tip((int)Tips.TimeoutShips);
+            game.MainScreen.Tip(TIP_TIMEOUT_SHIPS);
             tipLevels[6] = -1;
         }
 
         // When the level's startBuildFlags[0] is 2, losing a player warship fails the level. This
         // is repeated in ShipOutOfFuel and ShipOutOfTime.
-        if (ship.ShipType == (int)Ship.ShipTypes.Warship && ship.OwnerGod == 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == 0)
         {
             if (startBuildFlags[0] == 2)
             {
@@ -714,7 +719,7 @@ public class CampaignController : FlowController
 
     public override void ShipOutOfFuel(Ship ship)
     {
-        if (ship.ShipType == (int)Ship.ShipTypes.Warship && ship.OwnerGod == 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == 0)
         {
             if (startBuildFlags[0] == 2)
             {
@@ -725,7 +730,7 @@ public class CampaignController : FlowController
 
     public override void ShipOutOfTime(Ship ship)
     {
-        if (ship.ShipType == (int)Ship.ShipTypes.Warship && ship.OwnerGod == 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == 0)
         {
             if (startBuildFlags[0] == 2)
             {

@@ -232,7 +232,7 @@ public class CampaignProgressScreen : GameScreen
 		System.GC.Collect();
 		AddControls();
 		UpdateButtons();
-		SoundManager.The().PlayMusic((int)eMusicGame.musLevel, 0.4f, 1.0f);
+		SoundManager.The().PlayMusic(6, 0.4f, 1.0f);
 		int tmpLevels = PersistentData.GetInt("LevelsComplete", 0);
 		int complete_shown = PersistentData.GetInt("Complete_Shown", 0);
 		// After all 21 levels, the completion sequence plays once with the music lowered to 0.2
@@ -241,7 +241,7 @@ public class CampaignProgressScreen : GameScreen
 		{
 			imagePlayer = new ImagePlayer("Introduction/IntroPics", this, 4);
 			SoundManager.The().ChangeVolume(0.2f);
-			SoundManager.The().PlayIntro((int)eIntroDialog.introComplete);
+			SoundManager.The().PlayIntro(1);
 		}
 		// Adverts show only in the free build with no in-app purchases.
 		if (GameSettings.isFree == true && InAppPurchaseManager.Get().GetTotalNumberOfPurchasedItems () == 0)

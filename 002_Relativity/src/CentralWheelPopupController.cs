@@ -1,11 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// Receives the index of the pressed wheel button in buttonGameObjects.
-/// </summary>
-public delegate void ButtonClickedDelegate(int buttonID);
-
 public class CentralWheelPopupController : PopupController
 {
 	public GameObject[] buttonGameObjects;
@@ -32,8 +27,8 @@ public class CentralWheelPopupController : PopupController
 		CheckIfButtonsShouldBeActive();
 	}
 	/// <summary>
-	/// Enables or greys out the move, autopilot, rename and ownership buttons according to the
-	/// current flow. Fewer than four buttons skips all checks.
+	/// Enables or greys out the first four wheel buttons (ships, inventions, build, weapons) by
+	/// whether the current flow lets their menus open. Fewer than four buttons skips all checks.
 	/// </summary>
 	public void CheckIfButtonsShouldBeActive()
 	{
@@ -44,8 +39,8 @@ public class CentralWheelPopupController : PopupController
 		sprite = buttonGameObjects[(int)SQUADRON_INFO_BUTTONS.MOVE].GetComponentInChildren<UISlicedSprite>();
 		
 		if(!game.CurrentFlowController.ActionAllowed(
-			(int)Models.FlowController.ACTION_ID.CentralPanel, 
-		    (int)Models.FlowController.FLOW_ID.CentralPanel_MoveShip))
+			FlowController.Action_OpenMenu, 
+		    FlowController.Area_ShipsMenu))
 		{
 			// State changes only on a transition, so this can run every frame without resetting
 			// colours.
@@ -65,8 +60,8 @@ public class CentralWheelPopupController : PopupController
 		sprite = buttonGameObjects[(int)SQUADRON_INFO_BUTTONS.AUTO_POP].GetComponentInChildren<UISlicedSprite>();
 		
 		if(!game.CurrentFlowController.ActionAllowed(
-			(int)Models.FlowController.ACTION_ID.CentralPanel, 
-		    (int)Models.FlowController.FLOW_ID.CentralPanel_ShowAutoPilot))
+			FlowController.Action_OpenMenu, 
+		    FlowController.Area_InventionsMenu))
 		{
 			if(button.isEnabled)
 			{
@@ -84,8 +79,8 @@ public class CentralWheelPopupController : PopupController
 		sprite = buttonGameObjects[(int)SQUADRON_INFO_BUTTONS.RENAME].GetComponentInChildren<UISlicedSprite>();
 		
 		if(!game.CurrentFlowController.ActionAllowed(
-			(int)Models.FlowController.ACTION_ID.CentralPanel, 
-		    (int)Models.FlowController.FLOW_ID.CentralPanel_Rename))
+			FlowController.Action_OpenMenu, 
+		    FlowController.Area_BuildMenu))
 		{
 			if(button.isEnabled)
 			{
@@ -103,8 +98,8 @@ public class CentralWheelPopupController : PopupController
 		sprite = buttonGameObjects[(int)SQUADRON_INFO_BUTTONS.CHANGE_OWNER].GetComponentInChildren<UISlicedSprite>();
 		
 		if(!game.CurrentFlowController.ActionAllowed(
-			(int)Models.FlowController.ACTION_ID.CentralPanel, 
-		    (int)Models.FlowController.FLOW_ID.CentralPanel_ChangeOwnerships))
+			FlowController.Action_OpenMenu, 
+		    FlowController.Area_WeaponsMenu))
 		{
 			if(button.isEnabled)
 			{

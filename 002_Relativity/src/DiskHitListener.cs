@@ -32,7 +32,7 @@ public class DiskHitListener : MonoBehaviour
 			{
 				game.MainScreen.ControlledShip = sh;
 				sh.OnAutoPilot = false;
-				SoundManager.The().RequestVoice((int)SoundManager.VOICE_MACRO.Reclaimed);
+				SoundManager.The().RequestVoice(SoundManager.VOICE_MANUAL);
 			}
 		}
 	}

@@ -28,6 +28,7 @@ public class FlowController : Messenger {
 	public const int Area_BuildMenu = 5;
 	public const int Area_AutoPilotMenu = 6;
 	public const int Area_PlanetSelect = 7;
+	public const int Area_Commentary = 8;			// quick voices (SoundManager.RequestVoice)
 	
 	private int type;
 	

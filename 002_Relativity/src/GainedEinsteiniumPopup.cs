@@ -17,7 +17,7 @@ public class GainedEinsteiniumPopup : NewSelectionPopup
 		gained = g;
 
         // Camera movement stays off until Collect is pressed, which clears the flag again.
-        game.MainScreen.Flags |= (int)MainScreenFlag.FlagToPreventCameraMoveWhenUiRendered;
+        game.MainScreen.Flags |= RelativityScreen.Flag_BlockCameraMovement;
         
         AddControls ();
 		
@@ -51,6 +51,6 @@ public class GainedEinsteiniumPopup : NewSelectionPopup
 		// The amount added is gained scaled by eMultiplier, the same factor used when Einsteinium
 		// is spent.
 		game.ownedEinsteinium += gained * StoreScreen.eMultiplier;
-        game.MainScreen.Flags &= ~(int)MainScreenFlag.FlagToPreventCameraMoveWhenUiRendered;
+        game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
 	}
 }

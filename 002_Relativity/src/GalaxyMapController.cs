@@ -254,12 +254,12 @@ public class GalaxyMapController : PopupController
 		{
             if (game.CurrentFlowController != null && game.CurrentFlowController.ActionAllowed(1, 7))
             {
-                SoundManager.The().PlaySFX(Common.Enums.SoundEffectType.MAP_CLICK, -1.0f);
+                SoundManager.The().PlaySFX(SoundManager.SFX_SELECT, -1.0f);
                 game.MainScreen.OpenPlanetNavigateMenu();
             }
             else
             {
-                SoundManager.The().PlaySFX(Common.Enums.SoundEffectType.BUTTON_CLICK_FAIL, -1.0f);
+                SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE, -1.0f);
             }
 		}
 	}
@@ -356,10 +356,10 @@ public class GalaxyMapController : PopupController
 				// on RGB alone.
 				bool isBigDot = (mapColor.a > 0.5f);
                 bool isSpacetimeWave = false;
-                if (obj.Type == (int)RelativityObjectType.SPACE_TIME_WAVE)
+                if (obj.Type == RelativityObject.ObjectType_Wave)
                 {
                     SpaceTimeWave wave = (SpaceTimeWave)obj;
-                    if (wave.WaveType == (int)WaveType.SUPERNOVA)
+                    if (wave.WaveType == SpaceTimeWave.WaveType_Forwards)
                     {
                         isSpacetimeWave = true;
                     }

@@ -182,7 +182,7 @@ public class GameSettings
     static GameSettings()
     {
         // One entry per level of detail, indexed by the GraphicsLOD value.
-        graphicalSettings = new GraphicalSettings[(int)GraphicsLOD.NUM_LODS];
+        graphicalSettings = new GraphicalSettings[(int)GraphicsLOD.TOTAL];
         fileContents = null;
         ReLoad();
     }
@@ -209,7 +209,7 @@ public class GameSettings
         cameraPosition = new UnityEngine.Vector3(0.0f, yPos, zPos);
 
         // Refills every level of detail so a reload replaces all graphics settings.
-        for (GraphicsLOD lod = GraphicsLOD.HIGH_QUALITY; lod < GraphicsLOD.NUM_LODS; ++lod)
+        for (GraphicsLOD lod = GraphicsLOD.LOW; lod < GraphicsLOD.TOTAL; ++lod)
         {
             graphicalSettings[(int)lod] = new GraphicalSettings();
             graphicalSettings[(int)lod].LoadSettings(fileContents, (int)lod);
@@ -218,7 +218,7 @@ public class GameSettings
 
     public static GraphicalSettings Graphical()
     {
-        // Indexes by the user's current level of detail, which must be below NUM_LODS.
+        // Indexes by the user's current level of detail, which must be below TOTAL.
         return graphicalSettings[(int)UserSettings.graphicsLOD];
     }
 

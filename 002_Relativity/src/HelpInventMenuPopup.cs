@@ -103,7 +103,7 @@ public class HelpInventMenuPopup : NewSelectionPopup {
 		RemoveControls();
 		
 		TextPopup tp = new TextPopup();
-		tp.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+		((TextPopupController)tp.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		tp.MessageTo = this;
 		
 		// Resource names use two digits, e.g. index 3 gives InventedText03 and index 13 gives

@@ -58,7 +58,7 @@ public class HintsMenuPopup : NewSelectionPopup {
 		RemoveControls();
 		
 		TextPopup tp = new TextPopup();
-		tp.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+		((TextPopupController)tp.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		tp.MessageTo = this;
 		
 		// The "What Next?" text comes from the flow controller; with no controller the popup has

@@ -108,7 +108,7 @@ public class InventionPopupController : PopupController
             CreateInventingButton("Some Name");
             inventingButtons[i].ComputeAllObjectScalers(true);
         }
-        inventingMenulist.grid.cellHeight = inventingButtonHeight * inventingButtons[0].ComputeAllObjectScalers().y;
+        inventingMenulist.grid.cellHeight = inventingButtonHeight * inventingButtons[0].ComputeAllObjectScalers(false).y;
 
         inventingMenulist.EndAddItem();
 	}
@@ -394,7 +394,7 @@ public class InventionPopupController : PopupController
             TextScroller.SetText(startupText);
             lastInventingSelectedIndex = -1;
             game.Log("Einsteinium_Spent");
-            SoundManager.The().PlaySFX(Common.Enums.SoundEffectType.EINSTEINIUM_SPEND, -1.0f);
+            SoundManager.The().PlaySFX(SoundManager.SFX_USED_E, -1.0f);
         }
         else
         {
@@ -424,7 +424,7 @@ public class InventionPopupController : PopupController
         {
             // The multi-button only acts for a player-owned planet. Queue selection wins over
             // removal when both are set.
-            Relativity.PlayerPlanet planet = popup.Planet.PlayerPlanet;
+            PlayerPlanet planet = popup.Planet.PlayerPlanet;
             if (planet != null && lastInventionSelectedIndex >= 0)
             {
                 game.CurrentFlowController.AddToInventionQueue(previousInventionIDs[lastInventionSelectedIndex]);

@@ -20,6 +20,8 @@ public class ObjectLink
             index = obj.ObjIndex;
     }
 
+    public ObjectLink() : this( null ) {}
+
     public RelativityObject Object
     {
     	get { return theObject; }
@@ -37,7 +39,7 @@ public class ObjectLink
             return null;
 
         // The Type code is checked before casting, so a mismatch returns null instead of throwing.
-        if( theObject.Type != (int)Ship.EType.Planet )
+        if( theObject.Type != RelativityObject.ObjectType_Planet )
             return null;
 
         return (Planet)theObject;
@@ -48,7 +50,7 @@ public class ObjectLink
         if( theObject == null )
             return null;
 
-        if( theObject.Type != (int)Ship.EType.Worm ) 
+        if( theObject.Type != RelativityObject.ObjectType_Wormhole ) 
             return null;
 
         return (Wormhole)theObject;
@@ -59,7 +61,7 @@ public class ObjectLink
         if( theObject == null )
             return null;
 
-        if( theObject.Type != (int)Ship.EType.Debris )
+        if( theObject.Type != RelativityObject.ObjectType_Debris )
             return null;
 
         return (Debris)theObject;
@@ -67,7 +69,7 @@ public class ObjectLink
 
     public Ship AsShip()
     {
-        if( theObject == null || theObject.Type != (int)Ship.EType.Ship )
+        if( theObject == null || theObject.Type != RelativityObject.ObjectType_Ship )
             return null;
 
         return (Ship)theObject;
@@ -75,7 +77,7 @@ public class ObjectLink
 
     public Star AsStar()
     {
-        if( theObject == null || theObject.Type != (int)Ship.EType.Star )
+        if( theObject == null || theObject.Type != RelativityObject.ObjectType_Star )
             return null;
 
         return (Star)theObject;

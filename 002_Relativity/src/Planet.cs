@@ -16,6 +16,8 @@ public class Planet : RelativityObject
 	public const float MAX_TIME_BETWEEN_POPATTACKS = 14f;
 	public const float MAX_ROTATE_SPEED = 0.3f;
 	public const float TIME_BETWEEN_LAUNCHES = 1.3f;
+	public const int NO_PLANETS = 10;				// one more than the 3+3+3 planets CreatePlanetarySystem can give a star
+	public const int NUM_PLANET_STAGES = 4;			// habitable levels 0-3: a god at this terraform level can settle any planet
 	protected PlayerPlanet playerPlanet;
 	protected ObjectLink	planetStar;
 	protected RenderObject	flag;
@@ -75,7 +77,7 @@ public class Planet : RelativityObject
 	{
 		speedModifier = 1.0f;
 		mass		= 5.0f;
-		Type		= (int)ObjectType.kType_Planet;
+		Type		= ObjectType_Planet;
 		maxPopulation = 10000.0f;
 		if(game.The)
 			name = game.The.NameGenerator.CreatePlanetName(game.GeneralRandom);
@@ -107,10 +109,10 @@ public class Planet : RelativityObject
 		RemoveFlag();
 		if(ownerGod >= 0)
 			game.Gods[ownerGod].RemovePlanet(this);
-		ObjectFlags |= (int)ObjectFlag.kObjectFlag_Controlled;
+		ObjectFlags |= ObjFlag_Selectable;
 		playerPlanet = new PlayerPlanet();
 		playerPlanet.Owner = this;
-		game.Gods[(int)PlayerIndices.kHumans].AddPlanet(this);
+		game.Gods[God.GOD_HUMAN].AddPlanet(this);
 		playerPlanet.RecalculateLevels();
 		playerPlanet.Population = (maxPopulation * 0.8f);
 	}
@@ -148,10 +150,10 @@ public class Planet : RelativityObject
 			if (bAddParticles)
 			{
 				game.CurrentFlowController.PlanetDestroyed(this);
-				if(ownerGod == (int)PlayerIndices.kHumans)
-					SoundManager.The().RequestVoice((int)SoundType.kVoice_LostPlanet);
+				if(ownerGod == God.GOD_HUMAN)
+					SoundManager.The().RequestVoice(SoundManager.VOICE_TAKENOVER);
 				else
-					SoundManager.The().RequestVoice((int)SoundType.kVoice_EnemyPlanet);
+					SoundManager.The().RequestVoice(SoundManager.VOICE_SQUISHIANSTAKEN);
 			}
 			SetUninhabitedPlanet();
 		}
@@ -193,7 +195,7 @@ public class Planet : RelativityObject
 		}
 		if(ownerGod >= 0)
 			game.Gods[ownerGod].RemovePlanet(this);
-		ObjectFlags &= ~(int)ObjectFlag.kObjectFlag_Controlled;
+		ObjectFlags &= ~ObjFlag_Selectable;
 		// Requires playerPlanet to be set. Calling this on a planet with no playerPlanet throws.
 		playerPlanet.Owner = null;
 		playerPlanet = null;
@@ -205,10 +207,10 @@ public class Planet : RelativityObject
 		RemoveFlag();
 		if(ownerGod >= 0)
 			game.Gods[ownerGod].RemovePlanet(this);
-		ObjectFlags |= (int)ObjectFlag.kObjectFlag_Controlled;
+		ObjectFlags |= ObjFlag_Selectable;
 		playerPlanet = new PlayerPlanet();
 		playerPlanet.Owner = this;
-		game.Gods[(int)PlayerIndices.kSquishians].AddPlanet(this);
+		game.Gods[God.GOD_ALIEN].AddPlanet(this);
 		playerPlanet.Population = (maxPopulation * 0.9f);
 	}
 
@@ -217,7 +219,7 @@ public class Planet : RelativityObject
 		Color c;
 		if(ownerGod >= 0)
 			c = game.Gods[ownerGod].MapColour;
-		else if(habitableLevel <= game.Gods[(int)PlayerIndices.kHumans].TerraformLevel)
+		else if(habitableLevel <= game.Gods[God.GOD_HUMAN].TerraformLevel)
 			c = new Color(0f, 1f, 0f, 1f);
 		else
 			c = new Color(MAX_ROTATE_SPEED, MAX_ROTATE_SPEED, 0.5f, 0.3f);
@@ -329,7 +331,7 @@ public class Planet : RelativityObject
 		// overwritten by LoadData.
 		if(flags == 1)
 		{
-			if(ownerGod == (int)PlayerIndices.kSquishians)
+			if(ownerGod == God.GOD_ALIEN)
 				SetSquishianPlanet();
 			else
 				SetPlayerPlanet();
@@ -414,7 +416,7 @@ public class Planet : RelativityObject
 		for(Ship it = dockedListHead; it != null; it = it.NextDocked)
 		{
 			// Ships fading out and non-ship items do not count.
-			if(it.FadeOutTime <= 0 && it.ShipType == ShipType.kShipType_Ship)
+			if(it.FadeOutTime <= 0 && it.ShipType == Ship.ShipType_PlayerShip)
 				sum++;
 		}
 		return sum;
@@ -468,7 +470,7 @@ public class Planet : RelativityObject
 			newobj.PreviousDocked = attackListTail;
 			attackListTail = newobj;
 		}
-		if(ownerGod == (int)PlayerIndices.kHumans)
+		if(ownerGod == God.GOD_HUMAN)
 		{
 			if(playerPlanet != null)
 			{
@@ -476,7 +478,7 @@ public class Planet : RelativityObject
 				// floor can therefore be undershot by up to 80, reaching as low as -200.
 				if(playerPlanet.TemporaryHappiness > -120f)
 					playerPlanet.TemporaryHappiness -= 80f;
-				SoundManager.The().RequestVoice((int)SoundType.kVoice_InvasionAlert);
+				SoundManager.The().RequestVoice(SoundManager.VOICE_UNDERATTACK);
 				playerPlanet.Owner.mapFlashTimer = 15f;
 			}
 		}
@@ -520,14 +522,14 @@ public class Planet : RelativityObject
 		bInAttack = false;
 		if(attackListHead == null)
 		{
-			if(ownerGod == (int)PlayerIndices.kHumans)
+			if(ownerGod == God.GOD_HUMAN)
 			{
-				SoundManager.The().RequestVoice((int)SoundType.kVoice_LostPlanet);
+				SoundManager.The().RequestVoice(SoundManager.VOICE_TAKENOVER);
 				mapFlashTimer = 5f;
 			}
-			else if(ownerGod == (int)PlayerIndices.kSquishians)
+			else if(ownerGod == God.GOD_ALIEN)
 			{
-				SoundManager.The().RequestVoice((int)SoundType.kVoice_EnemyPlanet);
+				SoundManager.The().RequestVoice(SoundManager.VOICE_SQUISHIANSTAKEN);
 				mapFlashTimer = 5f;
 			}
 		}
@@ -539,7 +541,7 @@ public class Planet : RelativityObject
 		}
 		if(attackListHead != null)
 		{
-			if(attackListHead.OwnerGod == (int)PlayerIndices.kHumans)
+			if(attackListHead.OwnerGod == God.GOD_HUMAN)
 			{
 				game.CurrentFlowController.PlanetSettled(this, attackListHead);
 				SetPlayerPlanet();
@@ -553,13 +555,13 @@ public class Planet : RelativityObject
 					// docked list and become the new garrison.
 					AddDockedShip(s);
 				}
-				game.Gods[(int)PlayerIndices.kHumans].AddTempHappinessAllPlanets(100f, 150f);
-				game.Gods[(int)PlayerIndices.kSquishians].AddTempHappinessAllPlanets(-100f, 150f);
-				SoundManager.The().RequestVoice((int)SoundType.kVoice_SettledPlanet);
+				game.Gods[God.GOD_HUMAN].AddTempHappinessAllPlanets(100f, 150f);
+				game.Gods[God.GOD_ALIEN].AddTempHappinessAllPlanets(-100f, 150f);
+				SoundManager.The().RequestVoice(SoundManager.VOICE_SETTLED);
 				playerPlanet.Owner.mapFlashTimer = 3f;
 				CheckPlanetE();
 			}
-			else if(attackListHead.OwnerGod == (int)PlayerIndices.kSquishians)
+			else if(attackListHead.OwnerGod == God.GOD_ALIEN)
 			{
 				SetSquishianPlanet();
 				// Squishian attackers are consumed. Each one's CurrentShield is added to the
@@ -570,9 +572,9 @@ public class Planet : RelativityObject
 					playerPlanet.Population += attackListHead.CurrentShield;
 					RemoveAttackShip(attackListHead);
 				}
-				game.Gods[(int)PlayerIndices.kHumans].AddTempHappinessAllPlanets(-100f, 150f);
-				game.Gods[(int)PlayerIndices.kSquishians].AddTempHappinessAllPlanets(100f, 150f);
-				SoundManager.The().RequestVoice((int)SoundType.kVoice_EnemySettledPlanet);
+				game.Gods[God.GOD_HUMAN].AddTempHappinessAllPlanets(-100f, 150f);
+				game.Gods[God.GOD_ALIEN].AddTempHappinessAllPlanets(100f, 150f);
+				SoundManager.The().RequestVoice(SoundManager.VOICE_SQUISHIANSTAKEN);
 			}
 		}
 	}
@@ -603,7 +605,7 @@ public class Planet : RelativityObject
 				// Wormholes, space-time bombs and waves sit in the docked list but never defend.
 				// The scan skips past them to the first real ship.
 				s = dockedListHead;
-				while((s != null) && ((s.ShipType == ShipType.kShipType_Wormhole) || (s.ShipType == ShipType.kShipType_SpaceTimeBomb) || (s.ShipType == ShipType.kShipType_SpaceTimeWave)))
+				while((s != null) && ((s.ShipType == Ship.ShipType_Wormhole) || (s.ShipType == Ship.ShipType_Bomb) || (s.ShipType == Ship.ShipType_Wave)))
 					s = s.NextDocked;
 				if(!bAttackerWins)
 				{
@@ -625,7 +627,7 @@ public class Planet : RelativityObject
 				}
 			}
 			s = dockedListHead;
-			while((s != null) && ((s.ShipType == ShipType.kShipType_Wormhole) || (s.ShipType == ShipType.kShipType_SpaceTimeBomb) || (s.ShipType == ShipType.kShipType_SpaceTimeWave)))
+			while((s != null) && ((s.ShipType == Ship.ShipType_Wormhole) || (s.ShipType == Ship.ShipType_Bomb) || (s.ShipType == Ship.ShipType_Wave)))
 				   s = s.NextDocked;
 			if(s != null)
 			{
@@ -656,7 +658,7 @@ public class Planet : RelativityObject
 				float vel = 0.5f + (float)game.GeneralRandom.NextDouble();
 				attackTimer = game.GetRandFloat(MIN_TIME_BETWEEN_POPATTACKS, MAX_TIME_BETWEEN_POPATTACKS);
 				pop *= vel;
-				if((playerPlanet.BuildFlags[(int)BuildFlag.kBuildFlag_ArmorPlating] & (int)BuildFlagState.kBuildFlagState_Installed) != 0)
+				if((playerPlanet.BuildFlags[RelativityGame.Build_ArmorPlating] & PlayerPlanet.BuildFlags_Built) != 0)
 				{
 					pop *= 0.6f;
 				}
@@ -668,7 +670,7 @@ public class Planet : RelativityObject
 		else
 		{
 			Ship s = dockedListHead;
-			while(s != null && ((s.ShipType == ShipType.kShipType_Wormhole) || (s.ShipType == ShipType.kShipType_SpaceTimeBomb) || (s.ShipType == ShipType.kShipType_SpaceTimeWave)))
+			while(s != null && ((s.ShipType == Ship.ShipType_Wormhole) || (s.ShipType == Ship.ShipType_Bomb) || (s.ShipType == Ship.ShipType_Wave)))
 				s = s.NextDocked;
 			if(bInAttack && s == null)
 			{
@@ -705,7 +707,7 @@ public class Planet : RelativityObject
 		float elapsedSecs = gameTime;
 		if(ownerGod >= 0)
 			game.Gods[ownerGod].UpdatePlanet(this, gameTime);
-		else if(habitableLevel <= game.Gods[(int)PlayerIndices.kHumans].TerraformLevel)
+		else if(habitableLevel <= game.Gods[God.GOD_HUMAN].TerraformLevel)
 		{
 			Vector2 boundMin = game.MainScreen.DrawMin();
 			Vector2 boundMax = game.MainScreen.DrawMax();
@@ -738,7 +740,7 @@ public class Planet : RelativityObject
 		// Population damage applies on waves above 0.5, drift beyond 250 units from the orbited
 		// body, or debug quick-win/quick-death modes. It ticks every 0.5 s rather than every
 		// frame.
-		if(waveHeight > 0.5f || distFromCenter > 250.0f || (game.QUICK_WIN && ownerGod == (int)PlayerIndices.kSquishians) || (game.QUICK_DEATH && ownerGod == (int)PlayerIndices.kHumans))
+		if(waveHeight > 0.5f || distFromCenter > 250.0f || (game.QUICK_WIN && ownerGod == God.GOD_ALIEN) || (game.QUICK_DEATH && ownerGod == God.GOD_HUMAN))
 		{
 			if(playerPlanet != null)
 			{
@@ -760,9 +762,9 @@ public class Planet : RelativityObject
 					{
 						playerPlanet.Population -= 40f;
 					}
-					if(game.QUICK_WIN && ownerGod == (int)PlayerIndices.kSquishians)
+					if(game.QUICK_WIN && ownerGod == God.GOD_ALIEN)
 						playerPlanet.Population -= 200.0f;
-					if(game.QUICK_DEATH && ownerGod == (int)PlayerIndices.kHumans)
+					if(game.QUICK_DEATH && ownerGod == God.GOD_HUMAN)
 						playerPlanet.Population -= 5.0f;
 					if(distFromCenter > 250.0f)
 					{
@@ -786,9 +788,9 @@ public class Planet : RelativityObject
 					}
 					if(playerPlanet.Population < 0)
 						PopulationDestroyed();
-					if(ownerGod == (int)PlayerIndices.kHumans && waveHeight > 5f)
+					if(ownerGod == God.GOD_HUMAN && waveHeight > 5f)
 					{
-						SoundManager.The().RequestVoice((int)SoundType.kVoice_WaveAlert);
+						SoundManager.The().RequestVoice(SoundManager.VOICE_WAVE);
 						mapFlashTimer = 3f;
 					}
 				}
@@ -817,7 +819,7 @@ public class Planet : RelativityObject
 			playerPlanet.UpdateAutoDefences(gameTime);
 		}
 		bool terraformInProgress = false;
-		if(ownerGod < 0 && habitableLevel <= game.Gods[(int)PlayerIndices.kHumans].TerraformLevel)
+		if(ownerGod < 0 && habitableLevel <= game.Gods[God.GOD_HUMAN].TerraformLevel)
 		{
 			Vector2 lookAt = new Vector2(game.TheCamera.CameraLookAt.x, game.TheCamera.CameraLookAt.z);
 			if((lookAt - position).magnitude < 250f)
@@ -825,7 +827,7 @@ public class Planet : RelativityObject
 		}
 		if(renderObj != null)
 		{
-			GameObject thisObj = renderObj.SetParticleSystem(terraformInProgress ? ParticleSystemType.kPST_TerraformInProgress : ParticleSystemType.kPST_Off, 0);
+			GameObject thisObj = renderObj.SetParticleSystem(terraformInProgress ? ParticleSystemType.HabitablePlanet : ParticleSystemType.None, 0);
 			if(thisObj != null)
 			{
 				// 2*sqrt(r*r/2) equals r*sqrt(2). A radius of 5 gives a diameter of about 7.07 and
@@ -904,7 +906,7 @@ public class Planet : RelativityObject
 	
 	public void RenderBattleInfo()
 	{
-		if(playerPlanet == null || attackListHead == null || (game.MainScreen.CentralWheelMenu != null) || (game.MainScreen.Flags & (uint)GameScreenFlags.kGameScreenFlag_HideInterfaces) != 0)
+		if(playerPlanet == null || attackListHead == null || (game.MainScreen.CentralWheelMenu != null) || (game.MainScreen.Flags & RelativityScreen.Flag_DontRenderShipHUD) != 0)
 		{
 			StopReneringBattleInfo();
 			return;
@@ -928,7 +930,7 @@ public class Planet : RelativityObject
 		bool defenderWins = false;
 		bool attackerWins = false;
 		Ship s = dockedListHead;
-		while((s != null) && ((s.ShipType == ShipType.kShipType_Wormhole) || (s.ShipType == ShipType.kShipType_SpaceTimeBomb) || (s.ShipType == ShipType.kShipType_SpaceTimeWave)))
+		while((s != null) && ((s.ShipType == Ship.ShipType_Wormhole) || (s.ShipType == Ship.ShipType_Bomb) || (s.ShipType == Ship.ShipType_Wave)))
 			s = s.NextDocked;
 
 		if(s != null)
@@ -942,7 +944,7 @@ public class Planet : RelativityObject
 		if(attackTimer < 2 && bInAttack && !bAttackerWins)
 			attackerWins = true;
 		bool squishian = false;
-		if(ownerGod == (int)PlayerIndices.kSquishians)
+		if(ownerGod == God.GOD_ALIEN)
 		   squishian = true;
 		if(battleInfoObj != null)
 		{

@@ -279,10 +279,10 @@ public class PlanetSelectionPopup : SelectionPopup
 	/// </summary>
 	public void ButtonPressed (int index )
 	{
-		int messageFlags = Messages.PlanetSelected_Flag_Center;
+		int messageFlags = Flag_MoveCamera;
 			
-		messageFlags |= Messages.PlanetSelected_Flag_KeepActive;
-		messageFlags |= Messages.PlanetSelected_Flag_UnSetNextPlanet;
+		messageFlags |= Flag_DontOpenWheel;
+		messageFlags |= Flag_FromPlanetSelect;
 			
 		if (index < 0) {
 			messageTo.PlanetSelected (null, messageFlags);
@@ -301,12 +301,12 @@ public class PlanetSelectionPopup : SelectionPopup
 	{
 		if (index == 0 && currentPlanet != null) {
 			int messageFlags = 0;
-			messageFlags |= Messages.PlanetSelected_Flag_Execute;
-			messageFlags |= Messages.PlanetSelected_Flag_UnSetNextPlanet;
-			messageFlags |= Messages.PlanetSelected_Flag_Center;
+			messageFlags |= Flag_Close;
+			messageFlags |= Flag_FromPlanetSelect;
+			messageFlags |= Flag_MoveCamera;
 			
 			// Flags the central info wheel to refresh after confirming.
-			game.MainScreen.Flags |= (int)MainScreenFlags.CentralInfoWheelUpdateFlag;
+			game.MainScreen.Flags |= RelativityScreen.Flag_CentralInfoWheelUpdate;
 				
 			messageTo.PlanetSelected (currentPlanet, messageFlags);
 			if (game.MainScreen.PlanetSelect == this)
@@ -314,12 +314,12 @@ public class PlanetSelectionPopup : SelectionPopup
 		} else if (index == 1 && game.CurrentFlowController.ActionAllowed (2, 7)) {
 			
 			int messageFlags = 0;
-			messageFlags |= Messages.PlanetSelected_Flag_UnSetNextPlanet;
-			messageFlags |= Messages.PlanetSelected_Flag_Center;
+			messageFlags |= Flag_FromPlanetSelect;
+			messageFlags |= Flag_MoveCamera;
 			
 			messageTo.PlanetSelected (null, messageFlags);
 			
-			SoundManager.The().PlaySFX( SoundManager.SSTD_MenuCancel, -1.0f );
+			SoundManager.The().PlaySFX( SoundManager.SFX_CLOSE, -1.0f );
 				
 			if (game.MainScreen.PlanetSelect == this)
 				game.MainScreen.PlanetSelect = null;
@@ -332,7 +332,7 @@ public class PlanetSelectionPopup : SelectionPopup
 				PreviousPopup.AddToScene ();
 			} else {
 				game.MainScreen.RemovePopup (this);
-				game.MainScreen.Flags |= (int)MainScreenFlags.CentralInfoWheelUpdateFlag;
+				game.MainScreen.Flags |= RelativityScreen.Flag_CentralInfoWheelUpdate;
 			}
 		}
 	}

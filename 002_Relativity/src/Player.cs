@@ -5,7 +5,7 @@ public class Player : God
 	public Player ()
 	: base()
 	{
-		mapColour = new Color (0.0f, 0.8f, 1.0f, 1.0f);
+		MapColour = new Color (0.0f, 0.8f, 1.0f, 1.0f);
 		flagColour = new Vector3 (0.0f, 0.0f, 0.4f);
 		
 		type = God.GodType_Player;

@@ -505,7 +505,7 @@ public class PlayerPlanet
 			Vector2 pmax = game.MainScreen.DrawMax();
 			
 			if(p.Position.x > pmin.x && p.Position.x < pmax.x && p.Position.y > pmin.y && p.Position.y < pmax.y) // If it's on screen
-				SoundManager.The().PlaySFX (SoundManager.SSTD_Laser1, -1.0f);
+				SoundManager.The().PlaySFX (SoundManager.SFX_DEFLASERSHOT, -1.0f);
 			
 			timeTillNextLazerShot = 1.0f;
 			
@@ -570,7 +570,7 @@ public class PlayerPlanet
 		// Invention flags are shared through the flow controller, so every player planet gets the
 		// same tech levels.
 		for (int i = 0; i < RelativityGame.NumInventions; i++) {
-			if ((game.CurrentFlowController.InventionFlags [i] & Planet.TechFlags_Been) != 0) {
+			if ((game.CurrentFlowController.InventionFlags [i] & FlowController.InventionFlags_Invented) != 0) {
 				switch (i) {
 				case RelativityGame.Invent_LasersV1:
 					{
@@ -709,7 +709,7 @@ public class PlayerPlanet
 		buildFlags [idx] |= BuildFlags_Queued;
 		numBuildQueue++;
 		
-		SoundManager.The().PlaySFX( SoundManager.SSTD_Queue, -1.0f );
+		SoundManager.The().PlaySFX( SoundManager.SFX_ADD_TO_QUEUE, -1.0f );
 		
 		return true;
 	}

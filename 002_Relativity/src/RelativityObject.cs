@@ -18,6 +18,7 @@ public abstract partial class RelativityObject
 	public const int ObjectType_Wave = 6;
 	public const int ObjectType_BlackHole = 7;
 	public const int ObjectType_Wormhole = 8;
+	public const int ObjectType_RobotBase = 9;		// no object has it yet; Wormhole.HitObject tests it
 
 	public const float MAP_FLASH_LENGTH = 0.7f;
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using assets.script.levels.tutoriallevels;
 
 public class RelativityScreen : GameScreen
 {	
@@ -32,6 +33,20 @@ public class RelativityScreen : GameScreen
 
     //2^11
     public const int Flag_PlanetSelectOpen = 2048;
+
+    // 2^12 to 2^22: flags the flow controllers set for themselves (the campaign's and the science
+    // tutorial's); RelativityScreen does not read them.
+    public const int Flag_BarriersAutomatic = 4096;
+    public const int Flag_LockTipMessaging = 8192;
+    public const int Flag_LockLeftButtons = 16384;
+    public const int Flag_StopSystems = 32768;
+    public const int Flag_ForceOldBuildings = 65536;
+    public const int Flag_NoPlanetsNeededToCont = 131072;
+    public const int Flag_ControlPan = 262144;
+    public const int Flag_ForceShipsIntoOrbit = 524288;
+    public const int Flag_DisableInputHack = 1048576;
+    public const int Flag_AllowInput = 2097152;
+    public const int Flag_CentralInfoWheelUpdate = 4194304;
 
     public const float SCREEN_TOUCH_FULL_TIME = 1f;	// 1f = full touch
 
@@ -600,7 +615,7 @@ public void UpdateHUD()
 			if(game.MainScreen.ControlledShip==null&&(game.MainScreen.Flags&Flag_Paused)==0)
 			{
 				//open closed?
-				if(game.CurrentFlowController!=null && game.CurrentFlowController.ActionAllowed((int)FlowController.GameFlags.LEVEL_PARAMS_IS_ENABLE_MAP_PLANETOI,(int)FlowController.PlanetNavAction.NAV_OPEN))
+				if(game.CurrentFlowController!=null && game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu,FlowController.Area_PlanetSelect))
 				{
 					if(game.CurrentPlanetSelect!=null)
 					{
@@ -732,7 +747,7 @@ public void UpdateHUD()
     public void LoadParallaxInfo()
     {
         RemoveParallax();
-        if (PersistentData.GetInt("StarfieldDisabled", 0) == 1 || UserSettings.graphicsLOD==GameSettings.Quality.Low)
+        if (PersistentData.GetInt("StarfieldDisabled", 0) == 1 || UserSettings.graphicsLOD==GraphicsLOD.LOW)
         {
             return;
         }
@@ -1016,7 +1031,7 @@ public void UpdateHUD()
 
         PersistentData.SetInt("TipShown_" + num.ToString(), 1);
         TextPopup tmpPop = new TextPopup();
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
         tmpPop.MessageTo = this;
         // Numbers below 10 are zero-padded to two digits, so 7 gives "tip07" and 12 gives "tip12".
         // A negative number gives "tip0-1".
@@ -1041,7 +1056,7 @@ public void UpdateHUD()
         // The game pauses until ButtonClicked clears it.
         InventedPopup = tmpPop;
 	
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		
 		
         flags |= Flag_Paused;
@@ -1050,7 +1065,7 @@ public void UpdateHUD()
     public void FirstTimeInvented(int idx)
     {
         TextPopup tmpPop = new TextPopup();
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
         tmpPop.MessageTo = this;
         string filename = "Inventions/InventedText0" + idx.ToString();
         if (idx > 9)
@@ -1069,7 +1084,7 @@ public void UpdateHUD()
 		SoundManager.The().StopCommentry();
         InventedPopup = tmpPop;
 	
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		
 		
         flags |= Flag_Paused;
@@ -1078,7 +1093,7 @@ public void UpdateHUD()
     public void ShowLevelInfo(int level, string levelName, float timeToShow)
     {
         TextPopup tmpPop = new TextPopup();
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
         tmpPop.MessageTo = this;
         tmpPop.SetTimeUntilContinueButtonShows(timeToShow);
 		
@@ -1087,7 +1102,7 @@ public void UpdateHUD()
 		SoundManager.The().StopCommentry();
         InventedPopup = tmpPop;
 	
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		
 		
         flags |= Flag_Paused;
@@ -1100,7 +1115,7 @@ public void UpdateHUD()
     public void FirstTimeBuilt(int idx)
     {
         TextPopup tmpPop = new TextPopup();
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
         tmpPop.MessageTo = this;
         string filename = "Inventions/BuildText0" + idx.ToString();
 
@@ -1120,7 +1135,7 @@ public void UpdateHUD()
 		SoundManager.The().StopCommentry();
         InventedPopup = tmpPop;
 	
-        tmpPop.PopupController.SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
+        ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		
 		
         flags |= Flag_Paused;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using assets.script.relativity;
 
 public class SelectionPopup : TextPopup
 {

@@ -31,7 +31,7 @@ public class Ship : RelativityObject
 		mass = 0.2f;								// have on this object, a Ship gives out very little gravity, so its
 		radius = 3.0f;								// relatively high, that means that gravitational pull from the ship
 													// itself is minimal
-		Type = RelativityObject.OBJECT_TYPE.SHIP;									
+		Type = ObjectType_Ship;									
 		dockedWith = null;							// What planet is the ship currently docked with
 
 		// Some per ship settings
@@ -692,7 +692,7 @@ public class Ship : RelativityObject
 	public void Launched()
 	{
 		if (IsVisible())
-			SoundManager.The().PlaySFX(SoundEffectID.LAUNCH_FROM_ORBIT, -1);
+			SoundManager.The().PlaySFX(SoundManager.SFX_SHIP_DEPLOYED, -1);
 
 		voyages++;
 		int numSpeedsters = game.Gods[ownerGod].CountSpeedster();					// We're getting a speedster base power multiplier
@@ -833,14 +833,13 @@ public class Ship : RelativityObject
 			{
 				Launched();
 				if ( ownerGod == 0 )
-					SoundManager.The().RequestVoice( VOICE_TAGS.VOICE_AUTOPILOT );
+					SoundManager.The().RequestVoice( SoundManager.VOICE_SHIPLAUNCHED );
 			}
 		}
 
 		Vector2 dir = new Vector2(0f,0f);
 		// A non-patrol target launches toward the target. A patrol launches opposite the target's
-		// velocity. With no target the ship takes a random direction, mapping the Vector3's x and
-		// z to the plane.
+		// velocity. With no target the ship takes a random direction in the plane.
 		if ( targetPlanet.Object != null && !this.onPatrol )
 			dir = targetPlanet.Object.Position - dockedWith.Position;			// Get the direction from docked planet to target
 		else if ( targetPlanet.Object != null )
@@ -849,7 +848,7 @@ public class Ship : RelativityObject
 		{
 			Vector3 tmpDir = (Vector3) game.RandomDir();
 			dir.x = tmpDir.x;
-			dir.y = tmpDir.z;
+			dir.y = tmpDir.y;
 		}
 
 		// If the target shares the dock's position, the direction is zero and the ship launches
@@ -1047,13 +1046,13 @@ public class Ship : RelativityObject
 						{
 							bAvoid = true;
 						}
-						if ( obj.Type == OBJECT_TYPE.SPACETIMEWAVE )
+						if ( obj.Type == ObjectType_Wave )
 						{
 							bAvoid = true;
 							AVOID_DIST = 1000f;
 							NEEDED_DIST = 100f;
 						}
-						if ( obj.Type == OBJECT_TYPE.WORMHOLE )
+						if ( obj.Type == ObjectType_Wormhole )
 						{
 							bAvoid = true;
 							AVOID_DIST = 70f;
@@ -1761,7 +1760,7 @@ public class Ship : RelativityObject
 
 					game.Gods[ 0 ].AddTempHappinessAllPlanets( 110.0f, 200.0f );
 
-					SoundManager.The().RequestVoice( VOICE_TAGS.VOICE_PLANET_DISCAPED );
+					SoundManager.The().RequestVoice( SoundManager.VOICE_SETTLED );
 
 					plan.CheckPlanetE();
 
@@ -1930,7 +1929,7 @@ public class Ship : RelativityObject
 			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
 			game.MainScreen.Flags &= ~0x08;	
 			game.CurrentFlowController.ShipOutOfFuel( this );
-			SoundManager.The().RequestVoice( VOICE_TAGS.VOICE_OUT_OF_FUEL );
+			SoundManager.The().RequestVoice( SoundManager.VOICE_OUTOFFUEL );
 		}
 
 		if ( game.MainScreen.LookAtObject.Object == this )							// Remove the ships ability to look at us
@@ -1950,7 +1949,7 @@ public class Ship : RelativityObject
 		{
 			// Explode into a space time wave, destroy ourselves
 			SpaceTimeWave wave = new SpaceTimeWave();
-			wave.WaveType = RelativityObject.OBJECT_TYPE.WAVE_BOMB;							// its a bomb wave
+			wave.WaveType = SpaceTimeWave.WaveType_Outwards;							// its a bomb wave
 			wave.Velocity = new Vector2( 0f, 0f );
 			// The bomb wave is centred on the ship and stationary. The ship destroys itself before
 			// the flow controller is told.
@@ -1987,7 +1986,7 @@ public class Ship : RelativityObject
 			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
 			game.MainScreen.Flags &= ~0x08;	
 			game.CurrentFlowController.ShipOutOfTime( this );
-			SoundManager.The().RequestVoice( VOICE_TAGS.VOICE_OUT_OF_TIME );
+			SoundManager.The().RequestVoice( SoundManager.VOICE_OUTOFTIME );
 		}
 
 		if ( game.MainScreen.LookAtObject.Object == this )							// Remove the ships ability to look at us
@@ -2060,7 +2059,7 @@ public class Ship : RelativityObject
 				LayWormholeEnd();
 			}
 
-			SoundManager.The().PlaySFX( SoundEffectID.WORMHOLE_INITIATE_FROM_SHIP );
+			SoundManager.The().PlaySFX( SoundManager.SFX_WORMHOLE_DEPLOYED );
 		}
 
 		if ( ( ! this.autoPilotMenuOpen ) && button == 0 && this.shipType == ShipType_Bomb && this.dockedWith == null )
@@ -2303,7 +2302,7 @@ public class Ship : RelativityObject
 				    p.Position.y > drawMin.y &&
 				    p.Position.y < drawMax.y )
 				{
-					SoundManager.The().PlaySFX( SoundEffectID.WEAPONSFIRE );
+					SoundManager.The().PlaySFX( SoundManager.SFX_SHIPLASER );
 				}
 
 				// The cooldown is counted down in proper time, elapsed divided by gamma, in
@@ -2420,7 +2419,7 @@ public class Ship : RelativityObject
 				if ( IsVisible() && slowDownEffectRepeatTimer <= 0f )
 				{
 					Explosion.Create(position3, velocity3, Explosion.Type.Slowdown);
-					SoundManager.The().PlaySFX( SoundEffectID.SLOWDOWN );
+					SoundManager.The().PlaySFX( SoundManager.SFX_SLOWDOWN );
 					slowDownEffectRepeatTimer = 1.0f;
 				}
 			}
@@ -2570,13 +2569,13 @@ public class Ship : RelativityObject
 	public int GetBoosterSoundEffect()
 	{
 		if ( shipType == ShipType_Wormhole )
-			return SoundEffectID.WORMHOLE_FLOAT;
+			return SoundManager.SFX_BOOSTER_WORMHOLE;
 
 		if ( shipType == ShipType_Bomb )
-			return SoundEffectID.BOMB_THRUST;
+			return SoundManager.SFX_BOOSTER_BOMB;
 
 		if ( shipType == ShipType_PlayerShip )
-			return SoundEffectID.BOOST;
+			return SoundManager.SFX_BOOSTER;
 
 		return -1;
 	}
@@ -2641,14 +2640,14 @@ public class Ship : RelativityObject
 						Vector2 newPos = this.dockedWith.Position + unitX * 60f;
 						Vector2 newAccel = unitX * 28f;
 						SpaceTimeWave wave = new SpaceTimeWave();
-						wave.WaveType = RelativityObject.OBJECT_TYPE.SPACETIMEWAVE;							// its a heavy wave
+						wave.WaveType = SpaceTimeWave.WaveType_Forwards;							// its a heavy wave
 						wave.Velocity = newAccel;
 						wave.Position = newPos;
 						wave.Setup();
 						wave.OwnerGod = 0;
 						
 						game.TheGalaxy.AddHeavyObject ( wave );
-						SoundManager.The().PlaySFX( SoundEffectID.PUSH_FROM_ORBIT );
+						SoundManager.The().PlaySFX( SoundManager.SFX_SPACE_TIME_WAVE );
 
 						this.dockedWith.guideDir = Vector2.zero;
 					}

@@ -371,7 +371,7 @@ public class SoundManager : MonoBehaviour
 	/// The target is scaled the same way as in PlayMusic, and UpdateMusic glides towards it. No
 	/// change is queued when the scaled value already equals the playing volume.
 	/// </summary>
-	public void ChangeVolume(float vol)
+	public void ChangeVolume(float vol = 1.0f)
 	{
         float sliderVol = UserSettings.musicVolume / 10f;
         vol *= sliderVol;
@@ -581,7 +581,7 @@ public class SoundManager : MonoBehaviour
                 playingCommentry.volume = vol;
 
                 if ((game.MainScreen.InventedPopup != null) &&
-                   ((game.MainScreen.Flags & MainScreen.FLAG_PAUSED) != 0) && 
+                   ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0) && 
                    game.CurrentFlowController.PauseCommentaryOnPop())
                 {
                     PauseCommentry();
@@ -682,7 +682,7 @@ public class SoundManager : MonoBehaviour
 	private void UpdateBoosterSound()
 	{
 		Ship controlledShip = null;
-		if ((game.MainScreen != null) && ((game.MainScreen.Flags & MainScreen.FLAG_PAUSED) == 0))
+		if ((game.MainScreen != null) && ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) == 0))
 		{
 			controlledShip = game.MainScreen.ControlledShip;
 		}
@@ -744,7 +744,7 @@ public class SoundManager : MonoBehaviour
 			battleVolume = (BATTLE_OUTER_RANGE -nearestBattle)/80;
 		}
 
-		if ((game.MainScreen == null) || ((game.MainScreen.Flags & MainScreen.FLAG_PAUSED) != 0))
+		if ((game.MainScreen == null) || ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0))
 		{
 			battleVolume = 0;
 		}
@@ -799,7 +799,7 @@ public class SoundManager : MonoBehaviour
         if (game.CurrentFlowController == null)
             return;
 
-        if (game.CurrentFlowController.ActionAllowed(FlowController.COMP_SCREEN, FlowController.SCREEN_COMMENT) || idx == VOICE_SHIPLAUNCHED)
+        if (game.CurrentFlowController.ActionAllowed(FlowController.Action_PlayVoice, FlowController.Area_Commentary) || idx == VOICE_SHIPLAUNCHED)
         {
             if (voiceTimers[idx] < 0)
             {

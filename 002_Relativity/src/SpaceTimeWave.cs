@@ -36,7 +36,7 @@ using UnityEngine;
 			spreadDropoffBasis = 45.0f;
 			waveLength = 8.0f;
 			
-			type = TYPE_SPACETIME_WAVE;
+			type = ObjectType_Wave;
 			
 			waveType = WaveType_Forwards;
 			
@@ -208,7 +208,7 @@ using UnityEngine;
 		{
 			float modifiedStrength = strengthAtCentre;
 			
-			if(ownerGod == GOD_HUMAN)
+			if(ownerGod == God.GOD_HUMAN)
 			{
 				int researchLevel = game.Gods[ownerGod].CountSpacetimeResearch();
 				
@@ -235,7 +235,7 @@ using UnityEngine;
 		
 		public override void InCheckRadius(RelativityObject Obj, float dist)
 		{
-			if(Obj.Type == TYPE_WORMHOLE)
+			if(Obj.Type == ObjectType_Wormhole)
 			{
 				if(dist < 400.0f)
 				{

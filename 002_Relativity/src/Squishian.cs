@@ -40,7 +40,7 @@ using System.Globalization;
 		public Squishian()
 		{
 			// Squishian Colour is Magnta
-			mapColour = new Color(1.0f, 0.0f, 1.0f, 1.0f);
+			MapColour = new Color(1.0f, 0.0f, 1.0f, 1.0f);
 			
 			flagColour = new Vector3(0.6f, 0.0f, 0.6f);
 			
@@ -56,7 +56,7 @@ using System.Globalization;
 			
 			techLevel = 0;
 			
-			terraformLevel = Planet.NUM_PLANET_STAGES;
+			TerraformLevel = Planet.NUM_PLANET_STAGES;
 			
 			inAttackWave = false;
 			attackWaveRemaining = 10.0f;
@@ -383,7 +383,7 @@ using System.Globalization;
 			
 				for(RelativityObject obj = game.TheGalaxy.HeavyObjectListHead; obj != null; obj = obj.Next)
 				{
-					if(obj.Type == TYPE_PLANET)
+					if(obj.Type == RelativityObject.ObjectType_Planet)
 					{
 						Planet plan = (Planet)obj;
 					
@@ -652,7 +652,7 @@ using System.Globalization;
 					else if(spawnType == SPAWNTYPE_WORMHOLE)
 					{
 						
-						numDefenceWormholes ++;
+						NumDefenceWormholes ++;
 						
 						
 						int index = game.GeneralRandom.Next(0,game.Gods[GOD_HUMAN].NumPlanets);

@@ -30,7 +30,7 @@ using UnityEngine;
 			// Doesn't travel quite so quickly in spacetime
 			speedModifier = 0.05f;
 			Mass = 50.0f;
-			Type = TYPE_STAR;
+			Type = ObjectType_Star;
 			
 			numStarPlanets = 0;
 			numHabitable = 0;

@@ -110,6 +110,14 @@ public class TextPopup : Popup
     }
 
     /// <summary>
+    /// The colour is ignored; the controller shows the text in its own colour.
+    /// </summary>
+    public void AddTextFrom(string fileName, Color colour)
+    {
+        AddTextFrom(fileName, 0, 0, true);
+    }
+
+    /// <summary>
     /// The text is pushed to the controller again after timings are set, so text added before the
     /// popup was placed still shows.
     /// </summary>

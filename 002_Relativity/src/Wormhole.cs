@@ -22,7 +22,7 @@ public class Wormhole : RelativityObject
     public Wormhole()
         : base()
     {
-        type = RelativityObjectType.RelOb_Wormhole;
+        type = ObjectType_Wormhole;
         Mass = 1.5f;
         linkedWormhole = new ObjectLink(null);
         isEnd = false;
@@ -133,7 +133,7 @@ public class Wormhole : RelativityObject
 
         // A robot base always collapses the wormhole after one trip, because mass is set below
         // zero before subtracting.
-        if (obj.Type == RelativityObjectType.RelOb_RobotBase)
+        if (obj.Type == ObjectType_RobotBase)
         {
             massRemaining = -1;  // Will destroy linked end too
               obj.Velocity *= 1.4f;	// Eject really fast

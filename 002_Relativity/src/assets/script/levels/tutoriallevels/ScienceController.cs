@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using assets.script.relativity;
 
 namespace assets.script.levels.tutoriallevels
 {
@@ -30,7 +29,7 @@ namespace assets.script.levels.tutoriallevels
             squishianPlanet  = new ObjectLink( null );
 			testShip         = new ObjectLink( null );
 
-            Type         = (int) FlowController.FlowType.SCIENCE;
+            Type         = FlowController.FlowType_Science;
 			game.BuildModifier = 1.0f;
 
             bLoadedStage = false;
@@ -360,7 +359,7 @@ namespace assets.script.levels.tutoriallevels
 
             // Skips the whole update, timers and stage changes included, while this screen flag is
             // set.
-            if ((game.MainScreen.Flags & (int)MainScreen.MainScreenFlags.MALLOW_INPUT) != 0)
+            if ((game.MainScreen.Flags & RelativityScreen.Flag_AllowInput) != 0)
                 return;
 
 			// keep the test ship running between the edges of the galaxy
@@ -629,7 +628,7 @@ namespace assets.script.levels.tutoriallevels
 		{
             if (stage == 21)
             {
-                game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_SHIPS_INTO_ORBIT;
+                game.MainScreen.Flags |= RelativityScreen.Flag_ForceShipsIntoOrbit;
             }
 			
 			// Taking control of a ship in these stages starts the review at 140 and forces ships
@@ -638,7 +637,7 @@ namespace assets.script.levels.tutoriallevels
 			{
 				bChangeStage = true;
 				stage = 140; // this is a special review stage
-				game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_SHIPS_INTO_ORBIT;
+				game.MainScreen.Flags |= RelativityScreen.Flag_ForceShipsIntoOrbit;
 			}
 		}
 
@@ -798,7 +797,7 @@ namespace assets.script.levels.tutoriallevels
                         game.MainScreen.EmptyPopupList();
                     }
 
-                    game.MainScreen.Flags |= (int) MainScreen.MainScreenFlags.MDISABLE_INPUT_HACK;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_DisableInputHack;
 
                     break;
 
@@ -866,9 +865,9 @@ namespace assets.script.levels.tutoriallevels
                     game.MainScreen.AddPopup(imagePlayer);
                     bChangeStage = false;
                     // Systems must be running during the intro images.
-                    game.MainScreen.Flags &= ~((int)MainScreen.MainScreenFlags.MSTOP_SYSTEMS);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags &= ~RelativityScreen.Flag_StopSystems;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     SoundManager.The().PlayScienceIntro(1);
                     break;
 
@@ -878,9 +877,9 @@ namespace assets.script.levels.tutoriallevels
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(imagePlayer);
                     bChangeStage = false;
-                    game.MainScreen.Flags &= ~((int)MainScreen.MainScreenFlags.MSTOP_SYSTEMS);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags &= ~RelativityScreen.Flag_StopSystems;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     SoundManager.The().PlayScienceIntro(2);
                     break;
 
@@ -890,9 +889,9 @@ namespace assets.script.levels.tutoriallevels
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(imagePlayer);
                     bChangeStage = false;
-                    game.MainScreen.Flags &= ~((int)MainScreen.MainScreenFlags.MSTOP_SYSTEMS);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags &= ~RelativityScreen.Flag_StopSystems;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     SoundManager.The().PlayScienceIntro(3);
                     break;
 
@@ -904,9 +903,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilTextScrolls(float.MaxValue);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     game.TheCamera.CameraLookAt = new Vector3(0.0f, 0.0f, 15.0f);
                     SoundManager.The().PlayIntro(4);
@@ -939,9 +938,9 @@ namespace assets.script.levels.tutoriallevels
                         homePlanetPlanet.LoadRelativityContent();
                     }
 
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
                     game.TheCamera.CameraLookAt = new Vector3(0.0f, 0.0f, 15.0f);
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(5);
@@ -970,9 +969,9 @@ namespace assets.script.levels.tutoriallevels
                     }
 
                     game.TheCamera.CameraLookAt = new Vector3(0.0f, 0.0f, 15.0f);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(6);
                     break;
@@ -1039,9 +1038,9 @@ namespace assets.script.levels.tutoriallevels
                     game.MainScreen.CameraPullRange = 100.0f;
                     game.MainScreen.CameraPullObject = new ObjectLink(this.homePlanet.Object);
 
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(9);
                     break;
@@ -1074,9 +1073,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilTextScrolls(float.MaxValue);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(10);
                     break;
@@ -1088,9 +1087,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilContinueButtonShows(3.0f);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(11);
                     break;
@@ -1102,9 +1101,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilContinueButtonShows(2.0f);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(12);
                     break;
@@ -1116,9 +1115,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilContinueButtonShows(2.0f);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     CameraPan.singleton.forceTarget = 0.6f; // enough that the select bar can still be seen
                     CameraPan.singleton.forceMaxSpeed = 0.03f;
@@ -1168,9 +1167,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilContinueButtonShows(2.0f);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     CameraPan.singleton.forceTarget = 1.6f; // enough that the select bar can still be seen
                     CameraPan.singleton.forceMaxSpeed = 0.03f;
@@ -1184,9 +1183,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilContinueButtonShows(2.0f);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(15);
                     break;
@@ -1248,9 +1247,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilContinueButtonShows(2.0f);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     CameraPan.singleton.forceTarget = 3.0f;
                     CameraPan.singleton.forceMaxSpeed = 0.03f;
@@ -1270,9 +1269,9 @@ namespace assets.script.levels.tutoriallevels
                     this.pop.SetTimeUntilTextScrolls(float.MaxValue);
                     game.MainScreen.EmptyPopupList();
                     game.MainScreen.AddPopup(this.pop);
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MCONTROL_PAN;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MFORCE_OLD_BUILDINGS;
-                    game.MainScreen.Flags |= (int)MainScreen.MainScreenFlags.MNO_PLANETS_NEEDED_TO_CONT;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ControlPan;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_ForceOldBuildings;
+                    game.MainScreen.Flags |= RelativityScreen.Flag_NoPlanetsNeededToCont;
                     bChangeStage = false;
                     SoundManager.The().PlayScienceIntro(17);
                     break;

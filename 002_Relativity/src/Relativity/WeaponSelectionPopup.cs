@@ -1,0 +1,163 @@
+using UnityEngine;
+
+namespace Relativity
+{
+    /// <summary>
+    /// Popup listing the spacetime weapons stored on the player's planet (wave, bomb, wormhole
+    /// device). Using one takes it from the planet's store and launches it as a ship under the
+    /// player's control, docked at the planet until it is flown off or fired.
+    /// </summary>
+    public class WeaponSelectionPopup : SelectionPopup
+    {
+        const int	Build_Wormhole = 8;
+
+        int[]		weaponIdxs;
+
+        public WeaponSelectionPopup(Planet plan, int max)
+        {
+            planet = plan;
+            SetNumberOfLines(max);
+            weaponIdxs = new int[max];
+
+            // Flag 512 is cleared again only in OnBackButtonPressed, as in the build menu.
+            game.MainScreen.Flags |= 512;
+        }
+
+        public Planet			Planet
+        {
+            get
+            {
+                return planet;
+            }
+            set
+            {
+                planet = value;
+            }
+        }
+
+        public override UnityEngine.GameObject	GetPrefab()
+        {
+            return UIPrefabReference.Instance.WeaponMenu;
+        }
+
+        /// <summary>
+        /// One line per weapon the planet holds at least one of, named by its build, in the order
+        /// wave, bomb, wormhole device.
+        /// </summary>
+        public void		FillList()
+        {
+            numSelections = 0;
+            PlayerPlanet	plyPlanet = planet.PlayerPlanet;
+            if (plyPlanet == null)
+            {
+                return;
+            }
+
+            if (plyPlanet.NumSpaceTimeWaves > 0)
+            {
+                AddWeapon(RelativityGame.Build_SpaceTimeWave1);
+            }
+            if (plyPlanet.NumSpaceTimeBombs > 0)
+            {
+                AddWeapon(RelativityGame.Build_Superwormhole1);
+            }
+            if (plyPlanet.NumWormholes > 0)
+            {
+                AddWeapon(Build_Wormhole);
+            }
+
+            if (currentSelected >= numSelections)
+            {
+                currentSelected = numSelections - 1;
+            }
+
+            ((WeaponsPopupController)controller).SetWeapons(numSelections, lines, weaponIdxs);
+        }
+
+        void		AddWeapon(int buildId)
+        {
+            lines[numSelections] = game.Builds[buildId].ShortName;
+            weaponIdxs[numSelections++] = buildId;
+        }
+
+        /// <summary>
+        /// Button 0 uses the selected weapon, if the flow controller allows a launch from this
+        /// menu: a ship of the weapon's type is docked at the planet and launched under control,
+        /// which closes the menus.
+        /// </summary>
+        public override bool	PassButtonPress(int button, float gameTime)
+        {
+            PlayerPlanet	plyPlanet = planet.PlayerPlanet;
+            if (button == 0 && plyPlanet != null && currentSelected >= 0 && currentSelected < numSelections
+                && game.CurrentFlowController.ActionAllowed(3, 3))
+            {
+                Ship	ship = new Ship();
+                int		buildId = weaponIdxs[currentSelected];
+                if (buildId == RelativityGame.Build_SpaceTimeWave1)
+                {
+                    ship.ShipType = Ship.ShipType_Wave;
+                    plyPlanet.NumSpaceTimeWaves--;
+                }
+                else if (buildId == RelativityGame.Build_Superwormhole1)
+                {
+                    ship.ShipType = Ship.ShipType_Bomb;
+                    plyPlanet.NumSpaceTimeBombs--;
+                }
+                else
+                {
+                    ship.ShipType = Ship.ShipType_Wormhole;
+                    plyPlanet.NumWormholes--;
+                }
+                ship.LoadRelativityContent();
+                planet.AddDockedShip(ship);
+
+                SoundManager.The().PlaySFX(10);
+                game.MainScreen.LaunchShip(ship);
+            }
+            return true;
+        }
+
+        public override void AddToScene()
+        {
+            // Flag 32 is cleared while this popup is shown and set again when it is removed or
+            // disabled, as in the build menu.
+            game.MainScreen.Flags &= ~32;
+            base.AddToScene();
+            ((WeaponsPopupController)controller).popup = this;
+        }
+
+        public override void RemoveFromScene()
+        {
+            base.RemoveFromScene();
+            game.MainScreen.Flags |= 32;
+        }
+
+        public override void DisableInScene()
+        {
+            base.DisableInScene();
+            game.MainScreen.Flags |= 32;
+        }
+
+        public void OnBackButtonPressed()
+        {
+            if (game.CurrentFlowController.ActionAllowed(2, 3) == true)
+            {
+                SoundManager.The().PlaySFX(11);
+
+                PreviousPopup.NextPopup = null;
+                PreviousPopup.AddToScene();
+                game.MainScreen.Flags &= ~512;
+            }
+            else
+            {
+                SoundManager.The().PlaySFX(5);
+            }
+        }
+
+        public override void UpdatePopupContents()
+        {
+            FillList();
+            base.UpdatePopupContents();
+        }
+    }
+}

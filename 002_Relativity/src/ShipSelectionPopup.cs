@@ -1,0 +1,127 @@
+using UnityEngine;
+
+/// <summary>
+/// Popup listing the ships docked at the player's planet: launch takes the chosen ship under the
+/// player's control, autopilot opens the autopilot menu for it, back returns to the wheel.
+/// </summary>
+public class ShipSelectionPopup : SelectionPopup
+{
+	private Ship[] ships;
+
+	public ShipSelectionPopup(Planet plan, int max)
+	{
+		planet = plan;
+		SetNumberOfLines(max);
+		ships = new Ship[max];
+
+		// Flag 512 is cleared again only in OnBackButtonPressed, as in the build menu.
+		game.MainScreen.Flags |= 512;
+	}
+
+	public override GameObject GetPrefab()
+	{
+		return UIPrefabReference.Instance.ShipMenu;
+	}
+
+	/// <summary>
+	/// Lists the docked ships that count as ships for the planet (Planet.CountDockedShips): weapons
+	/// and fading ships are left out. Slots past the count are cleared, so an empty list shows "NO
+	/// SHIPS!".
+	/// </summary>
+	public void FillList()
+	{
+		numSelections = 0;
+		for (int i = 0; i < numLines; i++)
+		{
+			lines[i] = null;
+			ships[i] = null;
+		}
+
+		for (Ship s = planet.DockedListHead; s != null && numSelections < numLines; s = s.NextDocked)
+		{
+			if (s.FadeOutTime <= 0 && s.ShipType == Ship.ShipType_PlayerShip)
+			{
+				lines[numSelections] = s.Name;
+				ships[numSelections++] = s;
+			}
+		}
+
+		((ShipSelectPopupController)controller).InitWithShips(ships, numSelections);
+	}
+
+	public override void AddToScene()
+	{
+		// Flag 32 is cleared while this popup is shown and set again when it is removed or
+		// disabled, as in the build menu.
+		game.MainScreen.Flags &= ~32;
+		base.AddToScene();
+		((ShipSelectPopupController)controller).buttonClicked = new ButtonClickedDelegate(ButtonPressed);
+	}
+
+	public override void RemoveFromScene()
+	{
+		base.RemoveFromScene();
+		game.MainScreen.Flags |= 32;
+	}
+
+	public override void DisableInScene()
+	{
+		base.DisableInScene();
+		game.MainScreen.Flags |= 32;
+	}
+
+	/// <summary>
+	/// 0 launches, 1 opens the autopilot menu, 2 goes back; 0 and 1 act on the ship the controller
+	/// shows, and each only when the flow controller allows it.
+	/// </summary>
+	void ButtonPressed(int index)
+	{
+		Ship ship = ships[((ShipSelectPopupController)controller).currentShipIndex];
+
+		switch (index)
+		{
+		case 0:
+			if (ship != null && game.CurrentFlowController.ActionAllowed(3, 2))
+			{
+				game.MainScreen.LaunchShip(ship);
+			}
+			break;
+		case 1:
+			if (ship != null && game.CurrentFlowController.ActionAllowed(1, 6))
+			{
+				SoundManager.The().PlaySFX(10);
+
+				AutoPilotPopup popup = new AutoPilotPopup(ship);
+				NextPopup = popup;
+				popup.PreviousPopup = this;
+				game.CurrentFlowController.MenuOpened(popup);
+			}
+			break;
+		case 2:
+			OnBackButtonPressed();
+			break;
+		}
+	}
+
+	public void OnBackButtonPressed()
+	{
+		if (game.CurrentFlowController.ActionAllowed(2, 2))
+		{
+			SoundManager.The().PlaySFX(11);
+
+			PreviousPopup.NextPopup = null;
+			PreviousPopup.AddToScene();
+			game.MainScreen.Flags &= ~512;
+		}
+		else
+		{
+			SoundManager.The().PlaySFX(5);
+		}
+	}
+
+	public override void UpdatePopupContents()
+	{
+		FillList();
+		base.UpdatePopupContents();
+	}
+}

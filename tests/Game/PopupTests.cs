@@ -1,0 +1,234 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The in-level menus, driven by pointer input through the UI camera: popup, controller and view.
+public class PopupTests
+{
+	static Planet home;
+
+	// Level 1 of the campaign, its briefing shown.
+	static void StartLevel()
+	{
+		Host.Reset();
+		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-popups-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Host.DataPath);
+		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		Host.SetScreen(1024, 768);
+		new GameObject("game").AddComponent<game>();
+		Run(2);
+		game.The.StartNewCampaign(1);
+		Run(90);
+		home = game.Gods[0].Planets[0];
+	}
+
+	// The level, briefing closed by its continue button, and the wheel of the home planet opened by a
+	// tap on the planet.
+	static Relativity.CentralWheelPopup OpenWheel()
+	{
+		StartLevel();
+		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+		game.TheCamera.CameraLookAt = home.Position3D;
+		Run(30);
+		Vector3 p = Camera.main.WorldToScreenPoint(home.renderObj.GetGameObject().transform.position);
+		Press(p.x, p.y);
+		return (Relativity.CentralWheelPopup)game.MainScreen.CentralWheelMenu;
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Host.Frame(1f / 60f);
+		}
+	}
+
+	static void Press(float x, float y)
+	{
+		Host.SetMouse(x, y);
+		Host.SetMouseButton(0, true);
+		Run(1);
+		Host.SetMouseButton(0, false);
+		Run(1);
+	}
+
+	static void Click(GameObject button)
+	{
+		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
+		Press(p.x, p.y);
+	}
+
+	static void Click(Component button)
+	{
+		Click(button.gameObject);
+	}
+
+	static Popup Choose(Relativity.CentralWheelPopup wheel, int button)
+	{
+		Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[button]);
+		return wheel.NextPopup;
+	}
+
+	// Row i of a menu list.
+	static GameObject Row(MenuList list, int i)
+	{
+		return list.GridGameObject.transform.GetChild(i).gameObject;
+	}
+
+	[Fact]
+	public void BriefingShowsItsTextAndContinueResumes()
+	{
+		StartLevel();
+		TextPopup brief = (TextPopup)game.MainScreen.InventedPopup;
+		TextPopupController tpc = (TextPopupController)brief.PopupController;
+		Assert.NotEqual(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
+		Assert.NotEqual("", tpc.textScroller.GetText());
+
+		Click(tpc.ButtonsGO[1]);
+		Assert.Null(game.MainScreen.InventedPopup);
+		Assert.Equal(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
+	}
+
+	[Fact]
+	public void WheelButtonsOpenTheirMenus()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		Assert.NotNull(wheel);
+
+		Assert.IsType<ShipSelectionPopup>(Choose(wheel, 0));
+		Click(((ShipSelectPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Assert.IsType<Relativity.InventionSelectionPopup>(Choose(wheel, 1));
+		Click(((InventionPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Assert.IsType<Relativity.BuildSelectionPopup>(Choose(wheel, 2));
+		Click(((BuildPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Assert.IsType<Relativity.WeaponSelectionPopup>(Choose(wheel, 3));
+		Click(((WeaponsPopupController)wheel.NextPopup.PopupController).backEventHandler);
+
+		Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[4]);
+		Assert.Null(game.MainScreen.CentralWheelMenu);
+	}
+
+	[Fact]
+	public void ShipMenuLaunchesAShipAndShowsItsGauges()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		home.PlayerPlanet.AddNewShip();
+		ShipSelectPopupController ships = (ShipSelectPopupController)Choose(wheel, 0).PopupController;
+		Run(2);
+
+		Click(ships.launchEventHandler);
+		Ship ship = game.MainScreen.ControlledShip;
+		Assert.NotNull(ship);
+		Assert.Same(home, ship.DockedWith);
+		Assert.Null(game.MainScreen.CentralWheelMenu);
+
+		Run(2);
+		Assert.True(game.MainScreen.FuelGauge.IsActive());
+		Assert.True(game.MainScreen.TimeGauge.IsActive());
+		GaugePopupController fuel = (GaugePopupController)game.MainScreen.FuelGauge.PopupController;
+		Assert.Equal(ship.Fuel / ship.FuelCapacity, fuel.slider.sliderValue, 3);
+	}
+
+	[Fact]
+	public void BuildIsQueuedAndRemoved()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		BuildPopupController build = (BuildPopupController)Choose(wheel, 2).PopupController;
+		Run(2);
+
+		Click(Row(build.menuList, 0));
+		Click(Row(build.menuList, 0));
+		Assert.Equal(1, home.PlayerPlanet.NumBuildQueue);
+
+		Run(2);
+		GameObject queued = Row(build.inventingMenuList, 0).GetComponent<FreemiumButton>().itemButton;
+		Click(queued);
+		Click(queued);
+		Assert.Equal(0, home.PlayerPlanet.NumBuildQueue);
+	}
+
+	[Fact]
+	public void InventionIsQueuedAndRemoved()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		InventionPopupController invent = (InventionPopupController)Choose(wheel, 1).PopupController;
+		Run(2);
+
+		Click(Row(invent.menuList, 0));
+		Click(Row(invent.menuList, 0));
+		Assert.Equal(1, game.CurrentFlowController.NumInventionQueue);
+
+		Run(2);
+		GameObject queued = Row(invent.inventingMenulist, 0).GetComponent<FreemiumButton>().itemButton;
+		Click(queued);
+		Click(queued);
+		Assert.Equal(0, game.CurrentFlowController.NumInventionQueue);
+	}
+
+	[Fact]
+	public void WeaponMenuTakesOutAWave()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		home.PlayerPlanet.NumSpaceTimeWaves = 1;
+		WeaponsPopupController weapons = (WeaponsPopupController)Choose(wheel, 3).PopupController;
+		Run(2);
+
+		Click(Row(weapons.menuList, 0));
+		Click(weapons.buildEventHandler);
+		Assert.Equal(Ship.ShipType_Wave, game.MainScreen.ControlledShip.ShipType);
+		Assert.Same(home, game.MainScreen.ControlledShip.DockedWith);
+		Assert.Equal(0, home.PlayerPlanet.NumSpaceTimeWaves);
+	}
+
+	[Fact]
+	public void AutopilotOrderSendsTheShipToAPlanetToSettle()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		home.PlayerPlanet.AddNewShip();
+		Ship ship = home.DockedListHead;
+		Popup ships = Choose(wheel, 0);
+		Run(2);
+		Click(((ShipSelectPopupController)ships.PopupController).autoPilotEventHandler);
+		AutoPilotPopupController orders = (AutoPilotPopupController)ships.NextPopup.PopupController;
+
+		// The list opens with the best planet chosen; Select gives the order.
+		Click(orders.autoColonise);
+		PlanetSelectionPopupController list = (PlanetSelectionPopupController)ships.NextPopup.NextPopup.PopupController;
+		Click(list.selectButton);
+
+		Assert.True(ship.OnAutoPilot);
+		Assert.True(ship.TargetPlanet.AsPlanet().OwnerGod < 0);
+		Assert.Null(game.MainScreen.CentralWheelMenu);
+	}
+
+	[Fact]
+	public void PlanetListAndGalaxyMapMoveTheCamera()
+	{
+		StartLevel();
+		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+		Run(10);
+
+		// A press on the middle of the small map centres the camera on the middle of the galaxy.
+		GalaxyMapController map = UIRootSingleton.Root.GetComponentsInChildren<GalaxyMapController>()[0];
+		BoxCollider box = map.Background.GetComponent<BoxCollider>();
+		Click(UICamera.mainCamera.WorldToScreenPoint(box.transform.TransformPoint(box.center)));
+		Galaxy g = game.TheGalaxy;
+		Assert.Equal(new Vector3(g.TopCorner.x + g.Extents.x, 0, g.TopCorner.y + g.Extents.y), game.TheCamera.CameraLookAt);
+
+		// The planet list opens with the best planet chosen; Select turns the camera to it.
+		game.MainScreen.OpenPlanetNavigateMenu();
+		Run(2);
+		Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
+		Run(120);
+		Assert.Null(game.MainScreen.PlanetSelect);
+		Planet chosen = (Planet)game.MainScreen.LookAtObject.Object;
+		Assert.Equal(0, chosen.OwnerGod);
+		Assert.True((new Vector2(game.TheCamera.CameraLookAt.x, game.TheCamera.CameraLookAt.z) - chosen.Position).magnitude < 1f);
+	}
+
+	static void Click(Vector3 screenPoint)
+	{
+		Press(screenPoint.x, screenPoint.y);
+	}
+}

@@ -1,0 +1,183 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The world of a level frame by frame, on the galaxy the game's own CreateGalaxy builds for
+// campaign level 1: gravity, settling, burning up, the Squishian, wormholes.
+public class WorldTests
+{
+	static void Level()
+	{
+		Host.Reset();
+		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-world-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Host.DataPath);
+		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		Host.SetScreen(1024, 768);
+		new GameObject("game").AddComponent<game>();
+		Run(2);
+		game.The.StartNewCampaign(1);
+		Run(2);
+		// Close the mission brief, which holds the level paused.
+		game.MainScreen.EmptyPopupList();
+		game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Host.Frame(1f / 60f);
+		}
+	}
+
+	// As an autopilot launch does: a new ship from the planet, launched at speed 10.
+	static Ship Launch(Planet from, Vector2 dir)
+	{
+		Ship ship = from.PlayerPlanet.AddNewShip();
+		from.PlayerPlanet.UpdateShipLevels(ship);
+		ship.Launched();
+		dir.Normalize();
+		ship.Launch(dir, 10f);
+		return ship;
+	}
+
+	// Puts a flying ship just off target's rim on the side of dir, drifting onto it at speed 5.
+	static void Approach(Ship ship, RelativityObject target, Vector2 dir)
+	{
+		dir.Normalize();
+		ship.Position = target.Position + dir * (target.Radius + ship.Radius + 0.5f);
+		ship.Velocity = target.Velocity - dir * 5f;
+	}
+
+	static Planet FreePlanet()
+	{
+		for (RelativityObject o = game.TheGalaxy.HeavyObjectListHead; o != null; o = o.Next)
+		{
+			if (o.Type == RelativityObject.ObjectType_Planet && o.OwnerGod < 0)
+			{
+				return (Planet)o;
+			}
+		}
+		return null;
+	}
+
+	static Star HomeStar()
+	{
+		return game.Gods[0].Planets[0].PlanetStar.AsStar();
+	}
+
+	[Fact]
+	public void GravityPullsALaunchedShipBack()
+	{
+		Level();
+		Planet home = game.Gods[0].Planets[0];
+		Vector2 outward = home.Position - HomeStar().Position;
+		outward.Normalize();
+		Ship ship = Launch(home, outward);
+
+		float speedOut = Vector2.Dot(ship.Velocity, outward);
+		Run(60);
+
+		Assert.True(ship.FadeOutTime <= 0f);
+		Assert.True(Vector2.Dot(ship.Velocity, outward) < speedOut - 0.5f);
+	}
+
+	[Fact]
+	public void AShipSettlesTheFreePlanetItReaches()
+	{
+		Level();
+		Planet home = game.Gods[0].Planets[0];
+		Planet free = FreePlanet();
+		free.HabitableLevel = game.Gods[0].TerraformLevel;
+		Ship ship = Launch(home, new Vector2(1f, 0f));
+		Approach(ship, free, new Vector2(0f, 1f));
+
+		Run(30);
+
+		Assert.Equal(0, free.OwnerGod);
+		Assert.Contains(free, game.Gods[0].Planets);
+		Assert.Same(ship, free.DockedListHead);
+	}
+
+	[Fact]
+	public void AShipThatHitsAStarBurnsUp()
+	{
+		Level();
+		Planet home = game.Gods[0].Planets[0];
+		Ship ship = Launch(home, new Vector2(1f, 0f));
+		Approach(ship, HomeStar(), new Vector2(0f, 1f));
+
+		Run(30);
+
+		Assert.True(ship.FadeOutTime > 0f);
+		Assert.True(HomeStar().FadeOutTime <= 0f);
+	}
+
+	[Fact]
+	public void TheSquishianBreedsThenSendsAShipThatAttacks()
+	{
+		Level();
+		Squishian squishian = (Squishian)game.Gods[God.GOD_ALIEN];
+		squishian.SetNumberAIInfos(1);
+		squishian.TechLevel = 0;
+		squishian.InAttackWave = false;
+		squishian.AttackWaveRemaining = 1f;
+		Planet nest = FreePlanet();
+		nest.SetSquishianPlanet();
+		nest.PlayerPlanet.Population = nest.MaxPopulation * 0.5f;
+
+		Run(30);
+		Assert.True(nest.PlayerPlanet.Population > nest.MaxPopulation * 0.5f);
+
+		nest.PlayerPlanet.Population = nest.MaxPopulation;
+		Ship attacker = null;
+		for (int i = 0; i < 120 && attacker == null; i++)
+		{
+			Run(1);
+			for (RelativityObject o = game.TheGalaxy.HeavyObjectListHead; o != null; o = o.Next)
+			{
+				if (o.Type == RelativityObject.ObjectType_Ship && o.OwnerGod == God.GOD_ALIEN)
+				{
+					attacker = (Ship)o;
+				}
+			}
+		}
+		Assert.NotNull(attacker);
+		Assert.True(squishian.InAttackWave);
+
+		Planet target = attacker.TargetPlanet.AsPlanet();
+		Assert.Equal(God.GOD_HUMAN, target.OwnerGod);
+		Approach(attacker, target, new Vector2(-1f, 0f));
+		Run(10);
+
+		Assert.Same(attacker, target.AttackListHead);
+	}
+
+	[Fact]
+	public void AWormholeCarriesAShipToItsOtherEnd()
+	{
+		Level();
+		// Near the black hole, where no star system reaches.
+		Wormhole entry = new Wormhole();
+		entry.OwnerGod = God.GOD_HUMAN;
+		entry.Position = new Vector2(40f, 0f);
+		entry.IsFixed = true;
+		Wormhole exit = new Wormhole();
+		exit.OwnerGod = God.GOD_HUMAN;
+		exit.Position = new Vector2(-40f, 30f);
+		exit.IsFixed = true;
+		exit.IsEnd = true;
+		entry.LinkedWormhole = new ObjectLink(exit);
+		exit.LinkedWormhole = new ObjectLink(entry);
+		game.TheGalaxy.AddHeavyObject(entry);
+		game.TheGalaxy.AddHeavyObject(exit);
+
+		Ship ship = Launch(game.Gods[0].Planets[0], new Vector2(1f, 0f));
+		Approach(ship, entry, new Vector2(0f, -1f));
+		Run(10);
+
+		Assert.True((ship.Position - exit.Position).magnitude < 2f);
+		Assert.True(ship.FadeOutTime <= 0f);
+	}
+}
