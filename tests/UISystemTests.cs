@@ -17,8 +17,16 @@ public class CountingHandler : UIControlHandler
 	}
 }
 
-public class UISystemTests
+public class UISystemTests : System.IDisposable
 {
+	readonly string resourcesPath = Host.ResourcesPath;
+
+	// Other tests read the game's own Resources.
+	public void Dispose()
+	{
+		Host.ResourcesPath = resourcesPath;
+	}
+
 	// UISystem keeps what it registered, so each test uses its own ids.
 	static void Register(string name, string text)
 	{

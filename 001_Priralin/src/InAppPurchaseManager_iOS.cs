@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Stand-in for the native StoreKit bridge of the iPhone player, which can't be had here. It
 /// answers as a store that never delivers its product list: nothing is available, nothing is

@@ -25,7 +25,7 @@ public static class Messaging
 	public static void Update()
 	{
 		string command, argument;
-		while(plugin != null && plugin.GetMessage(out command, out argument))
+		while(plugin.GetMessage(out command, out argument))
 		{
 			Dispatch(command, argument);
 		}

@@ -7,10 +7,9 @@ using UnityEngine;
 /// </summary>
 public class AutoPilotPopup : Popup
 {
-	public const int Mode_Land = 0;
-	public const int Mode_Attack = 1;
-	public const int Mode_Colonise = 2;
-	public const int Mode_Defend = 4;
+	private const int Mode_Attack = 1;
+	private const int Mode_Colonise = 2;
+	private const int Mode_Defend = 4;
 
 	private Ship ship;
 	private int mode;
@@ -90,7 +89,7 @@ public class AutoPilotPopup : Popup
 		}
 	}
 
-	public void OnBackButtonPressed()
+	private void OnBackButtonPressed()
 	{
 		if (game.CurrentFlowController.ActionAllowed(2, 6))
 		{

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Space-time: the grid drawn under the galaxy, following the camera and warped by the well of
 /// every heavy body. RelativityScreen updates it at the start of each frame, before the bodies
 /// move, so its Update is also where the bodies feel each other: heights, pulls, check radii and
-/// collisions (RelativityObject.CalculateHeightAndAccel2).
+/// collisions (RelativityObject.CalculateHeightAndAccel2), then wave heights (CalculateHeightAndAccel).
 /// </summary>
 public class Continuum : GridAlignedMesh
 {
@@ -60,6 +60,12 @@ public class Continuum : GridAlignedMesh
 		for (RelativityObject obj = head; obj != null; obj = obj.Next)
 		{
 			obj.CalculateHeightAndAccel2(head);
+		}
+
+		// The pairwise pass finds touches; the full pass gives each body its height, waves included.
+		for (RelativityObject obj = head; obj != null; obj = obj.Next)
+		{
+			obj.CalculateHeightAndAccel(head);
 		}
 
 		// The grid itself, made again after Disable.

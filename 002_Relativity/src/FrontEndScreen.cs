@@ -7,7 +7,6 @@ using Priralin;
 /// </summary>
 public class FrontEndScreen : GameScreen
 {
-	private UIControl frontEndRoot;
 	private UIControl_Button introductionButton;
 	private UIControl_Button scienceButton;
 	private UIControl_Button campaignButton;
@@ -19,7 +18,7 @@ public class FrontEndScreen : GameScreen
 
 	public void AddControls()
 	{
-		frontEndRoot = UISystem.CreateControl<UIControl>("frontend_root");
+		UIControl frontEndRoot = UISystem.CreateControl<UIControl>("frontend_root");
 		game.ui.Add(frontEndRoot, true);
 		introductionButton = game.ui.FindControl<UIControl_Button>("frontend_introduction", true);
 		scienceButton = game.ui.FindControl<UIControl_Button>("frontend_science", true);

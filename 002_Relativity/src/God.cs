@@ -31,10 +31,6 @@ public class God
 	public int NumDefenceDrones;
 	public int NumDefenceWormholes;
 
-	public God()
-	{
-	}
-
 	public List<Planet> Planets
 	{
 		get { return planets; }

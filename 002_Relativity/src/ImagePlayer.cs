@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class ImagePlayer : Popup
 {
-	public const float PICTURE_TIME = 5f;
+	private const float PICTURE_TIME = 5f;
 
 	public float MaxFadeTime = 1f;
 	/// <summary>

@@ -869,8 +869,8 @@ public abstract partial class RelativityObject
 				}
 			}
 
-			// if the "body" is too far away continue
-			if (distance > maxRadius)
+			// if the "body" is too far away, or exactly here (no direction to pull in), continue
+			if (distance > maxRadius || distance <= 0.0f)
 			{
 				obj = obj.Next;
 				continue;

@@ -103,7 +103,7 @@ public class ShipSelectionPopup : SelectionPopup
 		}
 	}
 
-	public void OnBackButtonPressed()
+	private void OnBackButtonPressed()
 	{
 		if (game.CurrentFlowController.ActionAllowed(2, 2))
 		{

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class UIObjectScaler : MonoBehaviour
 {
-	public const float BASE_HEIGHT = 768f;
+	private const float BASE_HEIGHT = 768f;
 
 	public Vector2 ScaleAtBaseRes = Vector2.one;
 

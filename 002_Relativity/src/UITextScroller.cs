@@ -2,14 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// Shows a text in its label inside an area given in fractions of the screen (ScreenPercentage).
-/// With enableAutoScroll on, the label moves up scrollSpeed pixels a second until its last line is
+/// With enableAutoScroll on, the label moves up SCROLL_SPEED pixels a second until its last line is
 /// in the area, and then scrolledToBottom is called once per text; a press on the scroller's
 /// collider calls forceStopScrolling.
 /// </summary>
 public class UITextScroller : MonoBehaviour
 {
+	private const float SCROLL_SPEED = 20f;
+
 	public UILabel label;
-	public float scrollSpeed = 20f;
 	public TextAlignment alignment = TextAlignment.Left;
 	public bool enableAutoScroll;
 	public Vector2 ScreenPercentage;
@@ -51,7 +52,7 @@ public class UITextScroller : MonoBehaviour
 		{
 			if (scrollOffset + height < textHeight)
 			{
-				scrollOffset += scrollSpeed * Time.deltaTime;
+				scrollOffset += SCROLL_SPEED * Time.deltaTime;
 			}
 			else
 			{

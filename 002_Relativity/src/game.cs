@@ -73,18 +73,21 @@ public partial class game : MonoBehaviour
 		Analytics.LogEvent(eventName);
 	}
 
+	/// <summary>
+	/// The level number is appended as the level events append it ("Level_Failed3").
+	/// </summary>
 	public static void LogWithLevel(string eventName)
 	{
-		int level = (CurrentFlowController != null) ? CurrentFlowController.GetLevel() : 0;
-		Analytics.LogEvent(eventName + "_Level_" + level);
+		Log(eventName + CurrentFlowController.GetLevel());
 	}
 
 	/// <summary>
-	/// Home-planet texture per campaign level, cycling through the planet textures.
+	/// Home-planet texture per campaign level, cycling through the habitable planets' textures
+	/// Planet21..Planet27 that FlowController.CreateGalaxy gives them.
 	/// </summary>
 	public static string GetPlanetTextureForLevel(int level)
 	{
-		return "planet" + (((level - 1) % 22) + 1).ToString("00");
+		return "Planet2" + ((level - 1) % 7 + 1);
 	}
 
 	/// <summary>
@@ -388,7 +391,7 @@ public partial class game : MonoBehaviour
 		CurrentFlowController.SaveData(sw);
 		TheGalaxy.SaveData(sw);
 		MainScreen.SaveData(sw);
-		HelperFunctions.Write(sw, AIFileName == null ? string.Empty : AIFileName);
+		HelperFunctions.Write(sw, AIFileName);
 		HelperFunctions.Write(sw, TheCamera.CameraLookAt);
 		PersistentData.SetString(key, sw.ToString());
 	}

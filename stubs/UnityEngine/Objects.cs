@@ -150,11 +150,11 @@ namespace UnityEngine {
 		}
 
 		public void BroadcastMessage(string methodName, SendMessageOptions options) {
-			Scene.Broadcast(this, methodName, null, false, options);
+			Scene.Broadcast(this, methodName, options);
 		}
 
 		internal void SendMessage(string methodName, object value, SendMessageOptions options) {
-			Scene.Send(this, methodName, value, true, options);
+			Scene.Send(this, methodName, value, options);
 		}
 	}
 
@@ -307,7 +307,7 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static void Send(GameObject go, string method, object value, bool withArg, SendMessageOptions options) {
+		internal static bool Send(GameObject go, string method, object value, SendMessageOptions options) {
 			bool any = false;
 			foreach (Component c in go.components.ToArray()) {
 				if (!(c is MonoBehaviour) || c.destroyed) continue;
@@ -319,13 +319,18 @@ namespace UnityEngine {
 			if (!any && options == SendMessageOptions.RequireReceiver) {
 				Debug.LogError("SendMessage " + method + " has no receiver!");
 			}
+			return any;
 		}
 
-		internal static void Broadcast(GameObject go, string method, object value, bool withArg, SendMessageOptions options) {
+		internal static void Broadcast(GameObject go, string method, SendMessageOptions options) {
 			List<GameObject> all = new List<GameObject>();
 			Collect(go, all);
+			bool any = false;
 			foreach (GameObject g in all) {
-				if (g.activeInHierarchy) Send(g, method, value, withArg, SendMessageOptions.DontRequireReceiver);
+				if (g.activeInHierarchy && Send(g, method, null, SendMessageOptions.DontRequireReceiver)) any = true;
+			}
+			if (!any && options == SendMessageOptions.RequireReceiver) {
+				Debug.LogError("BroadcastMessage " + method + " has no receiver!");
 			}
 		}
 

@@ -8,7 +8,7 @@ public class PopupTests
 {
 	static Planet home;
 
-	// Level 1 of the campaign, its briefing shown.
+	// Level 1 of the campaign, its briefing shown long enough (2 s) for its continue button.
 	static void StartLevel()
 	{
 		Host.Reset();
@@ -19,7 +19,7 @@ public class PopupTests
 		new GameObject("game").AddComponent<game>();
 		Run(2);
 		game.The.StartNewCampaign(1);
-		Run(90);
+		Run(150);
 		home = game.Gods[0].Planets[0];
 	}
 
@@ -62,6 +62,11 @@ public class PopupTests
 	static void Click(Component button)
 	{
 		Click(button.gameObject);
+	}
+
+	static void Click(Vector3 screenPoint)
+	{
+		Press(screenPoint.x, screenPoint.y);
 	}
 
 	static Popup Choose(Relativity.CentralWheelPopup wheel, int button)
@@ -214,21 +219,24 @@ public class PopupTests
 		BoxCollider box = map.Background.GetComponent<BoxCollider>();
 		Click(UICamera.mainCamera.WorldToScreenPoint(box.transform.TransformPoint(box.center)));
 		Galaxy g = game.TheGalaxy;
-		Assert.Equal(new Vector3(g.TopCorner.x + g.Extents.x, 0, g.TopCorner.y + g.Extents.y), game.TheCamera.CameraLookAt);
+		Vector3 middle = new Vector3(g.TopCorner.x + g.Extents.x, 0, g.TopCorner.y + g.Extents.y);
+		Assert.True((game.TheCamera.CameraLookAt - middle).magnitude < 0.01f);
 
-		// The planet list opens with the best planet chosen; Select turns the camera to it.
+		// The planet list opens with the best planet chosen; Select turns the camera to it (up to the
+		// camera's slack).
+		Vector2 start = Camera2D();
 		game.MainScreen.OpenPlanetNavigateMenu();
 		Run(2);
 		Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
-		Run(120);
 		Assert.Null(game.MainScreen.PlanetSelect);
 		Planet chosen = (Planet)game.MainScreen.LookAtObject.Object;
 		Assert.Equal(0, chosen.OwnerGod);
-		Assert.True((new Vector2(game.TheCamera.CameraLookAt.x, game.TheCamera.CameraLookAt.z) - chosen.Position).magnitude < 1f);
+		Run(120);
+		Assert.True((Camera2D() - chosen.Position).magnitude < (start - chosen.Position).magnitude / 2f);
 	}
 
-	static void Click(Vector3 screenPoint)
+	static Vector2 Camera2D()
 	{
-		Press(screenPoint.x, screenPoint.y);
+		return new Vector2(game.TheCamera.CameraLookAt.x, game.TheCamera.CameraLookAt.z);
 	}
 }

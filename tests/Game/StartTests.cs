@@ -31,7 +31,9 @@ public class StartTests
 		StringBuilder sb = new StringBuilder();
 		for (RelativityObject o = game.TheGalaxy.HeavyObjectListHead; o != null; o = o.Next)
 		{
-			sb.AppendLine(o.Type + " " + o.ObjIndex + " " + o.OwnerGod + " " + o.Position.x.ToString("R") + " " + o.Position.y.ToString("R"));
+			Planet planet = o as Planet;
+			sb.AppendLine(o.Type + " " + o.ObjIndex + " " + o.OwnerGod + " " + o.Position.x.ToString("R") + " " + o.Position.y.ToString("R")
+				+ (planet != null ? " docked " + planet.CountDockedShips() : ""));
 		}
 		return sb.ToString();
 	}
@@ -64,6 +66,7 @@ public class StartTests
 		game.The.SaveGame(game.AUTO_SAVE_KEY);
 		string saved = Galaxy();
 		int planets = game.Gods[0].NumPlanets;
+		Assert.True(game.Gods[0].Planets[0].CountDockedShips() > 0);
 
 		game.The.StartFrontEnd();
 		Assert.Null(game.TheGalaxy.HeavyObjectListHead);

@@ -18,9 +18,8 @@ public class WorldTests
 		Run(2);
 		game.The.StartNewCampaign(1);
 		Run(2);
-		// Close the mission brief, which holds the level paused.
-		game.MainScreen.EmptyPopupList();
-		game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
+		// Continue past the mission brief, which holds the level paused.
+		game.MainScreen.ButtonClicked(0, null);
 	}
 
 	static void Run(int frames)
@@ -77,10 +76,13 @@ public class WorldTests
 		Ship ship = Launch(home, outward);
 
 		float speedOut = Vector2.Dot(ship.Velocity, outward);
+		Vector2 pullAtLaunch = ship.GravityAccel;
 		Run(60);
 
 		Assert.True(ship.FadeOutTime <= 0f);
 		Assert.True(Vector2.Dot(ship.Velocity, outward) < speedOut - 0.5f);
+		// The pull is worked out again each frame, as the ship climbs out of the wells.
+		Assert.True((ship.GravityAccel - pullAtLaunch).magnitude > 0.001f);
 	}
 
 	[Fact]
@@ -175,9 +177,34 @@ public class WorldTests
 
 		Ship ship = Launch(game.Gods[0].Planets[0], new Vector2(1f, 0f));
 		Approach(ship, entry, new Vector2(0f, -1f));
-		Run(10);
+		for (int i = 0; i < 30 && (ship.Position - exit.Position).magnitude > exit.Radius; i++)
+		{
+			Run(1);
+		}
 
-		Assert.True((ship.Position - exit.Position).magnitude < 2f);
+		Assert.True((ship.Position - exit.Position).magnitude < exit.Radius);
 		Assert.True(ship.FadeOutTime <= 0f);
+		Run(10);
+		Assert.True(ship.FadeOutTime <= 0f);
+	}
+
+	[Fact]
+	public void ALaserShotHitsTheShipInItsPathAndIsUsedUp()
+	{
+		Level();
+		Ship ship = Launch(game.Gods[0].Planets[0], new Vector2(1f, 0f));
+		ship.Velocity = new Vector2(0f, 0f);
+		float shield = ship.CurrentShield;
+		Projectile shot = new Projectile(new Color(1f, 0f, 0f));
+		shot.OwnerGod = God.GOD_ALIEN;
+		shot.Position = ship.Position + new Vector2(0f, 8f);
+		shot.Velocity = new Vector2(0f, -40f);
+		shot.Damage = 100f;
+		game.TheGalaxy.AddProjectile(shot);
+
+		Run(30);
+
+		Assert.Equal(shield - 100f, ship.CurrentShield);
+		Assert.Null(game.TheGalaxy.ProjectileListHead);
 	}
 }

@@ -15,9 +15,9 @@ namespace Priralin
 /// 	<code>
 /// 	$ a button built on another description, with a label child
 /// 	pause_button_type      Button
-/// 	pause_button_base      hud_button
-/// 	pause_button_position  92%,2%
-/// 	pause_button_children  pause_label
+/// 	pause_button_base      button
+/// 	pause_button_position  90%,2%
+/// 	pause_button_children  pause_button_label
 /// 	</code>
 ///
 /// 	<list type="bullet">
@@ -43,9 +43,11 @@ namespace Priralin
 /// 	</list>
 ///
 /// 	Values are read as written, without the config format's %key% substitution. Later files override
-/// 	earlier ones, key by key. At start: RegisterConfig each file (Settings/UIBase, Settings/UIInGame, Settings/UIFrontEnd,
-/// 	Settings/UICampaignProgress), create the root with new UI(), and call its Update() once a frame:
-/// 	it reads the pointer (mouse button 0) and runs the handlers.
+/// 	earlier ones, key by key. At start: RegisterConfig each file (Settings/UIBase, Settings/UIInGame,
+/// 	Settings/UIFrontEnd, Settings/UICampaignProgress), create the root with new UI(), and call its
+/// 	Update() once a frame: it reads the pointer (mouse button 0) and runs the handlers. A press goes to
+/// 	the button or toggle drawn on top under the pointer (none if that one is disabled); releasing it
+/// 	over the same control clicks it.
 /// </remarks>
 public static class UISystem
 {

@@ -110,8 +110,6 @@ namespace Relativity
                 }
                 ship.LoadRelativityContent();
                 planet.AddDockedShip(ship);
-
-                SoundManager.The().PlaySFX(10);
                 game.MainScreen.LaunchShip(ship);
             }
             return true;
