@@ -606,13 +606,14 @@ public class CampaignController : FlowController
                 game.Log("Level_Complete" + level);
 
                 // The reward is paid only the first time a level beats the stored LevelsComplete.
-                // In the free build that path shows the currency popup and autosaves instead of
-                // calling LevelComplete. Replays always go to LevelComplete.
+                // In the free build that path shows the currency popup over the level-complete
+                // menu and autosaves. Replays always go to LevelComplete.
                 if (lvlComp < level)
                 {
                     PersistentData.SetInt("LevelsComplete", level);
                     if (GameSettings.isFree)
                     {
+                        LevelComplete();
                         string tempStr = "Free Einsteinium for a Win!";
                         int earned = FinanceSettings.ePerWin;
 

@@ -243,6 +243,12 @@ public class CampaignProgressScreen : GameScreen
 			SoundManager.The().ChangeVolume(0.2f);
 			SoundManager.The().PlayIntro(1);
 		}
+		// Free build: once levelToUpsellAt levels are complete, each visit asks to unlock the full
+		// game until it is bought.
+		if (GameSettings.isFree && tmpLevels >= FinanceSettings.levelToUpsellAt && !StoreScreen.HasUnlockedFullGame())
+		{
+			TriggerUnlockFullGamePopUp();
+		}
 		// Adverts show only in the free build with no in-app purchases.
 		if (GameSettings.isFree == true && InAppPurchaseManager.Get().GetTotalNumberOfPurchasedItems () == 0)
 		{

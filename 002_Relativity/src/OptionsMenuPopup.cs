@@ -249,9 +249,12 @@ class OptionsMenuPopup : MonoBehaviour
 	
 	/// <summary>
 	/// Clears the static reference so isOpen becomes false again.
+	/// The callback is cleared too: when Escape closes the pause menu, that menu destroys these
+	/// options, whose last Update would otherwise call back and rebuild the closed menu.
 	/// </summary>
 	public void Destroy()
 	{
+		callback = null;
 		if(optionsPop != null)
 		{
 			optionsPop.RemoveFromTree();

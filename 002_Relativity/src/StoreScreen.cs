@@ -183,6 +183,8 @@ public class StoreScreen : GameScreen
             UIControl_Grid grid2 = storeRoot.FindControl<UIControl_Grid>("store:grid", true);
             grid2.Realign();
         }
+
+        UpdateUnlockGameButton(true);
     }
 
     public static bool HasUnlockedFullGame()
@@ -514,6 +516,7 @@ public class StoreScreen : GameScreen
         UpdateButtonClicks();
         UpdateFacebookButton();
         UpdateEDoubler();
+        UpdateUnlockGameButton();
         // Delivery runs every frame, so purchases finished while the store is open are granted at
         // once.
         UpdateDeliverItems();

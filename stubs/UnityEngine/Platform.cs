@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the platform (Application, Screen, Time, SystemInfo, Debug), HTTP (WWW) and the
 // Android Java bridge, which answers as an unpaid store would.
 using System;
-using System.Diagnostics;
 using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
@@ -41,24 +40,25 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		internal static float m_Time, m_DeltaTime, m_SmoothDeltaTime;
-		static readonly Stopwatch clock = Stopwatch.StartNew();
+		internal static float m_Time, m_DeltaTime, m_SmoothDeltaTime, m_RealTime;
 
 		public static float time { get { return m_Time; } }
 		public static float deltaTime { get { return m_DeltaTime; } }
 		public static float smoothDeltaTime { get { return m_SmoothDeltaTime; } }
-		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+		// The device's clock is the frames' time: the player runs frames as fast as it can.
+		public static float realtimeSinceStartup { get { return m_RealTime; } }
 
 		const float fixedDeltaTime = 0.02f;
 		static float fixedTime, frameDeltaTime;
 
 		internal static void Reset() {
-			m_Time = m_DeltaTime = m_SmoothDeltaTime = fixedTime = 0f;
+			m_Time = m_DeltaTime = m_SmoothDeltaTime = m_RealTime = fixedTime = 0f;
 		}
 
 		internal static void Advance(float dt) {
 			m_DeltaTime = dt;
 			m_Time += dt;
+			m_RealTime += dt;
 			m_SmoothDeltaTime = m_SmoothDeltaTime == 0f ? dt : m_SmoothDeltaTime * 0.8f + dt * 0.2f;
 		}
 

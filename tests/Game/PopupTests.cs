@@ -11,15 +11,9 @@ public class PopupTests
 	// Level 1 of the campaign, its briefing shown long enough (2 s) for its continue button.
 	static void StartLevel()
 	{
-		Host.Reset();
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-popups-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Host.DataPath);
-		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		Host.SetScreen(1024, 768);
-		new GameObject("game").AddComponent<game>();
-		Run(2);
+		Play.Boot();
 		game.The.StartNewCampaign(1);
-		Run(150);
+		Play.Run(150);
 		home = game.Gods[0].Planets[0];
 	}
 
@@ -30,43 +24,25 @@ public class PopupTests
 		StartLevel();
 		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
 		game.TheCamera.CameraLookAt = home.Position3D;
-		Run(30);
+		Play.Run(30);
 		Vector3 p = Camera.main.WorldToScreenPoint(home.renderObj.GetGameObject().transform.position);
-		Press(p.x, p.y);
+		Play.Press(p.x, p.y);
 		return (Relativity.CentralWheelPopup)game.MainScreen.CentralWheelMenu;
-	}
-
-	static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			Host.Frame(1f / 60f);
-		}
-	}
-
-	static void Press(float x, float y)
-	{
-		Host.SetMouse(x, y);
-		Host.SetMouseButton(0, true);
-		Run(1);
-		Host.SetMouseButton(0, false);
-		Run(1);
 	}
 
 	static void Click(GameObject button)
 	{
-		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
-		Press(p.x, p.y);
+		Play.Click(button);
 	}
 
 	static void Click(Component button)
 	{
-		Click(button.gameObject);
+		Play.Click(button.gameObject);
 	}
 
 	static void Click(Vector3 screenPoint)
 	{
-		Press(screenPoint.x, screenPoint.y);
+		Play.Press(screenPoint.x, screenPoint.y);
 	}
 
 	static Popup Choose(Relativity.CentralWheelPopup wheel, int button)
@@ -120,7 +96,7 @@ public class PopupTests
 		Relativity.CentralWheelPopup wheel = OpenWheel();
 		home.PlayerPlanet.AddNewShip();
 		ShipSelectPopupController ships = (ShipSelectPopupController)Choose(wheel, 0).PopupController;
-		Run(2);
+		Play.Run(2);
 
 		Click(ships.launchEventHandler);
 		Ship ship = game.MainScreen.ControlledShip;
@@ -128,7 +104,7 @@ public class PopupTests
 		Assert.Same(home, ship.DockedWith);
 		Assert.Null(game.MainScreen.CentralWheelMenu);
 
-		Run(2);
+		Play.Run(2);
 		Assert.True(game.MainScreen.FuelGauge.IsActive());
 		Assert.True(game.MainScreen.TimeGauge.IsActive());
 		GaugePopupController fuel = (GaugePopupController)game.MainScreen.FuelGauge.PopupController;
@@ -140,13 +116,13 @@ public class PopupTests
 	{
 		Relativity.CentralWheelPopup wheel = OpenWheel();
 		BuildPopupController build = (BuildPopupController)Choose(wheel, 2).PopupController;
-		Run(2);
+		Play.Run(2);
 
 		Click(Row(build.menuList, 0));
 		Click(Row(build.menuList, 0));
 		Assert.Equal(1, home.PlayerPlanet.NumBuildQueue);
 
-		Run(2);
+		Play.Run(2);
 		GameObject queued = Row(build.inventingMenuList, 0).GetComponent<FreemiumButton>().itemButton;
 		Click(queued);
 		Click(queued);
@@ -158,13 +134,13 @@ public class PopupTests
 	{
 		Relativity.CentralWheelPopup wheel = OpenWheel();
 		InventionPopupController invent = (InventionPopupController)Choose(wheel, 1).PopupController;
-		Run(2);
+		Play.Run(2);
 
 		Click(Row(invent.menuList, 0));
 		Click(Row(invent.menuList, 0));
 		Assert.Equal(1, game.CurrentFlowController.NumInventionQueue);
 
-		Run(2);
+		Play.Run(2);
 		GameObject queued = Row(invent.inventingMenulist, 0).GetComponent<FreemiumButton>().itemButton;
 		Click(queued);
 		Click(queued);
@@ -177,7 +153,7 @@ public class PopupTests
 		Relativity.CentralWheelPopup wheel = OpenWheel();
 		home.PlayerPlanet.NumSpaceTimeWaves = 1;
 		WeaponsPopupController weapons = (WeaponsPopupController)Choose(wheel, 3).PopupController;
-		Run(2);
+		Play.Run(2);
 
 		Click(Row(weapons.menuList, 0));
 		Click(weapons.buildEventHandler);
@@ -193,7 +169,7 @@ public class PopupTests
 		home.PlayerPlanet.AddNewShip();
 		Ship ship = home.DockedListHead;
 		Popup ships = Choose(wheel, 0);
-		Run(2);
+		Play.Run(2);
 		Click(((ShipSelectPopupController)ships.PopupController).autoPilotEventHandler);
 		AutoPilotPopupController orders = (AutoPilotPopupController)ships.NextPopup.PopupController;
 
@@ -212,7 +188,7 @@ public class PopupTests
 	{
 		StartLevel();
 		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
-		Run(10);
+		Play.Run(10);
 
 		// A press on the middle of the small map centres the camera on the middle of the galaxy.
 		GalaxyMapController map = UIRootSingleton.Root.GetComponentsInChildren<GalaxyMapController>()[0];
@@ -226,12 +202,12 @@ public class PopupTests
 		// camera's slack).
 		Vector2 start = Camera2D();
 		game.MainScreen.OpenPlanetNavigateMenu();
-		Run(2);
+		Play.Run(2);
 		Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
 		Assert.Null(game.MainScreen.PlanetSelect);
 		Planet chosen = (Planet)game.MainScreen.LookAtObject.Object;
 		Assert.Equal(0, chosen.OwnerGod);
-		Run(120);
+		Play.Run(120);
 		Assert.True((Camera2D() - chosen.Position).magnitude < (start - chosen.Position).magnitude / 2f);
 	}
 

@@ -7,25 +7,6 @@ using Xunit;
 
 public class StartTests
 {
-	static void Boot()
-	{
-		Host.Reset();
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-start-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Host.DataPath);
-		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		Host.SetScreen(1024, 768);
-		new GameObject("game").AddComponent<game>();
-		Run(2);
-	}
-
-	static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			Host.Frame(1f / 60f);
-		}
-	}
-
 	static string Galaxy()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -41,7 +22,7 @@ public class StartTests
 	[Fact]
 	public void BootShowsTheFrontEnd()
 	{
-		Boot();
+		Play.Boot();
 		Assert.NotNull(game.ui.FindControl<UIControl_Button>("frontend_campaign", true));
 		Assert.Null(game.CurrentFlowController);
 	}
@@ -49,9 +30,9 @@ public class StartTests
 	[Fact]
 	public void CampaignLevelStartsWithItsPlanets()
 	{
-		Boot();
+		Play.Boot();
 		game.The.StartNewCampaign(1);
-		Run(3);
+		Play.Run(3);
 		Assert.Equal(1, game.CurrentFlowController.GetLevel());
 		Assert.True(game.Gods[0].NumPlanets > 0);
 		Assert.NotNull(game.MainScreen.hudRoute);
@@ -60,9 +41,9 @@ public class StartTests
 	[Fact]
 	public void ContinueResumesTheSavedGalaxy()
 	{
-		Boot();
+		Play.Boot();
 		game.The.StartNewCampaign(1);
-		Run(30);
+		Play.Run(30);
 		game.The.SaveGame(game.AUTO_SAVE_KEY);
 		string saved = Galaxy();
 		int planets = game.Gods[0].NumPlanets;

@@ -9,25 +9,11 @@ public class WorldTests
 {
 	static void Level()
 	{
-		Host.Reset();
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-world-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Host.DataPath);
-		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		Host.SetScreen(1024, 768);
-		new GameObject("game").AddComponent<game>();
-		Run(2);
+		Play.Boot();
 		game.The.StartNewCampaign(1);
-		Run(2);
+		Play.Run(2);
 		// Continue past the mission brief, which holds the level paused.
 		game.MainScreen.ButtonClicked(0, null);
-	}
-
-	static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			Host.Frame(1f / 60f);
-		}
 	}
 
 	// As an autopilot launch does: a new ship from the planet, launched at speed 10.
@@ -77,7 +63,7 @@ public class WorldTests
 
 		float speedOut = Vector2.Dot(ship.Velocity, outward);
 		Vector2 pullAtLaunch = ship.GravityAccel;
-		Run(60);
+		Play.Run(60);
 
 		Assert.True(ship.FadeOutTime <= 0f);
 		Assert.True(Vector2.Dot(ship.Velocity, outward) < speedOut - 0.5f);
@@ -95,7 +81,7 @@ public class WorldTests
 		Ship ship = Launch(home, new Vector2(1f, 0f));
 		Approach(ship, free, new Vector2(0f, 1f));
 
-		Run(30);
+		Play.Run(30);
 
 		Assert.Equal(0, free.OwnerGod);
 		Assert.Contains(free, game.Gods[0].Planets);
@@ -110,7 +96,7 @@ public class WorldTests
 		Ship ship = Launch(home, new Vector2(1f, 0f));
 		Approach(ship, HomeStar(), new Vector2(0f, 1f));
 
-		Run(30);
+		Play.Run(30);
 
 		Assert.True(ship.FadeOutTime > 0f);
 		Assert.True(HomeStar().FadeOutTime <= 0f);
@@ -129,14 +115,14 @@ public class WorldTests
 		nest.SetSquishianPlanet();
 		nest.PlayerPlanet.Population = nest.MaxPopulation * 0.5f;
 
-		Run(30);
+		Play.Run(30);
 		Assert.True(nest.PlayerPlanet.Population > nest.MaxPopulation * 0.5f);
 
 		nest.PlayerPlanet.Population = nest.MaxPopulation;
 		Ship attacker = null;
 		for (int i = 0; i < 120 && attacker == null; i++)
 		{
-			Run(1);
+			Play.Run(1);
 			for (RelativityObject o = game.TheGalaxy.HeavyObjectListHead; o != null; o = o.Next)
 			{
 				if (o.Type == RelativityObject.ObjectType_Ship && o.OwnerGod == God.GOD_ALIEN)
@@ -151,7 +137,7 @@ public class WorldTests
 		Planet target = attacker.TargetPlanet.AsPlanet();
 		Assert.Equal(God.GOD_HUMAN, target.OwnerGod);
 		Approach(attacker, target, new Vector2(-1f, 0f));
-		Run(10);
+		Play.Run(10);
 
 		Assert.Same(attacker, target.AttackListHead);
 	}
@@ -179,12 +165,12 @@ public class WorldTests
 		Approach(ship, entry, new Vector2(0f, -1f));
 		for (int i = 0; i < 30 && (ship.Position - exit.Position).magnitude > exit.Radius; i++)
 		{
-			Run(1);
+			Play.Run(1);
 		}
 
 		Assert.True((ship.Position - exit.Position).magnitude < exit.Radius);
 		Assert.True(ship.FadeOutTime <= 0f);
-		Run(10);
+		Play.Run(10);
 		Assert.True(ship.FadeOutTime <= 0f);
 	}
 
@@ -202,7 +188,7 @@ public class WorldTests
 		shot.Damage = 100f;
 		game.TheGalaxy.AddProjectile(shot);
 
-		Run(30);
+		Play.Run(30);
 
 		Assert.Equal(shield - 100f, ship.CurrentShield);
 		Assert.Null(game.TheGalaxy.ProjectileListHead);

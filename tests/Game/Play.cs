@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Plays the game as the Unity-player stand-in does: boots `game` in a fresh data folder, runs frames,
+// presses the pointer.
+static class Play
+{
+	public static void Boot()
+	{
+		Host.Reset();
+		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Host.DataPath);
+		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		Host.SetScreen(1024, 768);
+		// The same game each time: the game's random numbers from a fixed seed.
+		game.GeneralRandom = new System.Random(1);
+		new GameObject("game").AddComponent<game>();
+		Run(2);
+	}
+
+	public static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Host.Frame(1f / 60f);
+		}
+	}
+
+	public static void Press(float x, float y)
+	{
+		Host.SetMouse(x, y);
+		Host.SetMouseButton(0, true);
+		Run(1);
+		Host.SetMouseButton(0, false);
+		Run(1);
+	}
+
+	// A pointer press and release on an NGUI button, through the UI camera.
+	public static void Click(GameObject button)
+	{
+		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
+		Press(p.x, p.y);
+	}
+
+	// A pointer press and release in the middle of a Priralin UI control (positions from the top-left).
+	public static void Click(Priralin.UIControl control)
+	{
+		Vector2 p = new Vector2(control.width / 2, control.height / 2);
+		for (Priralin.UIControl c = control; c != null; c = c.parent)
+		{
+			p += c.position;
+		}
+		Press(p.x, Screen.height - p.y);
+	}
+}
