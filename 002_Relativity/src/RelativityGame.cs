@@ -16,13 +16,14 @@ public static class RelativityGame
 	public const int BuildType_Items = 2;
 
 	// Build ids. 0 is the ship, 1 the factory (BuildFlags[1] speeds building up), 2-5 the
-	// happiness buildings, 8 the wormhole.
+	// happiness buildings.
 	public const int Build_ESC = 2;
 	public const int Build_Tavern = 3;
 	public const int Build_Dome = 4;
 	public const int Build_Amidium = 5;
 	public const int Build_Defence = 6;
 	public const int Build_ArmorPlating = 7;
+	public const int Build_Wormhole = 8;
 	public const int Build_SpaceTimeWave1 = 9;
 	public const int Build_Superwormhole1 = 10;
 

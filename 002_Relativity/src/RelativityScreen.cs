@@ -606,6 +606,7 @@ public void UpdateHUD()
 		if (timeLeft >= 0 && game.MainScreen.CentralWheelMenu == null && game.MainScreen.ControlledShip == null)
 		{
 			AddLevelTimer();
+			((Priralin.UIControl_Container)timerRoute).SetTextInChildLabels(HelperFunctions.TimeToString(timeLeft));
 		}else{
 			RemoveLevelTimer();
 		}

@@ -4,18 +4,13 @@ using UnityEngine;
 /// Popup listing the ships docked at the player's planet: launch takes the chosen ship under the
 /// player's control, autopilot opens the autopilot menu for it, back returns to the wheel.
 /// </summary>
-public class ShipSelectionPopup : SelectionPopup
+public class ShipSelectionPopup : WheelMenuPopup
 {
 	private Ship[] ships;
 
-	public ShipSelectionPopup(Planet plan, int max)
+	public ShipSelectionPopup(Planet plan, int max) : base(plan, max, 2)
 	{
-		planet = plan;
-		SetNumberOfLines(max);
 		ships = new Ship[max];
-
-		// Flag 512 is cleared again only in OnBackButtonPressed, as in the build menu.
-		game.MainScreen.Flags |= 512;
 	}
 
 	public override GameObject GetPrefab()
@@ -28,7 +23,7 @@ public class ShipSelectionPopup : SelectionPopup
 	/// and fading ships are left out. Slots past the count are cleared, so an empty list shows "NO
 	/// SHIPS!".
 	/// </summary>
-	public void FillList()
+	public override void FillList()
 	{
 		numSelections = 0;
 		for (int i = 0; i < numLines; i++)
@@ -51,23 +46,8 @@ public class ShipSelectionPopup : SelectionPopup
 
 	public override void AddToScene()
 	{
-		// Flag 32 is cleared while this popup is shown and set again when it is removed or
-		// disabled, as in the build menu.
-		game.MainScreen.Flags &= ~32;
 		base.AddToScene();
 		((ShipSelectPopupController)controller).buttonClicked = new ButtonClickedDelegate(ButtonPressed);
-	}
-
-	public override void RemoveFromScene()
-	{
-		base.RemoveFromScene();
-		game.MainScreen.Flags |= 32;
-	}
-
-	public override void DisableInScene()
-	{
-		base.DisableInScene();
-		game.MainScreen.Flags |= 32;
 	}
 
 	/// <summary>
@@ -101,27 +81,5 @@ public class ShipSelectionPopup : SelectionPopup
 			OnBackButtonPressed();
 			break;
 		}
-	}
-
-	private void OnBackButtonPressed()
-	{
-		if (game.CurrentFlowController.ActionAllowed(2, 2))
-		{
-			SoundManager.The().PlaySFX(11);
-
-			PreviousPopup.NextPopup = null;
-			PreviousPopup.AddToScene();
-			game.MainScreen.Flags &= ~512;
-		}
-		else
-		{
-			SoundManager.The().PlaySFX(5);
-		}
-	}
-
-	public override void UpdatePopupContents()
-	{
-		FillList();
-		base.UpdatePopupContents();
 	}
 }

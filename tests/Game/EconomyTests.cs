@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Priralin;
 using UnityEngine;
 using Xunit;
@@ -65,7 +63,6 @@ public class EconomyTests
 		return list.GridGameObject.transform.GetChild(i).gameObject;
 	}
 
-	// Wheel button 2 (build) or 1 (invent); the first entry is queued by two presses.
 	// The home planet's wheel, then its button 2 (build) or 1 (invent); the first entry is queued by
 	// two presses.
 	static FreemiumButton QueueFirst(int wheelButton)
@@ -107,7 +104,6 @@ public class EconomyTests
 	{
 		OpenCampaign(0);
 		Click("level_1");
-		Console.WriteLine("XX pending " + InAppPurchaseManager.Get().CountPendingTransactions() + " sel " + Find<UIControl_ToggleButton>("level_1").selected + " vis " + Find<UIControl_Button>("beginbutton").visible + " msgs " + Find<UIControl>("SimplePopup_button"));
 		Click("beginbutton");
 		Assert.IsType<CampaignController>(game.CurrentFlowController);
 		Assert.Equal(1, game.CurrentFlowController.GetLevel());
@@ -119,6 +115,7 @@ public class EconomyTests
 	public void WormholesOpenTenLevelsEachForEinsteinium()
 	{
 		OpenCampaign(15);
+		// The upsell first: More Info, then More Games closes it.
 		Answer(1);
 		Answer(1);
 		Assert.True(Find<UIControl_ToggleButton>("level_10").enabled);
@@ -284,7 +281,7 @@ public class EconomyTests
 		game.MainScreen.ButtonClicked(0, null);
 		game.GeneralRandom = new System.Random(3);
 		game.Gods[0].Planets[0].CheckPlanetE();
-		GainedEinsteiniumPopup found = (GainedEinsteiniumPopup)game.MainScreen.newPopup;
+		Assert.IsType<GainedEinsteiniumPopup>(game.MainScreen.newPopup);
 		int gained = PersistentData.GetInt("E_GAIN_THIS_LEVEL", 0);
 		Assert.InRange(gained, FinanceSettings.planetEMin, FinanceSettings.planetEMax);
 		Answer(0);

@@ -133,6 +133,35 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void ASurvivalLevelCountsDownOnTheHud()
+	{
+		Level(6);
+		Play.Run(2);
+		Priralin.UIControl_Label label = ((Priralin.UIControl_Container)game.MainScreen.timerRoute).FindControl<Priralin.UIControl_Label>(true);
+		Assert.Equal("4:59", label.text);
+		Play.Run(120);
+		Assert.Equal("4:57", label.text);
+
+		Level(3);
+		Assert.Null(game.MainScreen.timerRoute);
+	}
+
+	// The starfield steps after the camera; the rest of the frame still runs.
+	[Fact]
+	public void TheWorldRunsOnUnderTheStarfieldAsTheCameraPans()
+	{
+		Level(3);
+		Planet home = game.Gods[0].Planets[0];
+		for (int i = 0; i < 4; i++)
+		{
+			Vector2 at = home.Position;
+			game.TheCamera.CameraLookAt += new Vector3(400f, 0f, 0f);
+			Play.Run(2);
+			Assert.NotEqual(at, home.Position);
+		}
+	}
+
+	[Fact]
 	public void DraggingPansAndPinchingOrTheSliderZoomsTheCamera()
 	{
 		Level(3);

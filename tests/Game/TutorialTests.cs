@@ -1,31 +1,32 @@
 using System;
+using System.IO;
+using System.Linq;
 using Priralin;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
+using assets.script.levels.tutoriallevels;
 
+// The two tutorials played as a player plays them: each stage moved on by what it waits for, through
+// the front end, the popups' buttons and the pointer; and the first-time screens and tips.
 public class TutorialTests
 {
-	ITestOutputHelper o;
-	public TutorialTests(ITestOutputHelper o) { this.o = o; }
-
 	static IntroductionController Intro { get { return (IntroductionController)game.CurrentFlowController; } }
 
-	void Log(string s) { o.WriteLine("[" + Intro.Stage + "] " + s); }
+	static TextPopup Pop()
+	{
+		IntroductionController intro = game.CurrentFlowController as IntroductionController;
+		return intro != null ? intro.pop : ((ScienceController)game.CurrentFlowController).pop;
+	}
 
 	// Waits for the tutorial popup's continue button and presses it.
-	bool Continue()
+	static bool Continue()
 	{
 		for (int i = 0; i < 600; i++)
 		{
-			Vector3 before = game.TheCamera.CameraLookAt;
 			Play.Run(1);
-			if ((game.TheCamera.CameraLookAt - before).magnitude > 10) Log("jump at " + i + " " + before + " -> " + game.TheCamera.CameraLookAt + " mouse " + Input.mousePosition + " " + Input.GetMouseButton(0));
-			if (Intro.pop != null && Intro.pop.PopupController != null && ((TextPopupController)Intro.pop.PopupController).ButtonsGO[1].active)
+			if (Pop() != null && ((TextPopupController)Pop().PopupController).ButtonsGO[1].active)
 			{
-				Log("click at " + UICamera.mainCamera.WorldToScreenPoint(((TextPopupController)Intro.pop.PopupController).ButtonsGO[1].transform.position));
-				Play.Click(((TextPopupController)Intro.pop.PopupController).ButtonsGO[1]);
-				Log("after click look " + game.TheCamera.CameraLookAt);
+				Play.Click(((TextPopupController)Pop().PopupController).ButtonsGO[1]);
 				Play.Run(2);
 				return true;
 			}
@@ -33,30 +34,93 @@ public class TutorialTests
 		return false;
 	}
 
-	static Vector3 Screen(RelativityObject ob)
+	static void ContinueTo(int stage)
 	{
-		return Camera.main.WorldToScreenPoint(ob.renderObj.GetGameObject().transform.position);
-	}
-
-	static void Tap(RelativityObject ob)
-	{
-		Vector3 p = Screen(ob);
-		Play.Press(p.x, p.y);
-	}
-
-	// Steers the controlled ship as a player does, holding the pointer where it should thrust: toward
-	// the target, slowing to the target's own speed as it comes close.
-	static void Fly(RelativityObject target, Func<bool> done)
-	{
-		Ship last = null;
-		for (int i = 0; i < 6000 && !done() && game.MainScreen.ControlledShip != null; i++)
+		while (Intro.Stage < stage)
 		{
-			Ship s = game.MainScreen.ControlledShip; last = s;
-			// Heads for the target, or round the rim of a star that lies on the way.
+			Assert.True(Continue(), "no continue at stage " + Intro.Stage);
+		}
+		Assert.Equal(stage, Intro.Stage);
+	}
+
+	static T Field<T>(string name)
+	{
+		return (T)typeof(IntroductionController).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Intro);
+	}
+
+	// A tap on a planet once the camera has brought it near the middle of the screen.
+	static void Tap(Planet planet)
+	{
+		Vector3 p = Vector3.zero;
+		for (int i = 0; i < 2000; i++)
+		{
+			Play.Run(1);
+			p = Camera.main.WorldToScreenPoint(planet.renderObj.GetGameObject().transform.position);
+			if (i > 120 && Mathf.Abs(p.x - Screen.width / 2) < Screen.width / 5 && Mathf.Abs(p.y - Screen.height / 2) < Screen.height / 5)
+			{
+				break;
+			}
+		}
+		Play.Press(p.x, p.y);
+		Play.Run(2);
+	}
+
+	static Popup Choose(int button)
+	{
+		Popup wheel = game.MainScreen.CentralWheelMenu;
+		Play.Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[button]);
+		Play.Run(2);
+		return wheel.NextPopup;
+	}
+
+	static void ClickRow(MenuList list)
+	{
+		Play.Click(list.GridGameObject.transform.GetChild(0).gameObject);
+		Play.Run(2);
+	}
+
+	// The ship menu of the open wheel, or of the planet the planet list chooses (of home where the list
+	// is shut): launches a ship, or with attack sends one on autopilot to the planet the list chooses.
+	static void Launch(bool attack = false)
+	{
+		Play.Run(100);
+		if (game.MainScreen.CentralWheelMenu == null && !game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_PlanetSelect))
+		{
+			Tap(Field<ObjectLink>("homePlanet").AsPlanet());
+		}
+		if (game.MainScreen.CentralWheelMenu == null)
+		{
+			Play.Click(game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
+			Play.Run(2);
+			Assert.True(game.MainScreen.PlanetSelect != null, "DBG stage " + Intro.Stage + " flags " + game.MainScreen.Flags + " ctrl " + game.MainScreen.ControlledShip + " pause " + game.MainScreen.PausePopup + " inv " + game.MainScreen.InventedPopup + " new " + game.MainScreen.newPopup + " hovered " + UICamera.hoveredObject + " cps " + game.CurrentPlanetSelect + " btn " + game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
+			Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton.gameObject);
+			Play.Run(2);
+		}
+		Popup ships = game.MainScreen.CentralWheelMenu.NextPopup ?? Choose(0);
+		ShipSelectPopupController menu = (ShipSelectPopupController)ships.PopupController;
+		Play.Click((attack ? menu.autoPilotEventHandler : menu.launchEventHandler).gameObject);
+		Play.Run(2);
+		if (attack)
+		{
+			Play.Click(((AutoPilotPopupController)ships.NextPopup.PopupController).autoAttack.gameObject);
+			Play.Run(2);
+			Play.Click(((PlanetSelectionPopupController)ships.NextPopup.NextPopup.PopupController).selectButton.gameObject);
+			Play.Run(2);
+		}
+	}
+
+	// Steers the flown ship as a player does, holding the pointer where it should thrust: to the
+	// target (round the rim of a star on the way, clear of other planets), slowing to the target's
+	// own speed as it comes near.
+	static void Fly(RelativityObject target, Func<bool> done, int frames = 6000)
+	{
+		for (int i = 0; i < frames && !done() && game.MainScreen.ControlledShip != null; i++)
+		{
+			Ship s = game.MainScreen.ControlledShip;
 			Vector2 goal = target.Position, goalVel = target.Velocity;
+			Vector2 line = target.Position - s.Position;
 			for (RelativityObject ob = game.TheGalaxy.HeavyObjectListHead; ob != null; ob = ob.Next)
 			{
-				Vector2 line = target.Position - s.Position;
 				float t = Vector2.Dot(ob.Position - s.Position, line) / line.sqrMagnitude;
 				Vector2 off = s.Position + line * t - ob.Position;
 				if (ob is Star && t > 0f && (1f - t) * line.magnitude > 120f && off.magnitude < 60f)
@@ -66,11 +130,11 @@ public class TutorialTests
 				}
 			}
 			Vector2 to = goal - s.Position;
-			Vector2 steer = to * (Mathf.Min(40f, to.magnitude / 2f) / to.magnitude) + goalVel - s.Velocity;
+			Vector2 steer = to * (Mathf.Min(25f, to.magnitude / 2f) / to.magnitude) + goalVel - s.Velocity;
 			for (RelativityObject ob = game.TheGalaxy.HeavyObjectListHead; ob != null; ob = ob.Next)
 			{
 				Vector2 away = s.Position - ob.Position;
-				if (ob is Planet && ob != target && away.magnitude < ob.Radius + 15f)
+				if (ob is Planet && ob != target && away.magnitude < ob.Radius + 25f)
 				{
 					steer += away * (60f / away.magnitude);
 				}
@@ -80,95 +144,182 @@ public class TutorialTests
 			Host.SetMouse(p.x, p.y);
 			Host.SetMouseButton(0, steer.magnitude > 0.5f || s.DockedWith != null);
 			Play.Run(1);
-			if (i % 20 == 0 && s.DockedWith == null) Console.WriteLine("FLY d " + to.magnitude + " pos " + s.Position + " vel " + s.Velocity + " goal " + goal + " rel " + (s.Velocity - target.Velocity).magnitude + " fuel " + s.Fuel + " time " + s.TimeRemaining + " entry " + s.MaxEntryVelocityPerPower + "*" + s.EnginePower);
 		}
 		Host.SetMouseButton(0, false);
 		Play.Run(1);
-		if (last != null) { Console.WriteLine("FLY END pos " + last.Position + " vel " + last.Velocity + " time " + last.TimeRemaining + " fuel " + last.Fuel);
-		for (RelativityObject ob = game.TheGalaxy.HeavyObjectListHead; ob != null; ob = ob.Next) if ((ob.Position - last.Position).magnitude < 20) Console.WriteLine("  near " + ob + " " + ob.Position + " r " + ob.Radius + " owner " + ob.OwnerGod + " hab " + ((ob as Planet) != null ? ((Planet)ob).HabitableLevel : -9) + " vel " + ob.Velocity); }
 	}
-
-	static Popup Choose(int button)
-	{
-		Relativity.CentralWheelPopup wheel = (Relativity.CentralWheelPopup)game.MainScreen.CentralWheelMenu;
-		Play.Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[button]);
-		return wheel.NextPopup;
-	}
-
-	static T F<T>(string name) { return (T)typeof(IntroductionController).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Intro); }
 
 	[Fact]
-	public void Scratch()
+	public void IntroductionPlaysThroughToTheCampaign()
 	{
 		Play.Boot();
-		game.GeneralRandom = new System.Random(1);
 		Play.Click(game.ui.FindControl<UIControl_Button>("frontend_introduction", true));
 		Play.Run(2);
-		while (Intro.Stage < 12 && Continue()) { Log("continued"); }
-		Planet home = F<ObjectLink>("homePlanet").AsPlanet();
-		Planet hab = F<ObjectLink>("habitablePlanet").AsPlanet();
-		for (int k = 0; k < 6; k++) { Play.Run(20); Log("look " + game.TheCamera.CameraLookAt + " render " + home.renderObj.GetGameObject().transform.position + " scr " + Screen(home) + " pull " + game.MainScreen.CameraPullObject.Object + " zooms " + CameraPan.singleton.GetZooms() + " campos " + Camera.main.transform.position); }
-		Log("home screen " + Screen(home) + " look " + game.TheCamera.CameraLookAt + " homepos " + home.Position + " flags " + game.MainScreen.Flags);
-		Vector3 sp = Screen(home);
-		Host.SetMouse(sp.x, sp.y);
-		Host.SetMouseButton(0, true);
-		Play.Run(1);
-		Host.SetMouseButton(0, false);
-		Play.Run(1);
-		RaycastHit hit;
-		Log("hit " + Physics.Raycast(Camera.main.ScreenPointToRay(new Vector2(sp.x, sp.y)), out hit) + " " + (hit.collider != null ? hit.transform.gameObject.name : "-") + " hovered " + UICamera.hoveredObject + " sel " + UICamera.selectedObject + " last " + UICamera.lastHit.collider);
-		Play.Run(2);
-		Log("after tap, wheel " + game.MainScreen.CentralWheelMenu);
-		Popup ships = Choose(0);
-		Play.Run(2);
-		Log("ships " + ships);
-		Play.Click(((ShipSelectPopupController)ships.PopupController).launchEventHandler.gameObject);
-		Play.Run(2);
-		Log("controlled " + game.MainScreen.ControlledShip);
-		Fly(hab, () => Intro.Stage == 19);
-		Log("flown; hab owner " + hab.OwnerGod);
-		Log("look " + game.TheCamera.CameraLookAt);
-		while (Intro.Stage < 23 && Continue()) { Log("continued; look " + game.TheCamera.CameraLookAt); }
-		for (int k = 0; k < 6; k++) { Play.Run(40); Log("look " + game.TheCamera.CameraLookAt + " home " + home.Position + " scr " + Screen(home) + " pull " + game.MainScreen.CameraPullObject.Object + " " + game.MainScreen.CameraPullRange + " zooms " + CameraPan.singleton.GetZooms() + " campos " + Camera.main.transform.position); }
-		Log("home scr " + Screen(home) + " flags " + game.MainScreen.Flags + " ctrl " + game.MainScreen.ControlledShip + " look " + game.MainScreen.LookAtObject.Object);
+		ContinueTo(12);
+		Planet home = Field<ObjectLink>("homePlanet").AsPlanet();
 		Tap(home);
-		Play.Run(2);
-		Log("wheel " + game.MainScreen.CentralWheelMenu + " hovered " + UICamera.hoveredObject + " sel " + UICamera.selectedObject);
-		Popup inv = Choose(1);
-		Play.Run(2);
-		Log("inv " + inv);
-		InventionPopupController invent = (InventionPopupController)inv.PopupController;
-		Play.Click(invent.menuList.GridGameObject.transform.GetChild(0).gameObject);
-		Play.Click(invent.menuList.GridGameObject.transform.GetChild(0).gameObject);
-		Play.Run(2);
-		Log("queued " + game.CurrentFlowController.NumInventionQueue);
-		for (int k = 0; k < 100 && Intro.Stage == 27; k++) Play.Run(60);
-		Log("invented " + game.CurrentFlowController.InventionFlags[12] + " wheel " + game.MainScreen.CentralWheelMenu);
-		while (Intro.Stage < 29 && Continue()) { Log("continued"); }
-		Planet hab2 = F<ObjectLink>("habitablePlanet2").AsPlanet();
-		Play.Run(240);
+		Assert.Equal(13, Intro.Stage);
+		Choose(0);
+		Assert.Equal(14, Intro.Stage);
+		Planet habitable = Field<ObjectLink>("habitablePlanet").AsPlanet();
+		for (int i = 0; i < 5 && Intro.Stage != 19; i++)
+		{
+			Launch();
+			Fly(habitable, () => Intro.Stage == 19);
+		}
+		Assert.Equal(0, habitable.OwnerGod);
+
+		// The inventions menu, Longer Lives queued and invented.
+		ContinueTo(23);
 		Tap(home);
-		Play.Run(2);
-		Log("wheel " + game.MainScreen.CentralWheelMenu);
-		Popup ships2 = Choose(0);
-		Play.Run(2);
-		Play.Click(((ShipSelectPopupController)ships2.PopupController).launchEventHandler.gameObject);
-		Play.Run(2);
-		Log("controlled " + game.MainScreen.ControlledShip);
-		Fly(hab2, () => Intro.Stage == 40);
-		Log("flown2 " + hab2.OwnerGod);
-		while (Intro.Stage < 41 && Continue()) { Log("continued"); }
-		Play.Run(30);
+		ClickRow(((InventionPopupController)Choose(1).PopupController).menuList);
+		ClickRow(((InventionPopupController)game.MainScreen.CentralWheelMenu.NextPopup.PopupController).menuList);
+		Assert.Equal(27, Intro.Stage);
+		for (int i = 0; i < 100 && Intro.Stage == 27; i++)
+		{
+			Play.Run(60);
+		}
+		Assert.Equal(28, Intro.Stage);
+
+		// The new star system, reached by hand.
+		ContinueTo(29);
+		for (int i = 0; i < 5 && Intro.Stage != 40; i++)
+		{
+			Launch();
+			Fly(Field<ObjectLink>("habitablePlanet2").Object, () => Intro.Stage == 40);
+		}
+		Assert.Equal(40, Intro.Stage);
+
+		// The planet list, then its wheel closed.
+		ContinueTo(41);
 		Play.Click(game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
 		Play.Run(2);
-		Log("planet select " + game.MainScreen.PlanetSelect);
-		Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
-		Play.Run(2);
-		Log("selected; wheel " + game.MainScreen.CentralWheelMenu);
+		Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton.gameObject);
 		Play.Run(200);
-		if (game.MainScreen.CentralWheelMenu != null) Play.Click(((CentralWheelPopupController)game.MainScreen.CentralWheelMenu.PopupController).buttonGameObjects[4]);
+		Assert.Equal(42, Intro.Stage);
+		Choose(4);
+		Assert.Equal(43, Intro.Stage);
+
+		// Lasers against the roaming junk.
+		ContinueTo(44);
+		for (int i = 0; i < 20 && Intro.Stage == 44; i++)
+		{
+			if (game.MainScreen.ControlledShip == null)
+			{
+				Launch();
+			}
+			Ship s = game.MainScreen.ControlledShip;
+			Ship prey = Field<ObjectLink[]>("spaceJunk").Select(l => l.AsShip()).Where(j => j != null && j.FadeOutTime <= 0f)
+				.OrderBy(j => (j.Position - s.Position).magnitude).FirstOrDefault();
+			int left = Field<int>("junkToDestroy");
+			if (prey != null)
+			{
+				Fly(prey, () => Field<int>("junkToDestroy") < left || prey.FadeOutTime > 0f, 600);
+			}
+		}
+		Assert.Equal(45, Intro.Stage);
+
+		// The Squishian planet: attacked by hand, then taken by ships on autopilot.
+		ContinueTo(46);
+		Planet squishian = Field<ObjectLink>("squishianPlanet").AsPlanet();
+		for (int i = 0; i < 5 && Intro.Stage != 50; i++)
+		{
+			Launch();
+			Fly(squishian, () => Intro.Stage == 50);
+		}
+		ContinueTo(52);
+		for (int i = 0; i < 40 && Intro.Stage == 52; i++)
+		{
+			Launch(true);
+			Play.Run(200);
+		}
+		Assert.Equal(0, squishian.OwnerGod);
+
+		ContinueTo(300);
+		Assert.Equal("Move on to the Campaign", game.MainScreen.PausePopup.lines[0]);
+		Play.Click(game.MainScreen.PausePopup.buttons[0]);
 		Play.Run(2);
-		Log("wheel closed");
-		while (Intro.Stage < 44 && Continue()) { Log("continued"); }
+		Assert.Null(game.CurrentFlowController);
+		Assert.NotNull(game.ui.FindControl<UIControl_Button>("beginbutton", true));
+	}
+
+	[Fact]
+	public void ScienceTutorialPlaysThroughToTheFrontEnd()
+	{
+		Play.Boot();
+		PersistentData.SetString(game.AUTO_SAVE_KEY, "");
+		Play.Click(game.ui.FindControl<UIControl_Button>("frontend_science", true));
+		Play.Run(2);
+		int last = 0;
+		while (game.CurrentFlowController != null)
+		{
+			last = ((ScienceController)game.CurrentFlowController).Stage;
+			Assert.True(Continue(), "no continue at stage " + last);
+		}
+		Assert.Equal(299, last);
+		Assert.NotNull(game.ui.FindControl<UIControl_Button>("frontend_campaign", true));
+		Assert.False(PersistentData.HasKey(game.AUTO_SAVE_KEY));
+	}
+
+	static string Text(string resource)
+	{
+		return string.Join("\n", File.ReadAllText(Path.Combine(Host.ResourcesPath, resource + ".txt")).Split('\n').Skip(1));
+	}
+
+	static TextPopupController Shown()
+	{
+		return (TextPopupController)game.MainScreen.InventedPopup.PopupController;
+	}
+
+	// Campaign level 1 with its briefing closed.
+	static void StartLevel()
+	{
+		Play.Boot();
+		game.The.StartNewCampaign(1);
+		Play.Run(150);
+		Play.Click(Shown().ButtonsGO[1]);
+	}
+
+	[Fact]
+	public void TimedTipPausesTheLevelAndShowsOnce()
+	{
+		StartLevel();
+		for (int i = 0; i < 3000 && game.MainScreen.InventedPopup == null; i++)
+		{
+			Play.Run(1);
+		}
+		Assert.Equal(Text("Introduction/tip00"), Shown().textScroller.GetText());
+		Assert.NotEqual(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
+		Play.Run(150);
+		Play.Click(Shown().ButtonsGO[1]);
+		Assert.Null(game.MainScreen.InventedPopup);
+		Assert.Equal(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
+
+		// Once per device, except tips 3 and 9.
+		game.MainScreen.Tip(0);
+		Assert.Null(game.MainScreen.InventedPopup);
+		game.MainScreen.Tip(3);
+		game.MainScreen.ButtonClicked(0, null);
+		game.MainScreen.Tip(3);
+		Assert.NotNull(game.MainScreen.InventedPopup);
+	}
+
+	[Fact]
+	public void FirstInventionShowsItsInfoScreen()
+	{
+		StartLevel();
+		Planet home = game.Gods[0].Planets[0];
+		game.TheCamera.CameraLookAt = home.Position3D;
+		Tap(home);
+		ClickRow(((InventionPopupController)Choose(1).PopupController).menuList);
+		ClickRow(((InventionPopupController)game.MainScreen.CentralWheelMenu.NextPopup.PopupController).menuList);
+		int idx = game.CurrentFlowController.InventionQueue[0];
+		for (int i = 0; i < 6000 && game.MainScreen.InventedPopup == null; i++)
+		{
+			Play.Run(1);
+		}
+		Assert.Equal(Text("Inventions/InventedText" + idx.ToString("00")), Shown().textScroller.GetText());
+		Assert.NotEqual(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
+		Assert.Equal(1, PersistentData.GetInt("FirstTimeInvented_" + idx, 0));
 	}
 }

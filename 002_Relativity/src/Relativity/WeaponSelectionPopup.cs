@@ -7,20 +7,13 @@ namespace Relativity
     /// device). Using one takes it from the planet's store and launches it as a ship under the
     /// player's control, docked at the planet until it is flown off or fired.
     /// </summary>
-    public class WeaponSelectionPopup : SelectionPopup
+    public class WeaponSelectionPopup : WheelMenuPopup
     {
-        const int	Build_Wormhole = 8;
-
         int[]		weaponIdxs;
 
-        public WeaponSelectionPopup(Planet plan, int max)
+        public WeaponSelectionPopup(Planet plan, int max) : base(plan, max, 3)
         {
-            planet = plan;
-            SetNumberOfLines(max);
             weaponIdxs = new int[max];
-
-            // Flag 512 is cleared again only in OnBackButtonPressed, as in the build menu.
-            game.MainScreen.Flags |= 512;
         }
 
         public Planet			Planet
@@ -44,7 +37,7 @@ namespace Relativity
         /// One line per weapon the planet holds at least one of, named by its build, in the order
         /// wave, bomb, wormhole device.
         /// </summary>
-        public void		FillList()
+        public override void	FillList()
         {
             numSelections = 0;
             PlayerPlanet	plyPlanet = planet.PlayerPlanet;
@@ -63,7 +56,7 @@ namespace Relativity
             }
             if (plyPlanet.NumWormholes > 0)
             {
-                AddWeapon(Build_Wormhole);
+                AddWeapon(RelativityGame.Build_Wormhole);
             }
 
             if (currentSelected >= numSelections)
@@ -117,45 +110,8 @@ namespace Relativity
 
         public override void AddToScene()
         {
-            // Flag 32 is cleared while this popup is shown and set again when it is removed or
-            // disabled, as in the build menu.
-            game.MainScreen.Flags &= ~32;
             base.AddToScene();
             ((WeaponsPopupController)controller).popup = this;
-        }
-
-        public override void RemoveFromScene()
-        {
-            base.RemoveFromScene();
-            game.MainScreen.Flags |= 32;
-        }
-
-        public override void DisableInScene()
-        {
-            base.DisableInScene();
-            game.MainScreen.Flags |= 32;
-        }
-
-        public void OnBackButtonPressed()
-        {
-            if (game.CurrentFlowController.ActionAllowed(2, 3) == true)
-            {
-                SoundManager.The().PlaySFX(11);
-
-                PreviousPopup.NextPopup = null;
-                PreviousPopup.AddToScene();
-                game.MainScreen.Flags &= ~512;
-            }
-            else
-            {
-                SoundManager.The().PlaySFX(5);
-            }
-        }
-
-        public override void UpdatePopupContents()
-        {
-            FillList();
-            base.UpdatePopupContents();
         }
     }
 }

@@ -1,0 +1,59 @@
+/// <summary>
+/// A list menu opened from a planet's central wheel, as the build and invention menus are: the
+/// ship stops responding while it shows (flag 32), flag 512 stays set until back is pressed, and
+/// back, where the flow controller allows it, returns to the wheel.
+/// </summary>
+public abstract class WheelMenuPopup : SelectionPopup
+{
+	private int backArea;
+
+	protected WheelMenuPopup(Planet plan, int max, int area)
+	{
+		planet = plan;
+		backArea = area;
+		SetNumberOfLines(max);
+		game.MainScreen.Flags |= 512;
+	}
+
+	public abstract void FillList();
+
+	public override void AddToScene()
+	{
+		game.MainScreen.Flags &= ~32;
+		base.AddToScene();
+	}
+
+	public override void RemoveFromScene()
+	{
+		base.RemoveFromScene();
+		game.MainScreen.Flags |= 32;
+	}
+
+	public override void DisableInScene()
+	{
+		base.DisableInScene();
+		game.MainScreen.Flags |= 32;
+	}
+
+	public void OnBackButtonPressed()
+	{
+		if (game.CurrentFlowController.ActionAllowed(2, backArea))
+		{
+			SoundManager.The().PlaySFX(11);
+
+			PreviousPopup.NextPopup = null;
+			PreviousPopup.AddToScene();
+			game.MainScreen.Flags &= ~512;
+		}
+		else
+		{
+			SoundManager.The().PlaySFX(5);
+		}
+	}
+
+	public override void UpdatePopupContents()
+	{
+		FillList();
+		base.UpdatePopupContents();
+	}
+}
