@@ -106,6 +106,7 @@ public class ShipSelectPopupController : PopupController {
 			
 			
 			// Empty or null-first input shows "NO SHIPS!" centred in place of ship details.
+			currentShipIndex = 0;
 			if (ships.Length > 0 && ships[0] != null) {
 				SetShipInfo(ships[0]);
 			} else {

@@ -92,7 +92,6 @@ public class TutorialTests
 		{
 			Play.Click(game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
 			Play.Run(2);
-			Assert.True(game.MainScreen.PlanetSelect != null, "DBG stage " + Intro.Stage + " flags " + game.MainScreen.Flags + " ctrl " + game.MainScreen.ControlledShip + " pause " + game.MainScreen.PausePopup + " inv " + game.MainScreen.InventedPopup + " new " + game.MainScreen.newPopup + " hovered " + UICamera.hoveredObject + " cps " + game.CurrentPlanetSelect + " btn " + game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
 			Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton.gameObject);
 			Play.Run(2);
 		}
