@@ -10,6 +10,7 @@
 //   <frame> release [B]     pointer button B up
 //   <frame> keydown KEY     a KeyCode name, e.g. Escape
 //   <frame> keyup KEY
+//   <frame> scroll D        mouse wheel turned by D for that frame
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -88,6 +89,7 @@ static class Program
 		case "release": Host.SetMouseButton(e.Length > 2 ? int.Parse(e[2]) : 0, false); break;
 		case "keydown": Host.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), e[2]), true); break;
 		case "keyup": Host.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), e[2]), false); break;
+		case "scroll": Host.SetScrollWheel(float.Parse(e[2], CultureInfo.InvariantCulture)); break;
 		default: throw new FormatException("unknown event: " + string.Join(" ", e));
 		}
 	}

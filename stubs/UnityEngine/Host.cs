@@ -61,6 +61,11 @@ namespace UnityEngine {
 			else Input.keysUp.Add(key);
 		}
 
+		/// Turns the mouse wheel for the next frame (Input.GetAxis("Mouse ScrollWheel")).
+		public static void SetScrollWheel(float delta) {
+			Input.scrollWheel = delta;
+		}
+
 		public static void SetTouches(params Touch[] touches) {
 			Input.touches = touches ?? new Touch[0];
 		}

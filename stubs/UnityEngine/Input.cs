@@ -36,6 +36,7 @@ namespace UnityEngine {
 		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		internal static Touch[] touches = new Touch[0];
+		internal static float scrollWheel;
 
 		public static Vector3 mousePosition { get { return m_MousePosition; } }
 
@@ -46,8 +47,8 @@ namespace UnityEngine {
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
-		// The host has no scroll wheel or joystick: every axis rests at 0.
-		public static float GetAxis(string axisName) { return 0f; }
+		// The mouse wheel's turn this frame; the host has no joystick, so other axes rest at 0.
+		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scrollWheel : 0f; }
 
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
@@ -55,6 +56,7 @@ namespace UnityEngine {
 		// After a frame: the Down/Up edges are spent; a touch that began or moved now rests, one that ended is gone.
 		internal static void EndFrame() {
 			for (int i = 0; i < 3; i++) buttonsDown[i] = buttonsUp[i] = false;
+			scrollWheel = 0f;
 			keysDown.Clear();
 			keysUp.Clear();
 			List<Touch> next = new List<Touch>();
@@ -74,6 +76,7 @@ namespace UnityEngine {
 			keysDown.Clear();
 			keysUp.Clear();
 			touches = new Touch[0];
+			scrollWheel = 0f;
 		}
 	}
 }

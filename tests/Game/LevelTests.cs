@@ -162,7 +162,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void DraggingPansAndPinchingOrTheSliderZoomsTheCamera()
+	public void DraggingPansAndPinchingTheSliderOrTheWheelZoomsTheCamera()
 	{
 		Level(3);
 		Play.Run(5);
@@ -201,6 +201,11 @@ public class LevelTests
 		Play.Run(1);
 		Assert.Equal(2.75f, CameraPan.singleton.cameraZoom, 2);
 		Assert.Equal(look.x, game.TheCamera.CameraLookAt.x, 2);
+
+		// The mouse wheel turned forward zooms in.
+		Host.SetScrollWheel(1f);
+		Play.Run(30);
+		Assert.True(CameraPan.singleton.cameraZoom < 2.7f);
 	}
 
 	[Fact]
