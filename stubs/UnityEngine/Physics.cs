@@ -48,7 +48,6 @@ namespace UnityEngine {
 		Vector3 m_Center = Vector3.zero;
 		float m_Radius = 0.5f;
 
-		internal Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 
 		internal override float Intersect(Ray ray) {
@@ -70,13 +69,9 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		internal Collider m_Collider;
-		internal Vector3 m_Point;
-		internal float m_Distance;
 
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-		internal Vector3 point { get { return m_Point; } }
-		internal float distance { get { return m_Distance; } }
 	}
 
 	public static class Physics {
@@ -104,8 +99,6 @@ namespace UnityEngine {
 					best = t;
 					hit = true;
 					hitInfo.m_Collider = col;
-					hitInfo.m_Distance = t;
-					hitInfo.m_Point = ray.GetPoint(t);
 				}
 			}
 			return hit;

@@ -136,10 +136,7 @@ namespace UnityEngine {
 
 	// The Android Java bridge off Android: no Java side, so every call answers as an unpaid store: false, 0, "" or null.
 	public class AndroidJavaObject {
-		readonly string className;
-
 		public AndroidJavaObject(string className, params object[] args) {
-			this.className = className;
 		}
 
 		public void Call(string methodName, params object[] args) {

@@ -15,7 +15,6 @@ namespace UnityEngine {
 
 	public class TextAsset : Object {
 		internal string m_Text;
-		internal byte[] bytes;
 
 		public string text { get { return m_Text; } }
 	}
@@ -98,7 +97,6 @@ namespace UnityEngine {
 				return new Shader();
 			default:
 				TextAsset t = new TextAsset();
-				t.bytes = bytes;
 				t.m_Text = Encoding.UTF8.GetString(bytes);
 				if (t.m_Text.Length > 0 && t.m_Text[0] == '\uFEFF') t.m_Text = t.m_Text.Substring(1);
 				return t;

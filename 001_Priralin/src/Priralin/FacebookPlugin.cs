@@ -7,7 +7,6 @@ namespace Priralin
 public interface FacebookPlugin
 {
 	void OpenActiveSessionWithReadPermissions(string permissions, bool showLoginUI);
-	void CloseSession();
 	bool IsSessionOpen();
 	void SendRequest(string message, string friendList);
 	void ShareImage(string imagePath, string message, string url);
