@@ -111,6 +111,23 @@ public class PopupTests
 		Assert.Equal(ship.Fuel / ship.FuelCapacity, fuel.slider.sliderValue, 3);
 	}
 
+	// The list rebuilt while a later row is chosen shows its first ship again, and Launch takes that one.
+	[Fact]
+	public void ShipMenuRebuiltWhileARowIsChosenLaunchesTheShipItShows()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		home.PlayerPlanet.AddNewShip();
+		ShipSelectPopupController ships = (ShipSelectPopupController)Choose(wheel, 0).PopupController;
+		Play.Run(2);
+		Click(Row(ships.menuList, 1));
+		home.PlayerPlanet.AddNewShip();
+		Play.Run(2);
+
+		Assert.Equal(0, ships.currentShipIndex);
+		Click(ships.launchEventHandler);
+		Assert.Equal(ships.RightShipNameTitle.text, game.MainScreen.ControlledShip.Name);
+	}
+
 	[Fact]
 	public void BuildIsQueuedAndRemoved()
 	{
