@@ -19,7 +19,7 @@ public class UIDraggablePanel : MonoBehaviour
 	}
 
 	// Bounds of all active widgets under this object, in its local space.
-	bool CalculateBounds (out Vector3 min, out Vector3 max)
+	void CalculateBounds (out Vector3 min, out Vector3 max)
 	{
 		min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
 		max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
@@ -27,7 +27,7 @@ public class UIDraggablePanel : MonoBehaviour
 		if (widgets.Length == 0)
 		{
 			min = max = Vector3.zero;
-			return false;
+			return;
 		}
 
 		for (int i = 0; i < widgets.Length; ++i)
@@ -47,7 +47,6 @@ public class UIDraggablePanel : MonoBehaviour
 				max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
 			}
 		}
-		return true;
 	}
 
 	public void ResetPosition ()

@@ -59,9 +59,7 @@ static class Program
 		}
 
 		Directory.CreateDirectory(data);
-		Host.Reset();
 		Host.DataPath = data;
-		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Host.SetScreen(width, height);
 
 		new GameObject("game").AddComponent<game>();

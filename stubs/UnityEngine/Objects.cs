@@ -297,8 +297,7 @@ namespace UnityEngine {
 			return true;
 		}
 
-		static void Invoke(MethodInfo m, object target, object arg) {
-			object[] args = m.GetParameters().Length == 1 ? new object[] { arg } : null;
+		static void Invoke(MethodInfo m, object target, object[] args) {
 			try {
 				m.Invoke(target, args);
 			} catch (TargetInvocationException e) {
@@ -314,7 +313,7 @@ namespace UnityEngine {
 				MethodInfo m = FindMethod(c.GetType(), method, true);
 				if (m == null) continue;
 				any = true;
-				Invoke(m, c, value);
+				Invoke(m, c, m.GetParameters().Length == 1 ? new object[] { value } : null);
 			}
 			if (!any && options == SendMessageOptions.RequireReceiver) {
 				Debug.LogError("SendMessage " + method + " has no receiver!");
@@ -489,11 +488,7 @@ namespace UnityEngine {
 				foreach (Component c in g.components.ToArray()) Register(c, false);
 			}
 			foreach (GameObject g in all) {
-				if (!g.activeInHierarchy) continue;
-				foreach (Component c in g.components.ToArray()) {
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.destroyed) Wake(mb);
-				}
+				if (g.activeInHierarchy) NotifyObject(g, true);
 			}
 			return go != null ? (Object)root : map[comp];
 		}

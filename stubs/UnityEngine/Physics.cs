@@ -94,8 +94,7 @@ namespace UnityEngine {
 					Collider col = c as Collider;
 					if (col == null || col.destroyed || !col.enabled || (accept != null && !accept(col))) continue;
 					float t = col.Intersect(ray);
-					if (t < 0f || t > best) continue;
-					if (hit && t == best) continue;
+					if (t < 0f || t >= best) continue;
 					best = t;
 					hit = true;
 					hitInfo.m_Collider = col;

@@ -40,25 +40,24 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		internal static float m_Time, m_DeltaTime, m_SmoothDeltaTime, m_RealTime;
+		internal static float m_Time, m_DeltaTime, m_SmoothDeltaTime;
 
 		public static float time { get { return m_Time; } }
 		public static float deltaTime { get { return m_DeltaTime; } }
 		public static float smoothDeltaTime { get { return m_SmoothDeltaTime; } }
 		// The device's clock is the frames' time: the player runs frames as fast as it can.
-		public static float realtimeSinceStartup { get { return m_RealTime; } }
+		public static float realtimeSinceStartup { get { return m_Time; } }
 
 		const float fixedDeltaTime = 0.02f;
 		static float fixedTime, frameDeltaTime;
 
 		internal static void Reset() {
-			m_Time = m_DeltaTime = m_SmoothDeltaTime = m_RealTime = fixedTime = 0f;
+			m_Time = m_DeltaTime = m_SmoothDeltaTime = fixedTime = 0f;
 		}
 
 		internal static void Advance(float dt) {
 			m_DeltaTime = dt;
 			m_Time += dt;
-			m_RealTime += dt;
 			m_SmoothDeltaTime = m_SmoothDeltaTime == 0f ? dt : m_SmoothDeltaTime * 0.8f + dt * 0.2f;
 		}
 
