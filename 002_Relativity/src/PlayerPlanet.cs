@@ -471,7 +471,7 @@ public class PlayerPlanet
 			
 			Color c = new Color (1.0f, 0.0f, 0.0f);
 			
-			if (owner.OwnerGod == RelativityGame.God_Squishian)
+			if (owner.OwnerGod == God.GOD_ALIEN)
 				c = new Color (1.0f, 0.0f, 0.0f);
 			else if (planetDefenceLevel == 1)
 				c = new Color (0.1f, 0.1f, 1.0f);
@@ -532,7 +532,7 @@ public class PlayerPlanet
 				}
 			}
 			
-			if (owner.OwnerGod == RelativityGame.God_Squishian) {
+			if (owner.OwnerGod == God.GOD_ALIEN) {
 				timeTillNextLazerShot *= 1.4f;
 			}
 			
@@ -551,7 +551,7 @@ public class PlayerPlanet
 		int god = owner.OwnerGod;
 		
 		// Squishian-owned planets keep their levels as they are.
-		if (god == RelativityGame.God_Squishian)
+		if (god == God.GOD_ALIEN)
 			return;
 		
 		enginesLevel = 0;

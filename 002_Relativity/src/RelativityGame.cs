@@ -7,9 +7,6 @@ public static class RelativityGame
 	public const int NumBuilds = 11;
 	public const int NumInventions = 20;
 
-	// Index of the Squishians in game.Gods.
-	public const int God_Squishian = 1;
-
 	// game.Builds[i].Type: 0 is a one-off building, a ship can be built again and again, items
 	// are the spacetime weapons counted on the planet.
 	public const int BuildType_Ship = 1;
