@@ -9,14 +9,9 @@ public class EconomyTests
 	const int Granted = 320;
 	static Planet home;
 
-	static T Find<T>(string id) where T : UIControl
-	{
-		return game.ui.FindControl<T>(id, true);
-	}
-
 	static void Click(string id)
 	{
-		Play.Click(Find<UIControl>(id));
+		Play.Click(Play.Find<UIControl>(id));
 		Play.Run(2);
 	}
 
@@ -31,11 +26,11 @@ public class EconomyTests
 	// Closes the message boxes shown (their count is static, so a box left open outlives the test).
 	static void CloseMessages()
 	{
-		for (int i = 0; i < 5 && Find<UIControl>("SimplePopup_button") != null; i++)
+		for (int i = 0; i < 5 && Play.Find<UIControl>("SimplePopup_button") != null; i++)
 		{
 			Click("SimplePopup_button");
 		}
-		Assert.Null(Find<UIControl>("SimplePopup_button"));
+		Assert.Null(Play.Find<UIControl>("SimplePopup_button"));
 	}
 
 	static void OpenCampaign(int levelsComplete)
@@ -53,14 +48,9 @@ public class EconomyTests
 		game.The.StartNewCampaign(1);
 		Play.Run(150);
 		home = game.Gods[0].Planets[0];
-		Play.Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+		Play.CloseBriefing();
 		game.TheCamera.CameraLookAt = home.Position3D;
 		Play.Run(30);
-	}
-
-	static GameObject Row(MenuList list, int i)
-	{
-		return list.GridGameObject.transform.GetChild(i).gameObject;
 	}
 
 	// The home planet's wheel, then its button 2 (build) or 1 (invent); the first entry is queued by
@@ -74,11 +64,11 @@ public class EconomyTests
 		Play.Run(2);
 		PopupController c = wheel.NextPopup.PopupController;
 		MenuList list = wheelButton == 2 ? ((BuildPopupController)c).menuList : ((InventionPopupController)c).menuList;
-		Play.Click(Row(list, 0));
-		Play.Click(Row(list, 0));
+		Play.Click(Play.Row(list, 0));
+		Play.Click(Play.Row(list, 0));
 		Play.Run(2);
 		MenuList queue = wheelButton == 2 ? ((BuildPopupController)c).inventingMenuList : ((InventionPopupController)c).inventingMenulist;
-		return Row(queue, 0).GetComponent<FreemiumButton>();
+		return Play.Row(queue, 0).GetComponent<FreemiumButton>();
 	}
 
 	[Fact]
@@ -89,14 +79,14 @@ public class EconomyTests
 		PersistentData.SetInt("EnemiesDestroyed_1", 12);
 		game.The.OpenCampaignProgress();
 		Play.Run(2);
-		Assert.True(Find<UIControl_ToggleButton>("level_1").enabled);
-		Assert.False(Find<UIControl_ToggleButton>("level_2").enabled);
-		Assert.False(Find<UIControl_Button>("wormhole_1").enabled);
+		Assert.True(Play.Find<UIControl_ToggleButton>("level_1").enabled);
+		Assert.False(Play.Find<UIControl_ToggleButton>("level_2").enabled);
+		Assert.False(Play.Find<UIControl_Button>("wormhole_1").enabled);
 
 		Click("level_1");
-		Assert.Equal("07", Find<UIControl_Label>("GridDisplay0").text);
-		Assert.Equal("00", Find<UIControl_Label>("GridDisplay1").text);
-		Assert.Equal("12", Find<UIControl_Label>("GridDisplay2").text);
+		Assert.Equal("07", Play.Find<UIControl_Label>("GridDisplay0").text);
+		Assert.Equal("00", Play.Find<UIControl_Label>("GridDisplay1").text);
+		Assert.Equal("12", Play.Find<UIControl_Label>("GridDisplay2").text);
 	}
 
 	[Fact]
@@ -118,15 +108,15 @@ public class EconomyTests
 		// The upsell first: More Info, then More Games closes it.
 		Answer(1);
 		Answer(1);
-		Assert.True(Find<UIControl_ToggleButton>("level_10").enabled);
-		Assert.False(Find<UIControl_ToggleButton>("level_11").enabled);
+		Assert.True(Play.Find<UIControl_ToggleButton>("level_10").enabled);
+		Assert.False(Play.Find<UIControl_ToggleButton>("level_11").enabled);
 
 		Click("wormhole_1");
 		Answer(0);
 		Assert.Equal(80, game.ownedEinsteinium);
 		Assert.Equal(1, PersistentData.GetInt("WormholesEntered", 0));
-		Assert.True(Find<UIControl_ToggleButton>("level_11").enabled);
-		Assert.False(Find<UIControl_ToggleButton>("level_17").enabled);
+		Assert.True(Play.Find<UIControl_ToggleButton>("level_11").enabled);
+		Assert.False(Play.Find<UIControl_ToggleButton>("level_17").enabled);
 
 		PersistentData.SetInt("LevelsComplete", 20);
 		Play.Run(2);
@@ -135,14 +125,14 @@ public class EconomyTests
 		Assert.Equal(80, game.ownedEinsteinium);
 		Assert.Equal(1, PersistentData.GetInt("WormholesEntered", 0));
 		Answer(0);
-		Assert.NotNull(Find<UIControl>("store_root"));
+		Assert.NotNull(Play.Find<UIControl>("store_root"));
 	}
 
 	[Fact]
 	public void UpsellUnlocksTheFullGameOnce()
 	{
 		OpenCampaign(1);
-		Assert.False(Find<UIControl_Button>("beginbutton").visible);
+		Assert.False(Play.Find<UIControl_Button>("beginbutton").visible);
 		Answer(0);
 		Assert.Equal(1, InAppPurchaseManager.Get().CountPendingTransactions());
 		Play.Run(Granted);
@@ -161,15 +151,15 @@ public class EconomyTests
 		OpenCampaign(0);
 		Click("e_button");
 		Play.Run(900);
-		UIControl_Container pack = Find<UIControl_Container>("iapbutton_1");
+		UIControl_Container pack = Play.Find<UIControl_Container>("iapbutton_1");
 		Assert.Equal("USD 2.99", pack.FindControl<UIControl_Label>("pricetag", true).text);
 		Play.Click(pack.FindControl<UIControl_Button>(true));
 		Play.Run(Granted);
 		Assert.Equal(450, game.ownedEinsteinium);
-		Assert.Null(Find<UIControl>("store:removeads"));
+		Assert.Null(Play.Find<UIControl>("store:removeads"));
 
 		Click("store:back");
-		Assert.NotNull(Find<UIControl>("frontend_campaign"));
+		Assert.NotNull(Play.Find<UIControl>("frontend_campaign"));
 	}
 
 	[Fact]
@@ -178,7 +168,7 @@ public class EconomyTests
 		Play.Boot();
 		game.The.OpenStore();
 		Play.Run(2);
-		UIControl_Container doubler = Find<UIControl_Container>("e_doubler");
+		UIControl_Container doubler = Play.Find<UIControl_Container>("e_doubler");
 		Play.Click(doubler.FindControl<UIControl_Button>(true));
 		Play.Run(Granted);
 		Assert.Equal(2, StoreScreen.eMultiplier);
@@ -186,9 +176,9 @@ public class EconomyTests
 		Play.Click(doubler.FindControl<UIControl_Button>(true));
 		Assert.Equal(0, InAppPurchaseManager.Get().CountPendingTransactions());
 
-		Play.Click(Find<UIControl_Container>("store:unlock_full_game").FindControl<UIControl_Button>(true));
+		Play.Click(Play.Find<UIControl_Container>("store:unlock_full_game").FindControl<UIControl_Button>(true));
 		Play.Run(Granted);
-		Assert.Null(Find<UIControl>("store:unlock_full_game"));
+		Assert.Null(Play.Find<UIControl>("store:unlock_full_game"));
 		Assert.Equal(1, PersistentData.GetInt("UnlockedFullGame", 0));
 		CloseMessages();
 	}
@@ -212,7 +202,7 @@ public class EconomyTests
 		dialog.AddMessage("Priralin.Facebook.DialogCompleteWithUrl", "fbconnect://success?request=1&to%5B0%5D=7&to%5B1%5D=8&to%5B2%5D=9");
 		Play.Run(2);
 		Assert.Equal(before + 25, game.ownedEinsteinium);
-		Assert.Equal("Invite\n3 friends!", Find<UIControl_Label>("numberoffriends").text);
+		Assert.Equal("Invite\n3 friends!", Play.Find<UIControl_Label>("numberoffriends").text);
 		dialog.AddMessage("Priralin.Facebook.DialogCompleteWithUrl", "fbconnect://success?request=2&to%5B0%5D=7&to%5B1%5D=10");
 		Play.Run(2);
 		Assert.Equal(before + 25, game.ownedEinsteinium);
@@ -261,24 +251,17 @@ public class EconomyTests
 		Assert.Equal(1, home.PlayerPlanet.NumBuildQueue);
 		FlowController level = game.CurrentFlowController;
 		Answer(0);
-		Assert.NotNull(Find<UIControl>("store_root"));
+		Assert.NotNull(Play.Find<UIControl>("store_root"));
 		Click("store:back");
 		Assert.Same(level, game.CurrentFlowController);
-		Assert.NotNull(Find<UIControl>("e_button"));
+		Assert.NotNull(Play.Find<UIControl>("e_button"));
 	}
 
 	// A settled planet may hold Einsteinium, up to the level's cap; the first win pays e_per_win.
 	[Fact]
 	public void SettlingAndWinningEarnEinsteinium()
 	{
-		Play.Boot();
-		for (int i = 0; i <= CampaignController.NUM_TIPS; i++)
-		{
-			PersistentData.SetInt("TipShown_" + i, 1);
-		}
-		game.The.StartNewCampaign(2);
-		Play.Run(2);
-		game.MainScreen.ButtonClicked(0, null);
+		Play.Level(2);
 		game.GeneralRandom = new System.Random(3);
 		game.Gods[0].Planets[0].CheckPlanetE();
 		Assert.IsType<GainedEinsteiniumPopup>(game.MainScreen.newPopup);

@@ -1,25 +1,9 @@
-using System;
 using UnityEngine;
 using Xunit;
 
 // Campaign levels played to their end, the camera, the planets' own life, spacetime waves.
 public class LevelTests
 {
-	// Level n past its mission brief, on a profile that has seen the tips (they pause the level).
-	static CampaignController Level(int n)
-	{
-		Play.Boot();
-		game.GeneralRandom = new System.Random(1);
-		for (int i = 0; i <= CampaignController.NUM_TIPS; i++)
-		{
-			PersistentData.SetInt("TipShown_" + i, 1);
-		}
-		game.The.StartNewCampaign(n);
-		Play.Run(2);
-		game.MainScreen.ButtonClicked(0, null);
-		return (CampaignController)game.CurrentFlowController;
-	}
-
 	static Planet FreePlanetNear(Vector2 pos)
 	{
 		Planet best = null;
@@ -60,7 +44,7 @@ public class LevelTests
 	[Fact]
 	public void OwningTheLevelsPlanetsWinsItWithReward()
 	{
-		CampaignController c = Level(3);
+		CampaignController c = Play.Level(3);
 		PersistentData.SetInt("E_GAIN_THIS_LEVEL", 50);
 		int e = game.ownedEinsteinium;
 		while (game.Gods[0].NumPlanets < 4)
@@ -92,7 +76,7 @@ public class LevelTests
 	[Fact]
 	public void SurvivalAndWipeOutLevelsWinByTheirOwnRules()
 	{
-		CampaignController c = Level(6);
+		CampaignController c = Play.Level(6);
 		c.TimePlayed = 299f;
 		Play.Run(30);
 		Assert.False(c.IsLevelComplete);
@@ -100,7 +84,7 @@ public class LevelTests
 		Assert.True(c.IsLevelComplete);
 
 		// A replayed level: no reward, the menu at once.
-		c = Level(2);
+		c = Play.Level(2);
 		PersistentData.SetInt("LevelsComplete", 5);
 		game.Gods[1].Planets[0].Destroy(true);
 		Play.Run(2);
@@ -109,7 +93,7 @@ public class LevelTests
 		Assert.Equal(1, PersistentData.GetInt("PlanetsDestroyed_2", 0));
 
 		// Level 1's first goal starts its second phase instead: the Squishians arrive.
-		c = Level(1);
+		c = Play.Level(1);
 		while (game.Gods[0].NumPlanets < 3)
 		{
 			Settle(FreePlanetNear(Vector2.zero));
@@ -122,7 +106,7 @@ public class LevelTests
 	[Fact]
 	public void LosingTheWarshipFailsAShipLevel()
 	{
-		CampaignController c = Level(5);
+		CampaignController c = Play.Level(5);
 		Ship ship = game.Gods[0].Planets[0].DockedListHead;
 		game.MainScreen.LaunchShip(ship);
 		Play.Run(2);
@@ -135,14 +119,14 @@ public class LevelTests
 	[Fact]
 	public void ASurvivalLevelCountsDownOnTheHud()
 	{
-		Level(6);
+		Play.Level(6);
 		Play.Run(2);
 		Priralin.UIControl_Label label = ((Priralin.UIControl_Container)game.MainScreen.timerRoute).FindControl<Priralin.UIControl_Label>(true);
 		Assert.Equal("4:59", label.text);
 		Play.Run(120);
 		Assert.Equal("4:57", label.text);
 
-		Level(3);
+		Play.Level(3);
 		Assert.Null(game.MainScreen.timerRoute);
 	}
 
@@ -150,7 +134,7 @@ public class LevelTests
 	[Fact]
 	public void TheWorldRunsOnUnderTheStarfieldAsTheCameraPans()
 	{
-		Level(3);
+		Play.Level(3);
 		Planet home = game.Gods[0].Planets[0];
 		for (int i = 0; i < 4; i++)
 		{
@@ -164,7 +148,7 @@ public class LevelTests
 	[Fact]
 	public void DraggingPansAndPinchingTheSliderOrTheWheelZoomsTheCamera()
 	{
-		Level(3);
+		Play.Level(3);
 		Play.Run(5);
 		Vector3 look = game.TheCamera.CameraLookAt;
 		float camX = Camera.main.transform.position.x;
@@ -211,7 +195,7 @@ public class LevelTests
 	[Fact]
 	public void AnAttackerBeatsTheDockedShipsThenTakesTheLastPlanet()
 	{
-		CampaignController c = Level(3);
+		CampaignController c = Play.Level(3);
 		Planet home = game.Gods[0].Planets[0];
 		float happiness = home.PlayerPlanet.TemporaryHappiness;
 		Alien(home.Position + new Vector2(home.Radius + 3f, 0f), home.Velocity - new Vector2(5f, 0f));
@@ -245,7 +229,7 @@ public class LevelTests
 	[Fact]
 	public void PlanetsShootGrowAndLaunchTheirAutopilotShips()
 	{
-		Level(3);
+		Play.Level(3);
 		Planet home = game.Gods[0].Planets[0];
 		PlayerPlanet pp = home.PlayerPlanet;
 		pp.BuildFlags[RelativityGame.Build_Defence] |= PlayerPlanet.BuildFlags_Built;
@@ -280,7 +264,7 @@ public class LevelTests
 	[Fact]
 	public void ASpacetimeWaveLaunchedAtAnEnemyPlanetKillsItsPeople()
 	{
-		Level(2);
+		Play.Level(2);
 		Planet enemy = game.Gods[1].Planets[0];
 		Planet from = FreePlanetNear(enemy.Position);
 		Settle(from);

@@ -1,34 +1,17 @@
-using System;
-using System.IO;
 using Priralin;
 using UnityEngine;
 using Xunit;
+using static Capture;
 
 // The menus: pause and end of level, help, options, more games, the sound switch, ads and analytics
 // events, driven by pointer input on their buttons.
 public class MenuTests
 {
-	static T Find<T>(string id) where T : UIControl
-	{
-		return game.ui.FindControl<T>(id, true);
-	}
-
 	// A click on a studio UI control is read by its owner on the next frame.
 	static void Click(UIControl control)
 	{
 		Play.Click(control);
 		Play.Run(1);
-	}
-
-	// What the game logs (Debug.Log goes to stdout) while the action runs.
-	static string Logged(Action action)
-	{
-		TextWriter stdout = Console.Out;
-		StringWriter logged = new StringWriter();
-		Console.SetOut(logged);
-		try { action(); }
-		finally { Console.SetOut(stdout); }
-		return logged.ToString();
 	}
 
 	// Campaign level 1 with its briefing closed.
@@ -37,7 +20,7 @@ public class MenuTests
 		game.GeneralRandom = new System.Random(1);
 		game.The.StartNewCampaign(1);
 		Play.Run(150);
-		Play.Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+		Play.CloseBriefing();
 		Play.Run(2);
 	}
 
@@ -46,7 +29,7 @@ public class MenuTests
 	{
 		Play.Boot();
 		StartLevel();
-		Click(Find<UIControl_Button>("pause_button"));
+		Click(Play.Find<UIControl_Button>("pause_button"));
 		return game.MainScreen.PausePopup;
 	}
 
@@ -76,13 +59,13 @@ public class MenuTests
 		Assert.NotEqual(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
 
 		Click(pause.buttons[3]);
-		UIControl_Container music = Find<UIControl_Container>("OptionButton1");
+		UIControl_Container music = Play.Find<UIControl_Container>("OptionButton1");
 		Click(music.FindControl<UIControl_Button>("opt_minus_button"));
 		Assert.Equal(9, UserSettings.musicVolume);
 		Assert.Equal("9", music.FindControl<UIControl_Label>("Option:value").text);
 
-		Click(Find<UIControl_Button>("opt_back_button"));
-		Assert.Null(Find<UIControl>("OptionsMenu"));
+		Click(Play.Find<UIControl_Button>("opt_back_button"));
+		Assert.Null(Play.Find<UIControl>("OptionsMenu"));
 		Click(pause.buttons[0]);
 		Assert.Null(game.MainScreen.PausePopup);
 		Assert.Equal(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
@@ -98,9 +81,9 @@ public class MenuTests
 		Host.SetKey(KeyCode.Escape, false);
 		Play.Run(1);
 
-		Assert.Null(Find<UIControl>("OptionsMenu"));
+		Assert.Null(Play.Find<UIControl>("OptionsMenu"));
 		Assert.Null(game.MainScreen.PausePopup);
-		Assert.Null(Find<UIControl>("select_button"));
+		Assert.Null(Play.Find<UIControl>("select_button"));
 		Assert.Equal(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
 	}
 
@@ -108,9 +91,9 @@ public class MenuTests
 	public void FrontEndOptionsStepTheGraphicsDetailWithinItsRange()
 	{
 		Play.Boot();
-		Click(Find<UIControl_Button>("frontend_options"));
-		Assert.Null(Find<UIControl>("frontend_campaign"));
-		UIControl_Container detail = Find<UIControl_Container>("OptionButton0");
+		Click(Play.Find<UIControl_Button>("frontend_options"));
+		Assert.Null(Play.Find<UIControl>("frontend_campaign"));
+		UIControl_Container detail = Play.Find<UIControl_Container>("OptionButton0");
 		Click(detail.FindControl<UIControl_Button>("opt_plus_button"));
 		Assert.Equal(GraphicsLOD.HIGH, UserSettings.graphicsLOD);
 		for (int i = 0; i < 3; i++)
@@ -120,8 +103,8 @@ public class MenuTests
 		Assert.Equal(GraphicsLOD.LOW, UserSettings.graphicsLOD);
 		Assert.Equal("LOW", detail.FindControl<UIControl_Label>("Option:value").text);
 
-		Click(Find<UIControl_Button>("opt_back_button"));
-		Assert.NotNull(Find<UIControl>("frontend_campaign"));
+		Click(Play.Find<UIControl_Button>("opt_back_button"));
+		Assert.NotNull(Play.Find<UIControl>("frontend_campaign"));
 	}
 
 	[Fact]
@@ -135,13 +118,13 @@ public class MenuTests
 		Assert.NotNull(game.MainScreen.InventedPopup);
 
 		StartLevel();
-		Click(Find<UIControl_Button>("pause_button"));
+		Click(Play.Find<UIControl_Button>("pause_button"));
 		pause = game.MainScreen.PausePopup;
 		Click(pause.buttons[4]);
-		string log = Logged(() => Click(((SurePopup)pause.NextPopup).buttons[0]));
+		string log = Log(() => Click(((SurePopup)pause.NextPopup).buttons[0]));
 		Assert.Contains("Analytics.LogEvent(Game_Quit", log);
 		Assert.Null(game.CurrentFlowController);
-		Assert.True(Find<UIControl_Button>("frontend_continue").visible);
+		Assert.True(Play.Find<UIControl_Button>("frontend_continue").visible);
 	}
 
 	[Fact]
@@ -153,14 +136,14 @@ public class MenuTests
 		((CampaignController)game.CurrentFlowController).LevelComplete();
 		PauseMenuPopup complete = game.MainScreen.PausePopup;
 		Assert.Equal("Move on to the next level", complete.lines[0]);
-		string log = Logged(() => Click(complete.buttons[0]));
-		Assert.NotNull(Find<UIControl>("beginbutton"));
+		string log = Log(() => Click(complete.buttons[0]));
+		Assert.NotNull(Play.Find<UIControl>("beginbutton"));
 		Assert.False(Adverts.disableAds);
 		Assert.Contains("ChartBoost.ShowAdvert(\"Campaign\")", log);
 
 		// The free build's unlock prompt: More Info, then More Games shows the ad network's more apps.
 		Click(SelectRow(1));
-		log = Logged(() => Click(SelectRow(1)));
+		log = Log(() => Click(SelectRow(1)));
 		Assert.Contains("more apps", log);
 
 		StartLevel();
@@ -213,14 +196,14 @@ public class MenuTests
 	public void MoreGamesOpensTheStudioLinksAndBackReturnsToTheFrontEnd()
 	{
 		Play.Boot();
-		Assert.True(Find<UIControl_Button>("frontend_moregames").visible);
-		Click(Find<UIControl_Button>("frontend_moregames"));
-		string log = Logged(() => Click(Find<UIControl_Button>("mg_rel_button")));
+		Assert.True(Play.Find<UIControl_Button>("frontend_moregames").visible);
+		Click(Play.Find<UIControl_Button>("frontend_moregames"));
+		string log = Log(() => Click(Play.Find<UIControl_Button>("mg_rel_button")));
 		Assert.Contains("OpenURL: https://", log);
 
-		Click(Find<UIControl_Button>("mg_back_button"));
-		Assert.Null(Find<UIControl>("mg_back_button"));
-		Assert.NotNull(Find<UIControl>("frontend_campaign"));
+		Click(Play.Find<UIControl_Button>("mg_back_button"));
+		Assert.Null(Play.Find<UIControl>("mg_back_button"));
+		Assert.NotNull(Play.Find<UIControl>("frontend_campaign"));
 	}
 
 	[Fact]

@@ -43,6 +43,42 @@ static class Play
 		Press(p.x, p.y);
 	}
 
+	public static void Click(Component c)
+	{
+		Click(c.gameObject);
+	}
+
+	// Closes the level's briefing by its continue button.
+	public static void CloseBriefing()
+	{
+		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+	}
+
+	// Row i of a menu list.
+	public static GameObject Row(MenuList list, int i)
+	{
+		return list.GridGameObject.transform.GetChild(i).gameObject;
+	}
+
+	public static T Find<T>(string id) where T : Priralin.UIControl
+	{
+		return game.ui.FindControl<T>(id, true);
+	}
+
+	// Level n past its mission brief, on a profile that has seen the tips (they pause the level).
+	public static CampaignController Level(int n)
+	{
+		Boot();
+		for (int i = 0; i <= CampaignController.NUM_TIPS; i++)
+		{
+			PersistentData.SetInt("TipShown_" + i, 1);
+		}
+		game.The.StartNewCampaign(n);
+		Run(2);
+		game.MainScreen.ButtonClicked(0, null);
+		return (CampaignController)game.CurrentFlowController;
+	}
+
 	// A pointer press and release in the middle of a Priralin UI control (positions from the top-left).
 	public static void Click(Priralin.UIControl control)
 	{

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -22,7 +20,7 @@ public class PopupTests
 	static Relativity.CentralWheelPopup OpenWheel()
 	{
 		StartLevel();
-		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+		Play.CloseBriefing();
 		game.TheCamera.CameraLookAt = home.Position3D;
 		Play.Run(30);
 		Vector3 p = Camera.main.WorldToScreenPoint(home.renderObj.GetGameObject().transform.position);
@@ -30,31 +28,20 @@ public class PopupTests
 		return (Relativity.CentralWheelPopup)game.MainScreen.CentralWheelMenu;
 	}
 
-	static void Click(GameObject button)
+	// The wheel's ship menu, a new ship docked at home.
+	static Popup OpenShips()
 	{
-		Play.Click(button);
-	}
-
-	static void Click(Component button)
-	{
-		Play.Click(button.gameObject);
-	}
-
-	static void Click(Vector3 screenPoint)
-	{
-		Play.Press(screenPoint.x, screenPoint.y);
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		home.PlayerPlanet.AddNewShip();
+		Popup ships = Choose(wheel, 0);
+		Play.Run(2);
+		return ships;
 	}
 
 	static Popup Choose(Relativity.CentralWheelPopup wheel, int button)
 	{
-		Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[button]);
+		Play.Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[button]);
 		return wheel.NextPopup;
-	}
-
-	// Row i of a menu list.
-	static GameObject Row(MenuList list, int i)
-	{
-		return list.GridGameObject.transform.GetChild(i).gameObject;
 	}
 
 	[Fact]
@@ -66,7 +53,7 @@ public class PopupTests
 		Assert.NotEqual(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
 		Assert.NotEqual("", tpc.textScroller.GetText());
 
-		Click(tpc.ButtonsGO[1]);
+		Play.Click(tpc.ButtonsGO[1]);
 		Assert.Null(game.MainScreen.InventedPopup);
 		Assert.Equal(0, game.MainScreen.Flags & RelativityScreen.Flag_Paused);
 	}
@@ -78,27 +65,24 @@ public class PopupTests
 		Assert.NotNull(wheel);
 
 		Assert.IsType<ShipSelectionPopup>(Choose(wheel, 0));
-		Click(((ShipSelectPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Play.Click(((ShipSelectPopupController)wheel.NextPopup.PopupController).backEventHandler);
 		Assert.IsType<Relativity.InventionSelectionPopup>(Choose(wheel, 1));
-		Click(((InventionPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Play.Click(((InventionPopupController)wheel.NextPopup.PopupController).backEventHandler);
 		Assert.IsType<Relativity.BuildSelectionPopup>(Choose(wheel, 2));
-		Click(((BuildPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Play.Click(((BuildPopupController)wheel.NextPopup.PopupController).backEventHandler);
 		Assert.IsType<Relativity.WeaponSelectionPopup>(Choose(wheel, 3));
-		Click(((WeaponsPopupController)wheel.NextPopup.PopupController).backEventHandler);
+		Play.Click(((WeaponsPopupController)wheel.NextPopup.PopupController).backEventHandler);
 
-		Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[4]);
+		Play.Click(((CentralWheelPopupController)wheel.PopupController).buttonGameObjects[4]);
 		Assert.Null(game.MainScreen.CentralWheelMenu);
 	}
 
 	[Fact]
 	public void ShipMenuLaunchesAShipAndShowsItsGauges()
 	{
-		Relativity.CentralWheelPopup wheel = OpenWheel();
-		home.PlayerPlanet.AddNewShip();
-		ShipSelectPopupController ships = (ShipSelectPopupController)Choose(wheel, 0).PopupController;
-		Play.Run(2);
+		ShipSelectPopupController ships = (ShipSelectPopupController)OpenShips().PopupController;
 
-		Click(ships.launchEventHandler);
+		Play.Click(ships.launchEventHandler);
 		Ship ship = game.MainScreen.ControlledShip;
 		Assert.NotNull(ship);
 		Assert.Same(home, ship.DockedWith);
@@ -115,16 +99,13 @@ public class PopupTests
 	[Fact]
 	public void ShipMenuRebuiltWhileARowIsChosenLaunchesTheShipItShows()
 	{
-		Relativity.CentralWheelPopup wheel = OpenWheel();
-		home.PlayerPlanet.AddNewShip();
-		ShipSelectPopupController ships = (ShipSelectPopupController)Choose(wheel, 0).PopupController;
-		Play.Run(2);
-		Click(Row(ships.menuList, 1));
+		ShipSelectPopupController ships = (ShipSelectPopupController)OpenShips().PopupController;
+		Play.Click(Play.Row(ships.menuList, 1));
 		home.PlayerPlanet.AddNewShip();
 		Play.Run(2);
 
 		Assert.Equal(0, ships.currentShipIndex);
-		Click(ships.launchEventHandler);
+		Play.Click(ships.launchEventHandler);
 		Assert.Equal(ships.RightShipNameTitle.text, game.MainScreen.ControlledShip.Name);
 	}
 
@@ -135,14 +116,14 @@ public class PopupTests
 		BuildPopupController build = (BuildPopupController)Choose(wheel, 2).PopupController;
 		Play.Run(2);
 
-		Click(Row(build.menuList, 0));
-		Click(Row(build.menuList, 0));
+		Play.Click(Play.Row(build.menuList, 0));
+		Play.Click(Play.Row(build.menuList, 0));
 		Assert.Equal(1, home.PlayerPlanet.NumBuildQueue);
 
 		Play.Run(2);
-		GameObject queued = Row(build.inventingMenuList, 0).GetComponent<FreemiumButton>().itemButton;
-		Click(queued);
-		Click(queued);
+		GameObject queued = Play.Row(build.inventingMenuList, 0).GetComponent<FreemiumButton>().itemButton;
+		Play.Click(queued);
+		Play.Click(queued);
 		Assert.Equal(0, home.PlayerPlanet.NumBuildQueue);
 	}
 
@@ -153,14 +134,14 @@ public class PopupTests
 		InventionPopupController invent = (InventionPopupController)Choose(wheel, 1).PopupController;
 		Play.Run(2);
 
-		Click(Row(invent.menuList, 0));
-		Click(Row(invent.menuList, 0));
+		Play.Click(Play.Row(invent.menuList, 0));
+		Play.Click(Play.Row(invent.menuList, 0));
 		Assert.Equal(1, game.CurrentFlowController.NumInventionQueue);
 
 		Play.Run(2);
-		GameObject queued = Row(invent.inventingMenulist, 0).GetComponent<FreemiumButton>().itemButton;
-		Click(queued);
-		Click(queued);
+		GameObject queued = Play.Row(invent.inventingMenulist, 0).GetComponent<FreemiumButton>().itemButton;
+		Play.Click(queued);
+		Play.Click(queued);
 		Assert.Equal(0, game.CurrentFlowController.NumInventionQueue);
 	}
 
@@ -172,8 +153,8 @@ public class PopupTests
 		WeaponsPopupController weapons = (WeaponsPopupController)Choose(wheel, 3).PopupController;
 		Play.Run(2);
 
-		Click(Row(weapons.menuList, 0));
-		Click(weapons.buildEventHandler);
+		Play.Click(Play.Row(weapons.menuList, 0));
+		Play.Click(weapons.buildEventHandler);
 		Assert.Equal(Ship.ShipType_Wave, game.MainScreen.ControlledShip.ShipType);
 		Assert.Same(home, game.MainScreen.ControlledShip.DockedWith);
 		Assert.Equal(0, home.PlayerPlanet.NumSpaceTimeWaves);
@@ -182,18 +163,15 @@ public class PopupTests
 	[Fact]
 	public void AutopilotOrderSendsTheShipToAPlanetToSettle()
 	{
-		Relativity.CentralWheelPopup wheel = OpenWheel();
-		home.PlayerPlanet.AddNewShip();
+		Popup ships = OpenShips();
 		Ship ship = home.DockedListHead;
-		Popup ships = Choose(wheel, 0);
-		Play.Run(2);
-		Click(((ShipSelectPopupController)ships.PopupController).autoPilotEventHandler);
+		Play.Click(((ShipSelectPopupController)ships.PopupController).autoPilotEventHandler);
 		AutoPilotPopupController orders = (AutoPilotPopupController)ships.NextPopup.PopupController;
 
 		// The list opens with the best planet chosen; Select gives the order.
-		Click(orders.autoColonise);
+		Play.Click(orders.autoColonise);
 		PlanetSelectionPopupController list = (PlanetSelectionPopupController)ships.NextPopup.NextPopup.PopupController;
-		Click(list.selectButton);
+		Play.Click(list.selectButton);
 
 		Assert.True(ship.OnAutoPilot);
 		Assert.True(ship.TargetPlanet.AsPlanet().OwnerGod < 0);
@@ -204,13 +182,14 @@ public class PopupTests
 	public void PlanetListAndGalaxyMapMoveTheCamera()
 	{
 		StartLevel();
-		Click(((TextPopupController)game.MainScreen.InventedPopup.PopupController).ButtonsGO[1]);
+		Play.CloseBriefing();
 		Play.Run(10);
 
 		// A press on the middle of the small map centres the camera on the middle of the galaxy.
 		GalaxyMapController map = UIRootSingleton.Root.GetComponentsInChildren<GalaxyMapController>()[0];
 		BoxCollider box = map.Background.GetComponent<BoxCollider>();
-		Click(UICamera.mainCamera.WorldToScreenPoint(box.transform.TransformPoint(box.center)));
+		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(box.transform.TransformPoint(box.center));
+		Play.Press(p.x, p.y);
 		Galaxy g = game.TheGalaxy;
 		Vector3 middle = new Vector3(g.TopCorner.x + g.Extents.x, 0, g.TopCorner.y + g.Extents.y);
 		Assert.True((game.TheCamera.CameraLookAt - middle).magnitude < 0.01f);
@@ -220,7 +199,7 @@ public class PopupTests
 		Vector2 start = Camera2D();
 		game.MainScreen.OpenPlanetNavigateMenu();
 		Play.Run(2);
-		Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
+		Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
 		Assert.Null(game.MainScreen.PlanetSelect);
 		Planet chosen = (Planet)game.MainScreen.LookAtObject.Object;
 		Assert.Equal(0, chosen.OwnerGod);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Text;
 using Priralin;
 using UnityEngine;
@@ -23,7 +21,7 @@ public class StartTests
 	public void BootShowsTheFrontEnd()
 	{
 		Play.Boot();
-		Assert.NotNull(game.ui.FindControl<UIControl_Button>("frontend_campaign", true));
+		Assert.NotNull(Play.Find<UIControl_Button>("frontend_campaign"));
 		Assert.Null(game.CurrentFlowController);
 	}
 

@@ -75,7 +75,7 @@ public class TutorialTests
 
 	static void ClickRow(MenuList list)
 	{
-		Play.Click(list.GridGameObject.transform.GetChild(0).gameObject);
+		Play.Click(Play.Row(list, 0));
 		Play.Run(2);
 	}
 
@@ -90,20 +90,20 @@ public class TutorialTests
 		}
 		if (game.MainScreen.CentralWheelMenu == null)
 		{
-			Play.Click(game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
+			Play.Click(Play.Find<UIControl_Button>("plan_sel_button"));
 			Play.Run(2);
-			Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton.gameObject);
+			Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
 			Play.Run(2);
 		}
 		Popup ships = game.MainScreen.CentralWheelMenu.NextPopup ?? Choose(0);
 		ShipSelectPopupController menu = (ShipSelectPopupController)ships.PopupController;
-		Play.Click((attack ? menu.autoPilotEventHandler : menu.launchEventHandler).gameObject);
+		Play.Click(attack ? menu.autoPilotEventHandler : menu.launchEventHandler);
 		Play.Run(2);
 		if (attack)
 		{
-			Play.Click(((AutoPilotPopupController)ships.NextPopup.PopupController).autoAttack.gameObject);
+			Play.Click(((AutoPilotPopupController)ships.NextPopup.PopupController).autoAttack);
 			Play.Run(2);
-			Play.Click(((PlanetSelectionPopupController)ships.NextPopup.NextPopup.PopupController).selectButton.gameObject);
+			Play.Click(((PlanetSelectionPopupController)ships.NextPopup.NextPopup.PopupController).selectButton);
 			Play.Run(2);
 		}
 	}
@@ -152,7 +152,7 @@ public class TutorialTests
 	public void IntroductionPlaysThroughToTheCampaign()
 	{
 		Play.Boot();
-		Play.Click(game.ui.FindControl<UIControl_Button>("frontend_introduction", true));
+		Play.Click(Play.Find<UIControl_Button>("frontend_introduction"));
 		Play.Run(2);
 		ContinueTo(12);
 		Planet home = Field<ObjectLink>("homePlanet").AsPlanet();
@@ -191,9 +191,9 @@ public class TutorialTests
 
 		// The planet list, then its wheel closed.
 		ContinueTo(41);
-		Play.Click(game.ui.FindControl<UIControl_Button>("plan_sel_button", true));
+		Play.Click(Play.Find<UIControl_Button>("plan_sel_button"));
 		Play.Run(2);
-		Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton.gameObject);
+		Play.Click(((PlanetSelectionPopupController)game.MainScreen.PlanetSelect.PopupController).selectButton);
 		Play.Run(200);
 		Assert.Equal(42, Intro.Stage);
 		Choose(4);
@@ -239,7 +239,7 @@ public class TutorialTests
 		Play.Click(game.MainScreen.PausePopup.buttons[0]);
 		Play.Run(2);
 		Assert.Null(game.CurrentFlowController);
-		Assert.NotNull(game.ui.FindControl<UIControl_Button>("beginbutton", true));
+		Assert.NotNull(Play.Find<UIControl_Button>("beginbutton"));
 	}
 
 	[Fact]
@@ -247,7 +247,7 @@ public class TutorialTests
 	{
 		Play.Boot();
 		PersistentData.SetString(game.AUTO_SAVE_KEY, "");
-		Play.Click(game.ui.FindControl<UIControl_Button>("frontend_science", true));
+		Play.Click(Play.Find<UIControl_Button>("frontend_science"));
 		Play.Run(2);
 		int last = 0;
 		while (game.CurrentFlowController != null)
@@ -256,7 +256,7 @@ public class TutorialTests
 			Assert.True(Continue(), "no continue at stage " + last);
 		}
 		Assert.Equal(299, last);
-		Assert.NotNull(game.ui.FindControl<UIControl_Button>("frontend_campaign", true));
+		Assert.NotNull(Play.Find<UIControl_Button>("frontend_campaign"));
 		Assert.False(PersistentData.HasKey(game.AUTO_SAVE_KEY));
 	}
 
@@ -276,7 +276,7 @@ public class TutorialTests
 		Play.Boot();
 		game.The.StartNewCampaign(1);
 		Play.Run(150);
-		Play.Click(Shown().ButtonsGO[1]);
+		Play.CloseBriefing();
 	}
 
 	[Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,15 +5,6 @@ using Xunit;
 // campaign level 1: gravity, settling, burning up, the Squishian, wormholes.
 public class WorldTests
 {
-	static void Level()
-	{
-		Play.Boot();
-		game.The.StartNewCampaign(1);
-		Play.Run(2);
-		// Continue past the mission brief, which holds the level paused.
-		game.MainScreen.ButtonClicked(0, null);
-	}
-
 	// As an autopilot launch does: a new ship from the planet, launched at speed 10.
 	static Ship Launch(Planet from, Vector2 dir)
 	{
@@ -55,7 +44,7 @@ public class WorldTests
 	[Fact]
 	public void GravityPullsALaunchedShipBack()
 	{
-		Level();
+		Play.Level(1);
 		Planet home = game.Gods[0].Planets[0];
 		Vector2 outward = home.Position - HomeStar().Position;
 		outward.Normalize();
@@ -74,7 +63,7 @@ public class WorldTests
 	[Fact]
 	public void AShipSettlesTheFreePlanetItReaches()
 	{
-		Level();
+		Play.Level(1);
 		Planet home = game.Gods[0].Planets[0];
 		Planet free = FreePlanet();
 		free.HabitableLevel = game.Gods[0].TerraformLevel;
@@ -91,7 +80,7 @@ public class WorldTests
 	[Fact]
 	public void AShipThatHitsAStarBurnsUp()
 	{
-		Level();
+		Play.Level(1);
 		Planet home = game.Gods[0].Planets[0];
 		Ship ship = Launch(home, new Vector2(1f, 0f));
 		Approach(ship, HomeStar(), new Vector2(0f, 1f));
@@ -105,7 +94,7 @@ public class WorldTests
 	[Fact]
 	public void TheSquishianBreedsThenSendsAShipThatAttacks()
 	{
-		Level();
+		Play.Level(1);
 		Squishian squishian = (Squishian)game.Gods[God.GOD_ALIEN];
 		squishian.SetNumberAIInfos(1);
 		squishian.TechLevel = 0;
@@ -145,7 +134,7 @@ public class WorldTests
 	[Fact]
 	public void AWormholeCarriesAShipToItsOtherEnd()
 	{
-		Level();
+		Play.Level(1);
 		// Near the black hole, where no star system reaches.
 		Wormhole entry = new Wormhole();
 		entry.OwnerGod = God.GOD_HUMAN;
@@ -177,7 +166,7 @@ public class WorldTests
 	[Fact]
 	public void ALaserShotHitsTheShipInItsPathAndIsUsedUp()
 	{
-		Level();
+		Play.Level(1);
 		Ship ship = Launch(game.Gods[0].Planets[0], new Vector2(1f, 0f));
 		ship.Velocity = new Vector2(0f, 0f);
 		float shield = ship.CurrentShield;
