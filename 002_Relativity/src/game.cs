@@ -183,7 +183,8 @@ public partial class game : MonoBehaviour
 		if (CurrentFlowController != null && currentScreen == MainScreen)
 		{
 			CurrentFlowController.Update(dt);
-			for (int i = 0; i < Gods.Length; i++)
+			// The AI's timers stand still while the level is paused, as the world does.
+			for (int i = 0; i < Gods.Length && (MainScreen.Flags & RelativityScreen.Flag_Paused) == 0; i++)
 			{
 				Gods[i].Update(dt);
 			}
@@ -268,14 +269,15 @@ public partial class game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ends the running level, if any: the world is cleared while its controller is still current,
-	/// since objects report their end to it.
+	/// Ends the running level, if any: the world and its popups are cleared while its controller is
+	/// still current, since objects report their end to it.
 	/// </summary>
 	private void LeaveLevel()
 	{
 		if (CurrentFlowController != null)
 		{
 			Reset();
+			MainScreen.EmptyPopupList();
 			SwitchFlowController(null);
 		}
 	}
@@ -431,10 +433,13 @@ public partial class game : MonoBehaviour
 			TheGalaxy.FixLinks();
 			controller.FixLinks();
 			MainScreen.LoadData(sr);
+			// Saves are taken under the pause menu, which is not rebuilt: the level runs on.
+			MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 
 			AIFileName = sr.ReadLine();
-			// The AI tables are not saved: a campaign reads them again.
-			if (type == FlowController.FlowType_Campaign)
+			// The AI tables are not saved: a campaign reads them again, unless it was saved before
+			// its level was built and builds it afresh.
+			if (type == FlowController.FlowType_Campaign && AIFileName != string.Empty)
 			{
 				((Squishian)Gods[1]).LoadAIInfo(AIFileName);
 			}

@@ -283,4 +283,23 @@ public class LevelTests
 
 		Assert.True(enemy.PlayerPlanet.Population < pop - 1000f);
 	}
+
+	[Fact]
+	public void TheSquishiansAttackTimerStandsStillWhileTheLevelIsPaused()
+	{
+		Play.Level(1);
+		Squishian squishians = (Squishian)game.Gods[God.GOD_ALIEN];
+		Play.Click(Play.Find<Priralin.UIControl_Button>("pause_button"));
+		Play.Run(1);
+		Assert.NotNull(game.MainScreen.PausePopup);
+		float left = squishians.AttackWaveRemaining;
+		Play.Run(600);
+		Assert.Equal(left, squishians.AttackWaveRemaining);
+		Host.SetKey(KeyCode.Escape, true);
+		Play.Run(1);
+		Host.SetKey(KeyCode.Escape, false);
+		Play.Run(60);
+		Assert.Null(game.MainScreen.PausePopup);
+		Assert.True(squishians.AttackWaveRemaining < left - 0.5f);
+	}
 }

@@ -6,10 +6,11 @@ using UnityEngine;
 // presses the pointer.
 static class Play
 {
-	public static void Boot()
+	// A launch in a fresh data folder, or in that of an earlier launch.
+	public static void Boot(string dataPath = null)
 	{
 		Host.Reset();
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
+		Host.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Host.DataPath);
 		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Host.SetScreen(1024, 768);

@@ -55,4 +55,23 @@ public class StartTests
 		Assert.Equal(saved, Galaxy());
 		Assert.Equal(planets, game.Gods[0].NumPlanets);
 	}
+
+	[Fact]
+	public void ContinueFromASaveTakenBeforeTheLevelWasBuiltStartsIt()
+	{
+		Play.Boot();
+		game.The.StartNewCampaign(3);
+		Play.Run(1);
+		Play.Boot(Host.DataPath);
+		string log = Capture.Log(() =>
+		{
+			Play.Click(Play.Find<UIControl_Button>("frontend_continue"));
+			Play.Run(3);
+		});
+		Assert.DoesNotContain("Exception", log);
+		Assert.Contains("Level resumed", log);
+		Assert.Equal(3, game.CurrentFlowController.GetLevel());
+		Assert.True(game.Gods[0].NumPlanets > 0);
+		Assert.NotNull(game.MainScreen.hudRoute);
+	}
 }

@@ -242,6 +242,69 @@ public class TutorialTests
 		Assert.NotNull(Play.Find<UIControl_Button>("beginbutton"));
 	}
 
+	// Escape, Quit and yes: the pause menu saves the level for Continue, then leaves it.
+	static void Quit()
+	{
+		Host.SetKey(KeyCode.Escape, true);
+		Play.Run(1);
+		Host.SetKey(KeyCode.Escape, false);
+		PauseMenuPopup pause = game.MainScreen.PausePopup;
+		Play.Click(pause.buttons[4]);
+		Play.Run(1);
+		Play.Click(((SurePopup)pause.NextPopup).buttons[0]);
+		Play.Run(2);
+	}
+
+	static string Objects()
+	{
+		string ids = "";
+		for (RelativityObject o = game.TheGalaxy.HeavyObjectListHead; o != null; o = o.Next)
+		{
+			ids += o.ObjIndex + " ";
+		}
+		return ids;
+	}
+
+	[Fact]
+	public void ContinueGoesOnWithTheQuitTutorialInTheSameWorld()
+	{
+		Play.Boot();
+		game.The.StartIntroduction();
+		Play.Run(2);
+		ContinueTo(11);
+		string world = Objects();
+		for (int i = 0; i < 2; i++)
+		{
+			Quit();
+			Play.Click(Play.Find<UIControl_Button>("frontend_continue"));
+			Play.Run(2);
+			Assert.Equal(11, Intro.Stage);
+			Assert.True(Pop().PopupController.gameObject.active);
+			float played = Intro.TimePlayed;
+			Play.Run(30);
+			Assert.True(Intro.TimePlayed > played);
+			Assert.Equal(world, Objects());
+		}
+		Assert.True(Continue());
+		Assert.Equal(12, Intro.Stage);
+	}
+
+	[Fact]
+	public void QuittingATutorialLeavesNoPopupOverTheFrontEnd()
+	{
+		Play.Boot();
+		game.The.StartIntroduction();
+		for (int i = 0; i < 600 && Pop() == null; i++)
+		{
+			Play.Run(1);
+		}
+		TextPopup popup = Pop();
+		Quit();
+		Assert.NotNull(Play.Find<UIControl_Button>("frontend_campaign"));
+		Assert.Null(game.MainScreen.PopupListHead);
+		Assert.False(popup.PopupController.gameObject.active);
+	}
+
 	[Fact]
 	public void ScienceTutorialPlaysThroughToTheFrontEnd()
 	{
