@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Capture;
 
-// The menus: pause and end of level, help, options, more games, the sound switch, ads and analytics
+// The menus: pause and end of level, help, options, more games, the sound switch and voices, ads and analytics
 // events, driven by pointer input on their buttons.
 public class MenuTests
 {
@@ -220,5 +220,38 @@ public class MenuTests
 		Assert.Equal("SOUND OFF", text);
 		Play.Run(1);
 		Assert.False(game.SOUND_OFF);
+	}
+
+	// Whether the game's sound manager is playing the named clip.
+	static bool Playing(string clip)
+	{
+		foreach (AudioSource source in SoundManager.The().GetComponents(typeof(AudioSource)))
+		{
+			if (source.isPlaying && source.clip != null && source.clip.name == clip)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	[Fact]
+	public void AVoiceQueuedBehindAnotherPlaysAfterItEnds()
+	{
+		Play.Level(1);
+		SoundManager.The().RequestVoice(SoundManager.VOICE_SETTLED);
+		SoundManager.The().RequestVoice(SoundManager.VOICE_DESTROYED);
+		Play.Run(1);
+		Assert.True(Playing("voice9settled"));
+		Assert.False(Playing("voice8destroyed"));
+
+		Play.Run(30);
+		Assert.False(Playing("voice9settled"));
+		Assert.False(Playing("voice8destroyed"));
+		for (int i = 0; i < 600 && !Playing("voice8destroyed"); i++)
+		{
+			Play.Run(1);
+		}
+		Assert.True(Playing("voice8destroyed"));
 	}
 }

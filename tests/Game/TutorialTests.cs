@@ -312,6 +312,8 @@ public class TutorialTests
 		PersistentData.SetString(game.AUTO_SAVE_KEY, "");
 		Play.Click(Play.Find<UIControl_Button>("frontend_science"));
 		Play.Run(2);
+		// Stages 1 to 3 show their pictures, five seconds each.
+		Play.Run(900);
 		int last = 0;
 		while (game.CurrentFlowController != null)
 		{
