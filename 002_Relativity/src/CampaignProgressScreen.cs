@@ -35,7 +35,7 @@ public class CampaignProgressScreen : GameScreen
 		// Levels completed plus one are open, so the next unplayed level is available.
 		int completed = PersistentData.GetInt("LevelsComplete", 0) + 1;
 		int temp = PersistentData.GetInt("WormholesEntered", 0);
-		if (GameSettings.isFree == true)
+		if (!StoreScreen.HasUnlockedFullGame())
 		{
 			// The free build allows ten levels per wormhole entered: with none entered at most 10,
 			// with two entered at most 30.
@@ -60,7 +60,7 @@ public class CampaignProgressScreen : GameScreen
 		while (game.ui.FindControl<UIControl>("wormhole_" + idx, true) != null)
 		{
 			UIControl_Button tmpBut = game.ui.FindControl<UIControl_Button>("wormhole_" + idx, true);
-			if (GameSettings.isFree == true)
+			if (!StoreScreen.HasUnlockedFullGame())
 			{           tmpBut.enabled = idx <= wormholeLimit; }
 			else { tmpBut.enabled = false; }
 			idx++;

@@ -128,17 +128,23 @@ public class EconomyTests
 		Assert.NotNull(Play.Find<UIControl>("store_root"));
 	}
 
+	// Unlocking lifts the cap of ten levels per wormhole, as in the paid build.
 	[Fact]
 	public void UpsellUnlocksTheFullGameOnce()
 	{
-		OpenCampaign(1);
+		OpenCampaign(10);
 		Assert.False(Play.Find<UIControl_Button>("beginbutton").visible);
+		// More Info, then Unlock.
+		Answer(1);
 		Answer(0);
 		Assert.Equal(1, InAppPurchaseManager.Get().CountPendingTransactions());
 		Play.Run(Granted);
 		Assert.True(StoreScreen.HasUnlockedFullGame());
 		Assert.Equal(1, PersistentData.GetInt("UnlockedFullGame", 0));
+		Assert.Equal("Thank you for unlocking the full game!", Play.Find<UIControl_Label>("SimplePopupText").text);
 		CloseMessages();
+		Assert.True(Play.Find<UIControl_ToggleButton>("level_11").enabled);
+		Assert.False(Play.Find<UIControl_Button>("wormhole_1").enabled);
 
 		game.The.OpenCampaignProgress();
 		Play.Run(2);
