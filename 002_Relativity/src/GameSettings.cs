@@ -164,6 +164,14 @@ public class GameSettings
         }
     }	
 
+    public static AppStore appStore
+    {
+        get
+        {
+            return (AppStore)System.Enum.Parse(typeof(AppStore), fileContents.GetString("app_store", "None"));
+        }
+    }
+
     public static bool allowMoreGamesButton
     {
         get

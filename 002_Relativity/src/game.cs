@@ -119,7 +119,7 @@ public partial class game : MonoBehaviour
 		The = this;
 
 		// Touching GameSettings reads its config layers; the services and the economy read them.
-		Middleware.Init(GameSettings.fileContents, AppStore.None);
+		Middleware.Init(GameSettings.fileContents, GameSettings.appStore);
 		FinanceSettings.Load();
 
 		UISystem.RegisterConfig("Settings/UIBase");

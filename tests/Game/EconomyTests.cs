@@ -194,8 +194,6 @@ public class EconomyTests
 	{
 		Facebook.newFriendsRecommendedDelegate = null;
 		Play.Boot();
-		Middleware.Init(GameSettings.fileContents, AppStore.FaceBook);
-		FinanceSettings.fileContents.dictionary["store_e_per_3fb_friends"] = "25";
 		game.The.OpenStore();
 		Play.Run(2);
 		Click("facebook_button");
