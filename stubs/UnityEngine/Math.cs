@@ -350,8 +350,9 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		// Seeded, so that a run from the same input is the same run; Host.Reset re-seeds.
-		static System.Random rng = new System.Random(0);
+		// Seeded afresh on each launch, as Unity does; Host.Reset re-seeds with 0, so that a test from the
+		// same input is the same run.
+		static System.Random rng = new System.Random();
 
 		internal static void Reset() { rng = new System.Random(0); }
 

@@ -214,6 +214,28 @@ public class EconomyTests
 		CloseMessages();
 	}
 
+	// Each launch of the program draws other random numbers: the same invites from a fresh profile
+	// emulate other friend selections.
+	[Fact]
+	public void EachLaunchEmulatesOtherInvitedFriends()
+	{
+		// The store, Invite (opens the session), then Invite eight times.
+		string input = "10 move 512 276\n11 press\n12 release\n20 move 916 589\n";
+		for (int f = 40; f < 490; f += 50)
+		{
+			input += f + " press\n" + (f + 1) + " release\n";
+		}
+		string[] first = Emulated(Play.Launch(500, input)), second = Emulated(Play.Launch(500, input));
+		Assert.Equal(8, first.Length);
+		Assert.Equal(8, second.Length);
+		Assert.NotEqual(first, second);
+	}
+
+	static string[] Emulated(string log)
+	{
+		return System.Array.FindAll(log.Split('\n'), line => line.StartsWith("Emulating"));
+	}
+
 	[Fact]
 	public void BuildIsFinishedNowForEinsteinium()
 	{

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 
@@ -18,6 +19,22 @@ static class Play
 		game.GeneralRandom = new System.Random(1);
 		new GameObject("game").AddComponent<game>();
 		Run(2);
+	}
+
+	// Launches the program itself (the Unity-player stand-in) on a fresh profile for the given frames
+	// of an input script; returns its log (Debug.Log).
+	public static string Launch(int frames, string input)
+	{
+		string script = Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
+		File.WriteAllText(script + ".txt", input);
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--frames", "" + frames, "--input", script + ".txt", "--data", script });
+		start.RedirectStandardOutput = true;
+		using (Process player = Process.Start(start))
+		{
+			string log = player.StandardOutput.ReadToEnd();
+			player.WaitForExit();
+			return log;
+		}
 	}
 
 	public static void Run(int frames)
