@@ -29,10 +29,20 @@ public class FacebookPlugin_Editor : Priralin.FacebookPlugin {
 	}
 	public void ShareImage(string imagePath, string message, string url) {
 		Debug.Log("ShareImage("+imagePath+", "+message+", "+url+")");
+		Answer("Priralin.Facebook.ImageSharingComplete", "Native_Dialog_Success");
 	}
 
 	public void ReauthorizeWithPublishPermissions(string permissions) {
 		Debug.Log("ReauthorizeWithPublishPermissions("+permissions+")");
+		Answer("Priralin.Facebook.ReauthorizeWithPublishPermissionsSucceeded", permissions);
+	}
+
+	// emulate the native answer: the permission is granted, the image is posted
+	static void Answer(string command, string argument) {
+		MessagingPlugin_Editor messagingPlugin = Messaging.plugin as MessagingPlugin_Editor;
+		if (messagingPlugin != null) {
+			messagingPlugin.AddMessage(command, argument);
+		}
 	}
 
 	public void SendRequest(string message, string friendList) {
