@@ -419,14 +419,14 @@ public class BuildPopupController : PopupController
 				game.Log("Einsteinium_Spent");
 				
 				SoundManager.The().PlaySFX(SoundManager.SFX_USED_E);
+				
+				popup.FillList();
+				TextScroller.SetText(startupText);
 			}
 			else
 			{
 				game.MainScreen.ShowBuyPopup();
 			}
-			
-			popup.FillList();
-			TextScroller.SetText(startupText);
 		}
 	}
 

@@ -273,7 +273,8 @@ public class EconomyTests
 
 		FreemiumButton row = QueueFirst(2);
 		game.ownedEinsteinium = 0;
-		Play.Click(row.itemFinishNowButton);
+		Assert.DoesNotContain("Exception", Capture.Log(() => Play.Click(row.itemFinishNowButton)));
+		Assert.IsType<BuyEinsteiniumPopup>(game.MainScreen.newPopup);
 		Assert.Equal(1, home.PlayerPlanet.NumBuildQueue);
 		FlowController level = game.CurrentFlowController;
 		Answer(0);
