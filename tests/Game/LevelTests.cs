@@ -295,9 +295,7 @@ public class LevelTests
 		float left = squishians.AttackWaveRemaining;
 		Play.Run(600);
 		Assert.Equal(left, squishians.AttackWaveRemaining);
-		Host.SetKey(KeyCode.Escape, true);
-		Play.Run(1);
-		Host.SetKey(KeyCode.Escape, false);
+		Play.Escape();
 		Play.Run(60);
 		Assert.Null(game.MainScreen.PausePopup);
 		Assert.True(squishians.AttackWaveRemaining < left - 0.5f);

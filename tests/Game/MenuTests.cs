@@ -76,9 +76,7 @@ public class MenuTests
 	{
 		PauseMenuPopup pause = Pause();
 		Click(pause.buttons[3]);
-		Host.SetKey(KeyCode.Escape, true);
-		Play.Run(1);
-		Host.SetKey(KeyCode.Escape, false);
+		Play.Escape();
 		Play.Run(1);
 
 		Assert.Null(Play.Find<UIControl>("OptionsMenu"));

@@ -11,7 +11,7 @@ static class Play
 	public static void Boot(string dataPath = null)
 	{
 		Host.Reset();
-		Host.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
+		Host.DataPath = dataPath ?? FreshPath();
 		Directory.CreateDirectory(Host.DataPath);
 		Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		Host.SetScreen(1024, 768);
@@ -25,7 +25,7 @@ static class Play
 	// of an input script; returns its log (Debug.Log).
 	public static string Launch(int frames, string input)
 	{
-		string script = Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
+		string script = FreshPath();
 		File.WriteAllText(script + ".txt", input);
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--frames", "" + frames, "--input", script + ".txt", "--data", script });
 		start.RedirectStandardOutput = true;
@@ -35,6 +35,11 @@ static class Play
 			player.WaitForExit();
 			return log;
 		}
+	}
+
+	static string FreshPath()
+	{
+		return Path.Combine(Path.GetTempPath(), "relativity-tests-" + Guid.NewGuid().ToString("N"));
 	}
 
 	public static void Run(int frames)
@@ -52,6 +57,14 @@ static class Play
 		Run(1);
 		Host.SetMouseButton(0, false);
 		Run(1);
+	}
+
+	// Escape pressed for one frame and let go.
+	public static void Escape()
+	{
+		Host.SetKey(KeyCode.Escape, true);
+		Run(1);
+		Host.SetKey(KeyCode.Escape, false);
 	}
 
 	// A pointer press and release on an NGUI button, through the UI camera.

@@ -245,9 +245,7 @@ public class TutorialTests
 	// Escape, Quit and yes: the pause menu saves the level for Continue, then leaves it.
 	static void Quit()
 	{
-		Host.SetKey(KeyCode.Escape, true);
-		Play.Run(1);
-		Host.SetKey(KeyCode.Escape, false);
+		Play.Escape();
 		PauseMenuPopup pause = game.MainScreen.PausePopup;
 		Play.Click(pause.buttons[4]);
 		Play.Run(1);
