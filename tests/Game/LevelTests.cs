@@ -285,6 +285,30 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AWormholeDeviceAndTheWormholeItLaysShowTheirViews()
+	{
+		Play.Level(2);
+		Planet home = game.Gods[0].Planets[0];
+		Ship device = new Ship();
+		device.ShipType = Ship.ShipType_Wormhole;
+		device.LoadRelativityContent();
+		home.AddDockedShip(device);
+
+		string log = Capture.Log(() =>
+		{
+			game.MainScreen.LaunchShip(device);
+			device.PassThumbStick(1f, 0f, false, 0.02f);
+			Play.Run(60);
+			device.PassButtonPress(0, 0f);
+			Play.Run(60);
+		});
+
+		Assert.NotNull(device.renderObj.gameObject.GetComponent<WormholeDeviceBehaviour>());
+		Assert.DoesNotContain("Exception", log);
+		Assert.DoesNotContain("Error loading prefab", log);
+	}
+
+	[Fact]
 	public void TheSquishiansAttackTimerStandsStillWhileTheLevelIsPaused()
 	{
 		Play.Level(1);
