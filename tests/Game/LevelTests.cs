@@ -41,6 +41,17 @@ public class LevelTests
 		return s;
 	}
 
+	// A weapon ship of the given type docked at a planet, as the weapons menu makes one
+	// (WeaponSelectionPopup.PassButtonPress) before it launches it.
+	static Ship Docked(int shipType, Planet at)
+	{
+		Ship s = new Ship();
+		s.ShipType = shipType;
+		s.LoadRelativityContent();
+		at.AddDockedShip(s);
+		return s;
+	}
+
 	[Fact]
 	public void OwningTheLevelsPlanetsWinsItWithReward()
 	{
@@ -271,10 +282,7 @@ public class LevelTests
 		float pop = enemy.PlayerPlanet.Population;
 
 		// As the weapons menu launches it, then steered at the enemy.
-		Ship wave = new Ship();
-		wave.ShipType = Ship.ShipType_Wave;
-		wave.LoadRelativityContent();
-		from.AddDockedShip(wave);
+		Ship wave = Docked(Ship.ShipType_Wave, from);
 		game.MainScreen.LaunchShip(wave);
 		Vector2 dir = enemy.Position - from.Position;
 		dir.Normalize();
@@ -289,10 +297,7 @@ public class LevelTests
 	{
 		Play.Level(2);
 		Planet home = game.Gods[0].Planets[0];
-		Ship device = new Ship();
-		device.ShipType = Ship.ShipType_Wormhole;
-		device.LoadRelativityContent();
-		home.AddDockedShip(device);
+		Ship device = Docked(Ship.ShipType_Wormhole, home);
 
 		string log = Capture.Log(() =>
 		{
