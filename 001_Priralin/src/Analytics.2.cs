@@ -95,7 +95,7 @@ public class Analytics
 		}
 
 		string userId = GetUserId();
-		// The id is made only once per install and reused from PersistentData afterwards.
+		// The id is made only once per install; later sessions hand the stored one to the backend.
 		if(userId == null)
 		{
 			// determine a unique user id for this user
@@ -110,6 +110,10 @@ public class Analytics
 			UnityEngine.Debug.Log(newUserId);
 			// Called before analytics.Init, so the backend receives the user id before its key.
 			Analytics.SetUserId(newUserId);
+		}
+		else
+		{
+			analytics.SetUserId(userId);
 		}
 
 		analytics.Init(apiKey);

@@ -83,7 +83,7 @@ public class FacebookPlugin_Editor : Priralin.FacebookPlugin {
 				Debug.Log("Emulating four new users");
 				string requestsString = "fbconnect://success?request=135059623328608";
 				for (int i = 0; i < 4; i++) {
-					requestsString += "&to%5B0%5D=" + UnityEngine.Random.Range(int.MaxValue/2, int.MaxValue);
+					requestsString += "&to%5B" + i + "%5D=" + UnityEngine.Random.Range(int.MaxValue/2, int.MaxValue);
 				}
 				messagingPlugin.AddMessage(command, requestsString);
 				break;

@@ -167,6 +167,7 @@ public class CameraPan : MonoBehaviour
 		{
 			delta = Vector2.zero;
 			wasDragging = false;
+			Priralin.Profiler.EndSection();
 			return;
 		}
  

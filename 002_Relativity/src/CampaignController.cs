@@ -348,8 +348,8 @@ public class CampaignController : FlowController
     public override string GetSaveInfo()
     {
         string info = "Level " + level;
-        // A space is added for levels below 9 to help line up the time column.
-        if (level < 9) { info += " "; };
+        // A space is added for one-digit levels to help line up the time column.
+        if (level < 10) { info += " "; };
         info += "                  Time Played: " + HelperFunctions.TimeToString(timePlayed);
         return info;
     }

@@ -209,8 +209,7 @@ public class GameSettings
         fileContents = Priralin.ConfigFileParser.ParseString(masterInfo, fileContents);
 
         float yPos = fileContents.GetFloat("camera_position_y", 27.0f);
-        // Both coordinates read the same key, so z always equals y.
-        float zPos = fileContents.GetFloat("camera_position_y", 27.0f);
+        float zPos = fileContents.GetFloat("camera_position_z", 27.0f);
         shipCameraOffset = fileContents.GetFloat("ship_camera_offset", 30.0f);
         difficultyMod = fileContents.GetFloat("difficultly_modifier", 1.0f);
 

@@ -380,7 +380,7 @@ public class IntroductionController : FlowController
 			}
 		}
 	
-	if (stage == 61)
+	if (stage == 61 && game.MainScreen.InventedPopup == null)
 	{
 		SoundManager.The().ResumeCommentry();
 	}
@@ -591,9 +591,7 @@ public class IntroductionController : FlowController
 		{
 			Ship ss = new Ship();
 	    	X =-game.TheGalaxy.Extents.x + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.x;
-			// The Y range is computed from Extents.x, not Extents.y, as written. Same in the
-			// target positions below.
-			Y = -game.TheGalaxy.Extents.x + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.y;
+			Y = -game.TheGalaxy.Extents.y + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.y;
 
 			ss.Position = new Vector2(X, Y);
 		    float speed = 4.0f;
@@ -633,7 +631,7 @@ public class IntroductionController : FlowController
 			
 			spaceJunk[i] = new ObjectLink(ss);
 			X = -game.TheGalaxy.Extents.x + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.x;
-			Y = -game.TheGalaxy.Extents.x + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.y;
+			Y = -game.TheGalaxy.Extents.y + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.y;
 			ss.TargetPos = new Vector2(X, Y);
 		}
 		else
@@ -648,7 +646,7 @@ public class IntroductionController : FlowController
 			if (distance < 50.0f)
 			{
 			X = -game.TheGalaxy.Extents.x + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.x;
-			Y = -game.TheGalaxy.Extents.x + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.y;
+			Y = -game.TheGalaxy.Extents.y + (float)game.GeneralRandom.NextDouble() * 2.0f * game.TheGalaxy.Extents.y;
 			ss.TargetPos = new Vector2(X, Y);
 			}
 			
@@ -1659,8 +1657,8 @@ public class IntroductionController : FlowController
 			completeTimer = 0.0f;
 			CameraPan.singleton.forceTarget = 1.4f;
 			CameraPan.singleton.forceMaxSpeed = 0.03f;
-			// Stage 61 pauses the narration; Update resumes it every frame while the stage is
-			// still 61.
+			// Stage 61 pauses the narration while the build popup is shown; Update resumes it
+			// once the popup is closed.
 			break;
 		case 62:
 			pop = new TextPopup();

@@ -1787,7 +1787,7 @@ public void UpdateHUD()
 					galaxyMap.PopupController.BroadcastMessage("Update", SendMessageOptions.DontRequireReceiver);
 				}
 				
-				if(!galaxyMap.addedToScene)
+				if(galaxyMap.addedToScene)
 				{
 					galaxyMap.SetActive(true);
 					if(ControlledShip != null)

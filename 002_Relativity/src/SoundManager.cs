@@ -658,6 +658,9 @@ public class SoundManager : MonoBehaviour
 
         if (game.SOUND_OFF)
 		{
+            // The battle and booster loops still stop here when sound is switched off.
+            UpdateBattleNoise();
+            UpdateBoosterSound();
             return;
 		}
 
@@ -682,7 +685,7 @@ public class SoundManager : MonoBehaviour
 	private void UpdateBoosterSound()
 	{
 		Ship controlledShip = null;
-		if ((game.MainScreen != null) && ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) == 0))
+		if (!game.SOUND_OFF && (game.MainScreen != null) && ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) == 0))
 		{
 			controlledShip = game.MainScreen.ControlledShip;
 		}
@@ -697,8 +700,8 @@ public class SoundManager : MonoBehaviour
 		}
 
 		// Only the controlled ship's current booster sound is kept playing. The other two booster
-		// sounds are stopped every frame, and all three stop when the game is paused or there is
-		// no ship.
+		// sounds are stopped every frame, and all three stop when the game is paused, sound is off
+		// or there is no ship.
 		if ((activeBoosterSound != -1) && !SoundManager.The().IsPlayingSFX(activeBoosterSound))
 		{
 			SoundManager.The().PlaySFX(activeBoosterSound);
@@ -759,13 +762,13 @@ public class SoundManager : MonoBehaviour
 				playingBattle.clip = SelectSoundClip(SFX_BATTLE);
 				playingBattle.loop = true;
 				playingBattle.Play();
-				// On the first frame the sfx slider sets the volume. Later frames use distance
-				// alone, without the slider.
+				// On the first frame the sfx slider sets the volume. Later frames scale it by
+				// distance as well.
 				playingBattle.volume = vol*VOL_REDUCE_TARGET;
 			}
 			else
 			{
-				playingBattle.volume = VOL_REDUCE_TARGET * battleVolume;
+				playingBattle.volume = VOL_REDUCE_TARGET * battleVolume * UserSettings.sfxVolume / 10f;
 			}
 		}
 		else if (playingBattle.isPlaying)

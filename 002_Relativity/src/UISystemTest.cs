@@ -45,6 +45,8 @@ public class UISystemTest : MonoBehaviour {
 		ui = new UI();
 		ui.Add(UISystem.CreateControl<UIControl>("rootDrawCall"), true, -1);
 		ui.FindControl<UIControl_Container>("rootDrawCall", true).Add(UISystem.CreateControl<UIControl>("clippingTest"), true, -1);
+		planetProgress = CreatePlanetProgress();
+		ui.Add(planetProgress, true, -1);
 	}
 	
 	void Update() {

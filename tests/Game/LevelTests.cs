@@ -215,6 +215,22 @@ public class LevelTests
 		Assert.True(home.PlayerPlanet.TemporaryHappiness < happiness - 70f);
 		Assert.Equal(2, home.CountDockedShips());
 
+		// The battle loop plays at the sfx volume set in the options, and stops when sound is switched off.
+		// The player looks at the battle.
+		game.TheCamera.CameraLookAt = new Vector3(home.Position.x, 0f, home.Position.y + 15f);
+		Play.Run(1);
+		AudioSource battle = MenuTests.Playing("battleonplanet");
+		Assert.NotNull(battle);
+		UserSettings.sfxVolume = 0;
+		Play.Run(1);
+		Assert.Equal(0f, battle.volume);
+		UserSettings.sfxVolume = 10;
+		string text;
+		SoundManager.DebugMenuOptionSoundOff(out text, true);
+		Play.Run(1);
+		Assert.Null(MenuTests.Playing("battleonplanet"));
+		SoundManager.DebugMenuOptionSoundOff(out text, true);
+
 		float pop = 0f;
 		for (int i = 0; i < 60 * 20 && home.CountDockedShips() > 0; i++)
 		{

@@ -220,17 +220,17 @@ public class MenuTests
 		Assert.False(game.SOUND_OFF);
 	}
 
-	// Whether the game's sound manager is playing the named clip.
-	static bool Playing(string clip)
+	// The game's sound source playing the named clip, or null.
+	internal static AudioSource Playing(string clip)
 	{
 		foreach (AudioSource source in SoundManager.The().GetComponents(typeof(AudioSource)))
 		{
 			if (source.isPlaying && source.clip != null && source.clip.name == clip)
 			{
-				return true;
+				return source;
 			}
 		}
-		return false;
+		return null;
 	}
 
 	[Fact]
@@ -240,16 +240,16 @@ public class MenuTests
 		SoundManager.The().RequestVoice(SoundManager.VOICE_SETTLED);
 		SoundManager.The().RequestVoice(SoundManager.VOICE_DESTROYED);
 		Play.Run(1);
-		Assert.True(Playing("voice9settled"));
-		Assert.False(Playing("voice8destroyed"));
+		Assert.NotNull(Playing("voice9settled"));
+		Assert.Null(Playing("voice8destroyed"));
 
 		Play.Run(30);
-		Assert.False(Playing("voice9settled"));
-		Assert.False(Playing("voice8destroyed"));
-		for (int i = 0; i < 600 && !Playing("voice8destroyed"); i++)
+		Assert.Null(Playing("voice9settled"));
+		Assert.Null(Playing("voice8destroyed"));
+		for (int i = 0; i < 600 && Playing("voice8destroyed") == null; i++)
 		{
 			Play.Run(1);
 		}
-		Assert.True(Playing("voice8destroyed"));
+		Assert.NotNull(Playing("voice8destroyed"));
 	}
 }

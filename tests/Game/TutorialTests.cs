@@ -315,6 +315,15 @@ public class TutorialTests
 		int last = 0;
 		while (game.CurrentFlowController != null)
 		{
+			if (last != 16 && ((ScienceController)game.CurrentFlowController).Stage == 16)
+			{
+				// Continue after quitting at the time bombs goes on with the bombs of the save alone.
+				string world = Objects();
+				Quit();
+				Play.Click(Play.Find<UIControl_Button>("frontend_continue"));
+				Play.Run(2);
+				Assert.Equal(world, Objects());
+			}
 			last = ((ScienceController)game.CurrentFlowController).Stage;
 			Assert.True(Continue(), "no continue at stage " + last);
 		}

@@ -1195,48 +1195,52 @@ namespace assets.script.levels.tutoriallevels
 
                     Star starL = starLink.AsStar();
 
-                    for (i = 0; i < 4; i++)
+                    // Skipped after a load because the saved galaxy already holds the bombs.
+                    if (!bLoadedStage)
                     {
-                        Ship newBomb = new Ship();
-                        newBomb.TextureName = "ships/bomb1";
-                        newBomb.LoadRelativityContent();
-
-                        newBomb.ShipType = 2;
-
-                        newBomb.EnginePower = 100.0f;
-
-                        newBomb.FuelCapacity = 100000.0f;
-                        newBomb.Fuel = 100000.0f;
-                        newBomb.TimeSpan = 13;
-                        // Staggered timers: 6, 7.5, 9 and 10.5 for bombs 0 to 3.
-                        newBomb.TimeRemaining = 6 + 1.5f * i;
-                        newBomb.Name = "Space/Time Bomb!";
-                        newBomb.LifespanLevel = 0;
-
-                        newBomb.OnAutoPilot = true;
-
-                        // Bombs sit 80 units from the star on +x, -x, -y and +y, and target their
-                        // own start point so they hold position.
-                        Vector2 newPos2 = new Vector2(80.0f, 0.0f);
-                        if (i == 1) 
+                        for (i = 0; i < 4; i++)
                         {
-                            newPos2 = new Vector2(-80.0f, 0.0f);
-                        }
-                        else if (i == 2)
-                        {
-                            newPos2 = new Vector2(0.0f, -80.0f);
-                        }
-                        else if (i == 3)
-                        {
-                            newPos2 = new Vector2(0.0f, 80.0f);
-                        }
+                            Ship newBomb = new Ship();
+                            newBomb.TextureName = "ships/bomb1";
+                            newBomb.LoadRelativityContent();
 
-                        newBomb.Position = starL.Position + newPos2;
-                        newBomb.TargetPos = starL.Position + newPos2;
+                            newBomb.ShipType = 2;
 
-                        newBomb.OwnerGod = 0;
-                        game.TheGalaxy.AddHeavyObject(newBomb);
+                            newBomb.EnginePower = 100.0f;
 
+                            newBomb.FuelCapacity = 100000.0f;
+                            newBomb.Fuel = 100000.0f;
+                            newBomb.TimeSpan = 13;
+                            // Staggered timers: 6, 7.5, 9 and 10.5 for bombs 0 to 3.
+                            newBomb.TimeRemaining = 6 + 1.5f * i;
+                            newBomb.Name = "Space/Time Bomb!";
+                            newBomb.LifespanLevel = 0;
+
+                            newBomb.OnAutoPilot = true;
+
+                            // Bombs sit 80 units from the star on +x, -x, -y and +y, and target their
+                            // own start point so they hold position.
+                            Vector2 newPos2 = new Vector2(80.0f, 0.0f);
+                            if (i == 1) 
+                            {
+                                newPos2 = new Vector2(-80.0f, 0.0f);
+                            }
+                            else if (i == 2)
+                            {
+                                newPos2 = new Vector2(0.0f, -80.0f);
+                            }
+                            else if (i == 3)
+                            {
+                                newPos2 = new Vector2(0.0f, 80.0f);
+                            }
+
+                            newBomb.Position = starL.Position + newPos2;
+                            newBomb.TargetPos = starL.Position + newPos2;
+
+                            newBomb.OwnerGod = 0;
+                            game.TheGalaxy.AddHeavyObject(newBomb);
+
+                        }
                     }
 
                     game.MainScreen.CameraPullObject = new ObjectLink(starL);
