@@ -810,6 +810,7 @@ public class FlowController : Messenger {
 				}
 
 				numInventionQueue--;
+				inventionFlags[idx] &= ~InventionFlags_Queued;
 				inventionFlags[idx] |= InventionFlags_Invented;
 				
 				game.CurrentFlowController.InventionInvented (idx);

@@ -139,8 +139,8 @@ public class Planet : RelativityObject
 			dockedListHead.Destroy(false);
 			RemoveDockedShip(dockedListHead);
 		}
-		// This clears only the first queued attacker, not the whole attack list.
-		if(attackListHead != null)
+		// Every queued attacker goes with the planet, unlinked the same way.
+		while(attackListHead != null)
 		{
 			attackListHead.Destroy(false);
 			RemoveAttackShip(attackListHead);
@@ -225,7 +225,7 @@ public class Planet : RelativityObject
 			c = new Color(MAX_ROTATE_SPEED, MAX_ROTATE_SPEED, 0.5f, 0.3f);
 		if(mapFlashTimer > 0.0f)
 		{
-			if(c.r > 200f)
+			if(c.r > 200f / 255f)
 			{
 				c *= 0.5f;
 			}
@@ -684,14 +684,15 @@ public class Planet : RelativityObject
 	}
 
 	/// <summary>
-	/// The angle is wrapped to at most PI. With negative speeds it can fall below -PI unbounded,
-	/// which Cos and Sin tolerate.
+	/// The angle is wrapped to within -PI to PI whichever way the planet turns.
 	/// </summary>
 	public void UpdateRotation(float time)
     {
 		rotationAngle += rotationSpeed * time;
 		while(rotationAngle > Mathf.PI)
 			rotationAngle -= 2 * Mathf.PI;
+		while(rotationAngle < -Mathf.PI)
+			rotationAngle += 2 * Mathf.PI;
 		float c = Mathf.Cos(rotationAngle);
 		float s = Mathf.Sin(rotationAngle);
 		ForwardsDirection = new Vector2(c, s);
@@ -834,7 +835,7 @@ public class Planet : RelativityObject
 				// a scale of about 0.707.
 				float diamCurrent = 2.0f * Mathf.Sqrt(Radius * Radius / 2.0f);
 				float scale = diamCurrent / 10.0f;
-				thisObj.transform.localScale.Set(scale, scale, scale);
+				thisObj.transform.localScale = new Vector3(scale, scale, scale);
 			}
 		}
 

@@ -779,9 +779,6 @@ public class PlayerPlanet
 			ship.LifespanLevel = LifespanLevel;
 		}
 		
-		if (res)
-			ship.CreateInfoString ();
-		
 		// Ships with a nonzero type are kept at engines and shields 1 and lasers of at most 1,
 		// overriding the planet levels.
 		if (ship.ShipType != 0) {
@@ -792,6 +789,9 @@ public class PlayerPlanet
 				ship.LasersLevel = 1;
 			}
 		}
+		
+		if (res)
+			ship.CreateInfoString ();
 	}
 	
 	public Ship AddNewShip ()
@@ -944,6 +944,7 @@ public class PlayerPlanet
 				
 				numBuildQueue--;
 				
+				buildFlags [buildIdx] &= ~BuildFlags_Queued;
 				buildFlags [buildIdx] |= BuildFlags_Built;
 				buildWorkDone [buildIdx] = 0.0f;
 

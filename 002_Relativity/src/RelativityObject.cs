@@ -859,7 +859,7 @@ public abstract partial class RelativityObject
 					
 						if (!worm.IsEnd)
 						{
-							obj.InCheckRadius(this, distance);
+							InCheckRadius(obj, distance);
 						}
 					}
 					else
@@ -879,8 +879,10 @@ public abstract partial class RelativityObject
 			if (distance > linearRadius)
 			{
 				// In the outer band, height falls linearly to zero at maxRadius and no
-				// acceleration is added, so gradVec keeps the value from the last inner-band pair.
+				// acceleration is added.
 				float ratio = 1.0f / linearRadius;
+
+				gradVec = new Vector2(0.0f, 0.0f);
 				
 				calcHeight = -ratio * (maxRadius - distance) / (maxRadius - linearRadius);
 			}
@@ -1170,10 +1172,10 @@ public abstract partial class RelativityObject
 			
 			float workerComponent = accel.magnitude / 40.0f;
 
-			// At or above the cap the gamma formula would take the square root of a negative
-			// number, so gamma is left as it was and acceleration is applied only when it lowers
-			// the speed.
-			if (workerComponent > 1.0f)
+			// At or above the cap the gamma formula would divide by zero or take the square root
+			// of a negative number, so gamma is left as it was and acceleration is applied only
+			// when it lowers the speed.
+			if (workerComponent >= 1.0f)
 			{
 				if (accel.magnitude < velocity.magnitude)
 				{

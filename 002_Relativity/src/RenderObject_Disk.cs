@@ -86,6 +86,8 @@ public class RenderObject_Disk : RenderObject
 	public override void StopRendering()
 	{
 		base.StopRendering ();
+		GameObject.Destroy(m_Mesh);
+		GameObject.Destroy(m_Material);
 		m_Mesh = null;
 		m_Material = null;
 	}
@@ -113,7 +115,7 @@ public class RenderObject_Disk : RenderObject
 		
 		gameObject.transform.up = up;
 		gameObject.transform.right = right;
-		gameObject.transform.forward = forward;
+		gameObject.transform.LookAt(gameObject.transform.position + forward, up);
 		gameObject.transform.position = objectPos;
 		
 		// lastScale starts at -1 so the first Update always sets the scale.

@@ -59,7 +59,7 @@ public class RenderObject_Flag : RenderObject_LoadedMesh
 		
 		gameObject.transform.up = up;
 		gameObject.transform.right = right;
-		gameObject.transform.forward = forward;
+		gameObject.transform.LookAt(gameObject.transform.position + forward, up);
 		gameObject.transform.position = objectPos;
 		
 		if (lastScale != relativityObject.Radius)

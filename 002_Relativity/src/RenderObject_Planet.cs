@@ -142,6 +142,8 @@ public class RenderObject_Planet : RenderObject_Sphere
 	public override void Update()
 	{
 		base.Update();
+		if (gameObject == null)
+			return;
 		// The base update moves gameObject first, so the atmosphere and collider follow its
 		// current position.
 		UpdateAtmosphere();

@@ -2383,8 +2383,7 @@ public class Ship : RelativityObject
 
 
 				backBoosterTimer = BOOSTER_DESTROY_DELAY;
-				
-				
+				bCreateParticles = true;
 			}
 		}
 		else if ( dot > 0.1f )							// In our opposite direction
@@ -2511,7 +2510,7 @@ public class Ship : RelativityObject
 		
 		
 		// Get the amount of fuel we'd use
-		float amount = dir.magnitude * correctedElapsed * 5f;
+		float amount = dir.magnitude * correctedElapsed * fuelConsumptionPerSec;
 		
 		// The input is scaled by 1/(60·gamma) and later by enginePower. For example, with gamma 1,
 		// full stick and enginePower 150, this adds 2.5 to externalAccel in one call.

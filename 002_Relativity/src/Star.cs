@@ -90,11 +90,14 @@ using UnityEngine;
 			rotationAngle += rotationSpeed * time;
 			
 			
-			// This only wraps the upper end, so a negative speed lets the angle grow without bound
-			// below -PI; Cos and Sin still give the right direction.
+			// The angle is kept within -PI to PI whichever way the star turns.
 			while(rotationAngle > Mathf.PI)
 			{
 				rotationAngle -= 2*Mathf.PI;
+			}
+			while(rotationAngle < -Mathf.PI)
+			{
+				rotationAngle += 2*Mathf.PI;
 			}
 			
 			

@@ -248,6 +248,23 @@ public class EconomyTests
 		Assert.Equal(49, game.ownedEinsteinium);
 	}
 
+	// Left to the planet's own work, a queued build finishes and is no longer marked queued.
+	[Fact]
+	public void AQueuedBuildFinishesByThePlanetsWork()
+	{
+		StartLevel();
+		QueueFirst(2);
+		int build = home.PlayerPlanet.BuildQueue[0];
+		int ships = home.CountDockedShips();
+		for (int i = 0; i < 60 * 60 && home.PlayerPlanet.NumBuildQueue > 0; i++)
+		{
+			Play.Run(1);
+		}
+		Assert.Equal(0, home.PlayerPlanet.NumBuildQueue);
+		Assert.Equal(ships + 1, home.CountDockedShips());
+		Assert.Equal(PlayerPlanet.BuildFlags_Built, home.PlayerPlanet.BuildFlags[build]);
+	}
+
 	[Fact]
 	public void InventionIsFinishedNowForEinsteinium()
 	{

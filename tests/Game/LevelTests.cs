@@ -253,6 +253,25 @@ public class LevelTests
 		Assert.Equal(1, game.Gods[0].NumPlanets);
 	}
 
+	// A destroyed planet takes every queued attacker with it, not just the first.
+	[Fact]
+	public void ADestroyedPlanetTakesAllItsAttackersWithIt()
+	{
+		Play.Level(3);
+		Planet home = game.Gods[0].Planets[0];
+		Ship first = Alien(home.Position + new Vector2(home.Radius + 3f, 0f), home.Velocity - new Vector2(5f, 0f));
+		Ship second = Alien(home.Position - new Vector2(home.Radius + 3f, 0f), home.Velocity + new Vector2(5f, 0f));
+		Play.Run(10);
+		Assert.NotNull(home.AttackListHead.NextDocked);
+
+		home.Destroy(true);
+		Assert.Null(home.AttackListHead);
+		Assert.Null(first.DockedWith);
+		Assert.Null(second.DockedWith);
+		Assert.True(first.FadeOutTime > 0f);
+		Assert.True(second.FadeOutTime > 0f);
+	}
+
 	[Fact]
 	public void PlanetsShootGrowAndLaunchTheirAutopilotShips()
 	{

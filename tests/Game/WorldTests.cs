@@ -60,6 +60,26 @@ public class WorldTests
 		Assert.True((ship.GravityAccel - pullAtLaunch).magnitude > 0.001f);
 	}
 
+	// With nothing to pull it (the tutorials clear the galaxy so), a ship at the speed cap coasts on
+	// at its pace.
+	[Fact]
+	public void AShipAtTheSpeedCapCoastsOnWhereNothingPullsIt()
+	{
+		Play.Level(1);
+		game.TheGalaxy.ClearHeavyObjectList();
+		Ship ship = new Ship();
+		ship.LoadRelativityContent();
+		ship.Position = new Vector2(-600f, 0f);
+		ship.Velocity = new Vector2(40f, 0f);
+		game.TheGalaxy.AddHeavyObject(ship);
+
+		Play.Run(30);
+
+		Assert.Equal(1f, ship.Gamma);
+		Assert.Equal(ship.Mass, ship.Gravity);
+		Assert.Equal(-580f, ship.Position.x, 2);
+	}
+
 	[Fact]
 	public void AShipSettlesTheFreePlanetItReaches()
 	{
