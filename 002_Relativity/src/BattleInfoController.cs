@@ -71,7 +71,8 @@ public class BattleInfoController : MonoBehaviour
 
 	public void SetRightImage(string str, bool isText)
 	{
-		// The cache means a repeated string never toggles the label or sprite again.
+		// The cache means a repeated string never toggles the label or sprite again; text that the
+		// hidden label could not take is not cached, so it is set once the label shows.
 		if(str != previousRightString)
 		{
 			if(label.enabled == !isText)
@@ -84,7 +85,8 @@ public class BattleInfoController : MonoBehaviour
 			else
 		        rightSprite.spriteName = str;
 			
-			previousRightString = str;
+			if(!isText || label.gameObject.active)
+				previousRightString = str;
 		}
 	}
 

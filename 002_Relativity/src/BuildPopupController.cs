@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Build menu: the top list holds available builds, the lower list the planet's build queue with
@@ -136,12 +137,12 @@ public class BuildPopupController : PopupController
 	}
 	
 	/// <summary>
-	/// Shows the first count entries of buildIDs; buttons are refreshed only when count changes,
-	/// which also clears the selection.
+	/// Shows the first count entries of buildIDs; buttons are refreshed only when count or the IDs
+	/// change, which also clears the selection.
 	/// </summary>
 	public void SetBuilds(int[] buildIDs, int count)
 	{
-		if(count != previousBuildIDCount)
+		if(count != previousBuildIDCount || !buildIDs.SequenceEqual(previousBuildIDs))
 		{
 		    lastSelectedIndex = -1;
 				
@@ -165,8 +166,9 @@ public class BuildPopupController : PopupController
 			menuList.EndAddItem();
 		}
 		
-		// Stored so a button index maps back to a build ID on press.
-		previousBuildIDs = buildIDs;
+		// Stored so a button index maps back to a build ID on press; a copy, since the popup
+		// refills the same array in place.
+		previousBuildIDs = (int[])buildIDs.Clone();
 
 		previousBuildIDCount = count;
 	}
@@ -194,11 +196,17 @@ public class BuildPopupController : PopupController
 			buildingButtons[i].SetItemButtonText(game.Builds[popup.Planet.PlayerPlanet.BuildQueue[i]].ShortName + "\n"
 			                                     + buildStrings[i]);
 			
-			// With enough einsteinium or in free mode the price shows as cost/owned; otherwise the
-			// speed-up button is hidden and the item button widened into its space.
+			// With enough einsteinium or in free mode the price shows as cost/owned, with the
+			// speed-up button and item button as in the template; otherwise the speed-up button is
+			// hidden and the item button widened into its space.
 			if(GameSettings.isFree || einstein >= buildCosts[i] )
 			{
 				buildingButtons[i].finishLabel.text = "    Speedup\n     " + buildCosts[i] + "/" + einstein; 
+				NGUITools.SetActive(buildingButtons[i].itemFinishNowButton.gameObject, true);
+				FreemiumButton template = buildQueuePrefab.GetComponent<FreemiumButton>();
+				buildingButtons[i].itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x 
+					= template.itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x;
+				buildingButtons[i].butTrans.relativeLocalPosition = template.butTrans.relativeLocalPosition;
 			}
 			else
 			{
@@ -432,12 +440,18 @@ public class BuildPopupController : PopupController
 
 	void CheckButtonsActive()
 	{
-		// Disables the back button when the current flow does not allow leaving the build panel.
+		// Disables the back button when the current flow does not allow leaving the build panel,
+		// and enables it again when it does.
 		if(!game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu,
 										             FlowController.Area_BuildMenu))
 		{
 			UIButton button = backEventHandler.GameObj.GetComponent<UIButton>();
 			button.isEnabled = false;
+		}
+		else
+		{
+			UIButton button = backEventHandler.GameObj.GetComponent<UIButton>();
+			button.isEnabled = true;
 		}
 	}
 	

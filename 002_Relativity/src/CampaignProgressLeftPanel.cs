@@ -30,6 +30,11 @@ public class CampaignProgressLeftPanel : UIControlHandler
 			Init();
 			firstUpdate = false;
 		}
+		// A selection that has been cleared leaves no selected button, so the panel hides.
+		if (selectedButton != null && !selectedButton.selected)
+		{
+			selectedButton = null;
+		}
 		for (int buttonIndex = 0; buttonIndex < allButtons.Length; buttonIndex++)
 		{
 			// Only a newly selected button refreshes the panel, so the stats are not reread every

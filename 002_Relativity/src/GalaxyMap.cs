@@ -3,8 +3,8 @@ using UnityEngine;
 public class GalaxyMap : Popup {
 	
 	// Static
-	public static Color PLANET_COLOR = new Color(128, 128, 255, 128);
-	public static Color STAR_COLOR = new Color(255, 255, 0, 128);
+	public static Color PLANET_COLOR = new Color(128 / 255f, 128 / 255f, 1f, 128 / 255f);
+	public static Color STAR_COLOR = new Color(1f, 1f, 0f, 128 / 255f);
 	
 	// Instance vars
     private int dotsize;

@@ -174,6 +174,8 @@ public class GalaxyMapController : PopupController
         if (selectionDot != null && selectionDot.transform != null)
         {
             selectionDot.transform.localPosition = new Vector3(dotPos.x * bg.x, dotPos.y * bg.y);
+            // The big planet-selection map shows the dot where it is pressed.
+            selectionDot.SetActiveRecursively(isBig);
         }
         cameraSprite.transform.localPosition = new Vector3(dotPos.x * bg.x, dotPos.y * bg.y);
 

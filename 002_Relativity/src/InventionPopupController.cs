@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Invention screen: a pool of MAX_BUTTON_BUFFER buttons for available inventions and another for
@@ -139,9 +140,8 @@ public class InventionPopupController : PopupController
 
 	public void SetInventions(int[] inventionIDs, int count)
 	{	
-		// Rebuild visibility and labels only when the count changes. The same count with different
-		// IDs keeps the old labels, though clicks use the new IDs.
-		if(count != previousInventionIDCount)
+		// Rebuild visibility and labels only when the count or the IDs change.
+		if(count != previousInventionIDCount || !inventionIDs.SequenceEqual(previousInventionIDs))
 		{
             lastInventionSelectedIndex = -1;
 
@@ -169,7 +169,8 @@ public class InventionPopupController : PopupController
 			menuList.EndAddItem();
 		}
 		
-		previousInventionIDs = inventionIDs;
+		// A copy, since the popup refills the same array in place.
+		previousInventionIDs = (int[])inventionIDs.Clone();
 		
 		previousInventionIDCount = count;
         needToSelectTopButton = true;
@@ -196,11 +197,17 @@ public class InventionPopupController : PopupController
             }
             inventingButtons[i].SetItemButtonText(game.Inventions[game.CurrentFlowController.InventionQueue[i]].ShortName + "\n" + inventionStrings[i]);
 
-            // Affordable rows show the cost against current Einsteinium; the rest hide the
-            // speed-up button and widen the item button into its space.
+            // Affordable rows show the cost against current Einsteinium, with the speed-up button
+            // and item button as in the template; the rest hide the speed-up button and widen the
+            // item button into its space.
             if (GameSettings.isFree || currentEinstienium >= inventCosts[i])
             {
                 inventingButtons[i].finishLabel.text = "    Speedup\n     " + inventCosts[i] + "/" + currentEinstienium;
+                NGUITools.SetActive(inventingButtons[i].itemFinishNowButton.gameObject, true);
+
+                FreemiumButton template = inventionQueuePrefab.GetComponent<FreemiumButton>();
+                inventingButtons[i].itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x = template.itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x;
+                inventingButtons[i].butTrans.relativeLocalPosition = template.butTrans.relativeLocalPosition;
             }
             else
             {

@@ -183,6 +183,10 @@ public abstract class Popup : Messenger
 				if(controller != null)
 				{controller.owner = this;
 					controller.OnStart();}
+				if(nextPopup != null)
+				{
+					nextPopup.AddToScene();
+				}
 				addedToScene = true;
 				return;
 			}
@@ -214,9 +218,9 @@ public abstract class Popup : Messenger
 			}
 			
 			// Only the first instance of each type is cached; later instances of that type are not
-			// stored.
-			if(!sceneDictionary.ContainsKey(this.GetType().ToString())) {
-				sceneDictionary.Add(this.GetType().ToString(), prefabInstance);}
+			// stored, unless the cached one was removed from the scene.
+			if(!sceneDictionary.ContainsKey(this.GetType().ToString()) || sceneDictionary[this.GetType().ToString()] == null) {
+				sceneDictionary[this.GetType().ToString()] = prefabInstance;}
 		}
 		
 		if(nextPopup != null)
@@ -305,14 +309,9 @@ public abstract class Popup : Messenger
 	
 	private void SetAlpha(Transform transform, float alpha)
 	{
-		// Only leaf transforms have their UIWidget components set; widgets on transforms that have
-		// children are not changed.
-		if(transform.childCount == 0)
-		{
-			SetComponentsAlpha(transform.GetComponents(typeof(UIWidget)),alpha);
-		}
-		else
-			for(int i = 0; i < transform.childCount; i ++)
+		// Every transform has its UIWidget components set, then its children.
+		SetComponentsAlpha(transform.GetComponents(typeof(UIWidget)),alpha);
+		for(int i = 0; i < transform.childCount; i ++)
 		{
 			SetAlpha(transform.GetChild(i),alpha);
 		}

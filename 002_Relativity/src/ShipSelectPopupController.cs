@@ -81,7 +81,7 @@ public class ShipSelectPopupController : PopupController {
 	public void InitWithShips(Ship[] ships, int numberOfShips) {
 		// A rebuild happens only when the array or the count changes, so editing ships in place
 		// without changing the count leaves stale labels.
-		if ((this.ships == null) || (this.ships != null && this.ships.Length != ships.Length) || numberOfShips != lastNumberOfShips) {
+		if ((this.ships == null) || (this.ships != null && this.ships != ships) || numberOfShips != lastNumberOfShips) {
 			this.ships = ships;
 			
 			menuList.BeginAddItem();

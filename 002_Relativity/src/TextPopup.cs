@@ -73,14 +73,16 @@ public class TextPopup : Popup
 	}
 	
 	/// <summary>
-	/// Requires the controller to be a TextPopupController already; otherwise tpc is null and
-	/// SetText throws.
+	/// Shows the text now if the controller exists; otherwise it is kept for AddToScene to push.
 	/// </summary>
 	public void AddText(string text)
 	{
 		this.text = text;
 		TextPopupController tpc = controller as TextPopupController;
-		tpc.SetText(text);
+		if (tpc != null)
+		{
+			tpc.SetText(text);
+		}
 	}
 
 	/// <summary>

@@ -65,8 +65,8 @@ public class TextPopupController : PopupController {
 	
 	void FixedUpdate() {
 		// The timer is never reset in the code shown, so re-showing the popup will not delay the
-		// buttons again.
-		timerCounter += Time.smoothDeltaTime;
+		// buttons again. Inside a fixed step deltaTime is the fixed step.
+		timerCounter += Time.deltaTime;
 		
 		// Only ButtonsGO[1], the centre button, is revealed on a timer, and only for layouts that
 		// include it.

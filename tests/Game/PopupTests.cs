@@ -145,6 +145,27 @@ public class PopupTests
 		Assert.Equal(0, game.CurrentFlowController.NumInventionQueue);
 	}
 
+	// Engines V1 taken out of the queue as Lifespan V1 goes in: one invention on offer before and
+	// after, but another. The row shows it and queues it.
+	[Fact]
+	public void InventionMenuRowFollowsTheInventionOnOfferAtTheSameCount()
+	{
+		Relativity.CentralWheelPopup wheel = OpenWheel();
+		InventionPopupController invent = (InventionPopupController)Choose(wheel, 1).PopupController;
+		FlowController flow = game.CurrentFlowController;
+		flow.AddToInventionQueue(RelativityGame.Invent_EngineV1);
+		Play.Run(2);
+
+		flow.RemoveFromInventionQueue(RelativityGame.Invent_EngineV1);
+		flow.AddToInventionQueue(RelativityGame.Invent_LifespanV1);
+		Play.Run(2);
+		GameObject row = Play.Row(invent.menuList, 0);
+		string shown = row.GetComponentInChildren<UILabel>().text;
+		Play.Click(row);
+		Play.Click(row);
+		Assert.Equal(shown, game.Inventions[flow.InventionQueue[1]].ShortName);
+	}
+
 	[Fact]
 	public void WeaponMenuTakesOutAWave()
 	{
