@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 using System.Collections.Generic;
 
 public class ShipSelectPopupController : PopupController {
@@ -79,10 +80,10 @@ public class ShipSelectPopupController : PopupController {
 	}
 	
 	public void InitWithShips(Ship[] ships, int numberOfShips) {
-		// A rebuild happens only when the array or the count changes, so editing ships in place
-		// without changing the count leaves stale labels.
-		if ((this.ships == null) || (this.ships != null && this.ships != ships) || numberOfShips != lastNumberOfShips) {
-			this.ships = ships;
+		// A rebuild happens only when the ships or their count change. A copy is kept, since the
+		// popup refills the same array in place.
+		if ((this.ships == null) || (this.ships != null && !this.ships.SequenceEqual(ships)) || numberOfShips != lastNumberOfShips) {
+			this.ships = (Ship[])ships.Clone();
 			
 			menuList.BeginAddItem();
 			

@@ -109,6 +109,21 @@ public class PopupTests
 		Assert.Equal(ships.RightShipNameTitle.text, game.MainScreen.ControlledShip.Name);
 	}
 
+	// The first docked ship goes as another docks, at the same count: the first row names the new
+	// first ship, and Launch takes it.
+	[Fact]
+	public void ShipMenuRelabelsItsRowsWhenADockedShipIsReplaced()
+	{
+		ShipSelectPopupController ships = (ShipSelectPopupController)OpenShips().PopupController;
+		home.DockedListHead.Destroy(false);
+		home.PlayerPlanet.AddNewShip();
+		Play.Run(2);
+
+		string shown = Play.Row(ships.menuList, 0).GetComponentInChildren<UILabel>().text;
+		Play.Click(ships.launchEventHandler);
+		Assert.Equal(shown, game.MainScreen.ControlledShip.Name);
+	}
+
 	[Fact]
 	public void BuildIsQueuedAndRemoved()
 	{
