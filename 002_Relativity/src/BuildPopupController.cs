@@ -202,11 +202,14 @@ public class BuildPopupController : PopupController
 			if(GameSettings.isFree || einstein >= buildCosts[i] )
 			{
 				buildingButtons[i].finishLabel.text = "    Speedup\n     " + buildCosts[i] + "/" + einstein; 
-				NGUITools.SetActive(buildingButtons[i].itemFinishNowButton.gameObject, true);
-				FreemiumButton template = buildQueuePrefab.GetComponent<FreemiumButton>();
-				buildingButtons[i].itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x 
-					= template.itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x;
-				buildingButtons[i].butTrans.relativeLocalPosition = template.butTrans.relativeLocalPosition;
+				if(!buildingButtons[i].itemFinishNowButton.gameObject.active)
+				{
+					NGUITools.SetActive(buildingButtons[i].itemFinishNowButton.gameObject, true);
+					FreemiumButton template = buildQueuePrefab.GetComponent<FreemiumButton>();
+					buildingButtons[i].itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x 
+						= template.itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x;
+					buildingButtons[i].butTrans.relativeLocalPosition = template.butTrans.relativeLocalPosition;
+				}
 			}
 			else
 			{

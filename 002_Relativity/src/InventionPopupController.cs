@@ -203,11 +203,14 @@ public class InventionPopupController : PopupController
             if (GameSettings.isFree || currentEinstienium >= inventCosts[i])
             {
                 inventingButtons[i].finishLabel.text = "    Speedup\n     " + inventCosts[i] + "/" + currentEinstienium;
-                NGUITools.SetActive(inventingButtons[i].itemFinishNowButton.gameObject, true);
+                if (!inventingButtons[i].itemFinishNowButton.gameObject.active)
+                {
+                    NGUITools.SetActive(inventingButtons[i].itemFinishNowButton.gameObject, true);
 
-                FreemiumButton template = inventionQueuePrefab.GetComponent<FreemiumButton>();
-                inventingButtons[i].itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x = template.itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x;
-                inventingButtons[i].butTrans.relativeLocalPosition = template.butTrans.relativeLocalPosition;
+                    FreemiumButton template = inventionQueuePrefab.GetComponent<FreemiumButton>();
+                    inventingButtons[i].itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x = template.itemButton.GetComponent<UIObjectScaler>().ScaleAtBaseRes.x;
+                    inventingButtons[i].butTrans.relativeLocalPosition = template.butTrans.relativeLocalPosition;
+                }
             }
             else
             {

@@ -215,8 +215,8 @@ public class LevelTests
 		Assert.True(home.PlayerPlanet.TemporaryHappiness < happiness - 70f);
 		Assert.Equal(2, home.CountDockedShips());
 
-		// The battle loop plays at the sfx volume set in the options, and stops when sound is switched off.
-		// The player looks at the battle.
+		// The player looks at the battle: its loop plays at the sfx volume set in the options, and
+		// stops when sound is switched off.
 		game.TheCamera.CameraLookAt = new Vector3(home.Position.x, 0f, home.Position.y + 15f);
 		Play.Run(1);
 		AudioSource battle = MenuTests.Playing("battleonplanet");
