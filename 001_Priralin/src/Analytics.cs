@@ -1,7 +1,6 @@
 using System;
 using Priralin;
 using UnityEngine;
-using RestKit;
 
 
 /// <summary>

@@ -1,6 +1,5 @@
 using Priralin;
 using UnityEngine;
-using RestKit;
 
 
 /// <summary>
