@@ -137,8 +137,7 @@ public class Content
 		}
 		
 		/* load texture from Resources folder */
-		Texture2D tex = Resources.Load(path) as Texture2D;
-		return tex;
+		return Resources.Load(path) as Texture2D;
 	}
 	
 	/// <summary>

@@ -271,7 +271,7 @@ public class ContentLoader
 		}
 
 		// Counts files finished; at index 2 of 4 progress is 0.5.
-		float textureCount = (float)currentFileIndex;
-		return textureCount/(float)files.Length;
+		float textureCount = currentFileIndex;
+		return textureCount/files.Length;
 	}
 }

@@ -35,14 +35,12 @@ public class InAppPurchaseItemData
 
 	public override string ToString()
 	{
-		string s = "itemId=" + itemId
+		return "itemId=" + itemId
 		+ " title=" + title
 		+ " description=" + description
 		+ " price=" + price
 		+ " currency=" + currency
 		+ " consumable=" + (consumable ? "yes" : "no");
-
-		return s;
 	}
 
 

@@ -163,7 +163,7 @@ public class ConfigFileContents
 	{
 		if(ContainsKey(key))
 		{
-			string s1 = (string)dictionary[key];
+			string s1 = dictionary[key];
 			string s2 = String.Empty;
 			
 			int xIndex = s1.IndexOf('%');
@@ -185,7 +185,7 @@ public class ConfigFileContents
 					{
 						// An unmatched % is kept as a literal and the rest of the text copied
 						// unchanged.
-						UnityEngine.Debug.LogWarning("Invalid syntax in config file: " + (string)dictionary[key] + ". Correct syntax for the % character is %%.");
+						UnityEngine.Debug.LogWarning("Invalid syntax in config file: " + dictionary[key] + ". Correct syntax for the % character is %%.");
 						s2 += '%';
 					}
 					else
@@ -202,8 +202,7 @@ public class ConfigFileContents
 				xIndex = s1.IndexOf('%');
 			}
 			
-			s1 = s2 + s1;
-			return s1;
+			return s2 + s1;
 		}
 		
 		return null;
