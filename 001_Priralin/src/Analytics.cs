@@ -99,13 +99,13 @@ public class Analytics
 		{
 			// determine a unique user id for this user
 			// (try to avoid being affected by user tampering)
-			string uid = DateTime.Now.ToLocalTime().ToString();
-			string uid2 = UnityEngine.Random.Range(0, Int32.MaxValue).ToString();
-			string uid3 = UnityEngine.SystemInfo.deviceModel;
+			string timePart = DateTime.Now.ToLocalTime().ToString();
+			string randomPart = UnityEngine.Random.Range(0, Int32.MaxValue).ToString();
+			string devicePart = UnityEngine.SystemInfo.deviceModel;
 			// Mathf.Abs of int.MinValue stays negative, so the id can carry a minus sign.
-			string uid4 = Mathf.Abs((uid + uid2 + uid3).GetHashCode()).ToString();
+			string hash = Mathf.Abs((timePart + randomPart + devicePart).GetHashCode()).ToString();
 
-			string newUserId = "user_" + uid4;
+			string newUserId = "user_" + hash;
 			UnityEngine.Debug.Log(newUserId);
 			// Called before analytics.Init, so the backend receives the user id before its key.
 			Analytics.SetUserId(newUserId);

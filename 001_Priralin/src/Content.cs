@@ -126,9 +126,9 @@ public class Content
 				GC.Collect();
 				// The stored size is only a starting size; LoadImage resizes the texture to the
 				// PNG.
-				Texture2D tex2 = new Texture2D(desiredWidth, desiredHeight);
-				tex2.LoadImage(fileData);
-				return tex2;
+				Texture2D texture = new Texture2D(desiredWidth, desiredHeight);
+				texture.LoadImage(fileData);
+				return texture;
 			}
 			else
 			{

@@ -271,7 +271,7 @@ public class ContentLoader
 		}
 
 		// Counts files finished; at index 2 of 4 progress is 0.5.
-		float textureCount = currentFileIndex;
-		return textureCount/files.Length;
+		float finishedCount = currentFileIndex;
+		return finishedCount/files.Length;
 	}
 }

@@ -163,46 +163,46 @@ public class ConfigFileContents
 	{
 		if(ContainsKey(key))
 		{
-			string s1 = dictionary[key];
-			string s2 = String.Empty;
+			string remaining = dictionary[key];
+			string expanded = String.Empty;
 			
-			int xIndex = s1.IndexOf('%');
+			int xIndex = remaining.IndexOf('%');
 			while(xIndex != -1)
 			{
-				s2 += s1.Substring(0, xIndex);
-				s1 = s1.Substring(xIndex + 1);
+				expanded += remaining.Substring(0, xIndex);
+				remaining = remaining.Substring(xIndex + 1);
 				
-				if(s1.Length > 0 && s1[0] == '%')  // special case => '%' character
+				if(remaining.Length > 0 && remaining[0] == '%')  // special case => '%' character
 				{
-					s2 += '%';
-					s1 = s1.Substring(1);
+					expanded += '%';
+					remaining = remaining.Substring(1);
 				}
 				else
 				{
-					int xLast = s1.IndexOf('%');
+					int xLast = remaining.IndexOf('%');
 					
 					if(xLast == -1)
 					{
 						// An unmatched % is kept as a literal and the rest of the text copied
 						// unchanged.
 						UnityEngine.Debug.LogWarning("Invalid syntax in config file: " + dictionary[key] + ". Correct syntax for the % character is %%.");
-						s2 += '%';
+						expanded += '%';
 					}
 					else
 					{
-						string temp = s1.Substring(0, xLast);
-						s1 = s1.Substring(xLast + 1);
+						string temp = remaining.Substring(0, xLast);
+						remaining = remaining.Substring(xLast + 1);
 						// Recursive, so a key that refers to itself, directly or through others,
 						// never terminates.
 						temp = GetString(temp, String.Empty);
-						s2 += temp;
+						expanded += temp;
 					}
 				}
 				
-				xIndex = s1.IndexOf('%');
+				xIndex = remaining.IndexOf('%');
 			}
 			
-			return s2 + s1;
+			return expanded + remaining;
 		}
 		
 		return null;
