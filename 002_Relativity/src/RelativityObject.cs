@@ -548,11 +548,11 @@ public abstract partial class RelativityObject
 			
 			if (type == ObjectType_Planet)
 			{
-				SoundManager.The().PlaySFX(6, gain);
+				SoundManager.The().PlaySFX(SoundManager.SFX_PLANETEXPLOSION, gain);
 			}
 			else
 			{
-				SoundManager.The().PlaySFX(8, gain);
+				SoundManager.The().PlaySFX(SoundManager.SFX_SHIPEXPLOSION, gain);
 			}
 		}
 	}

@@ -832,7 +832,7 @@ public class Ship : RelativityObject
 			if ( ShipType == ShipType_PlayerShip )
 			{
 				Launched();
-				if ( ownerGod == 0 )
+				if ( ownerGod == God.GOD_HUMAN )
 					SoundManager.The().RequestVoice( SoundManager.VOICE_SHIPLAUNCHED );
 			}
 		}
@@ -901,7 +901,7 @@ public class Ship : RelativityObject
 
 			float vel = Velocity.magnitude;
 
-			if ( ownerGod == 1 )			// You'll be in big trouble if you fly too fast past a squishian ship
+			if ( ownerGod == God.GOD_ALIEN )			// You'll be in big trouble if you fly too fast past a squishian ship
 				if ( vel > 16f )
 					checkRadius = 240f;
 				else
@@ -931,7 +931,7 @@ public class Ship : RelativityObject
 
 	public override bool ShouldUserFire()
 	{
-		if ( ownerGod == 1 )
+		if ( ownerGod == God.GOD_ALIEN )
 			return true;
 
 		return false;
@@ -1156,7 +1156,7 @@ public class Ship : RelativityObject
 			bool distMakesUsHurry = false;
 			// Player ships with upgraded engines brake only within 120 units of the target. The
 			// others brake once they have flown past autoPilotAccelDist.
-			if ( (enginesLevel > 0) && ownerGod == 0 )						// leaving the last bit to the depatures class
+			if ( (enginesLevel > 0) && ownerGod == God.GOD_HUMAN )						// leaving the last bit to the depatures class
 			{
 				if ( distToTargetPlanet < 120f )
 					distMakesUsHurry = true;
@@ -1673,8 +1673,8 @@ public class Ship : RelativityObject
 					game.MainScreen.ControlledShip = null;
 					// Clears the two main screen flag bits that mark a controlled ship. This is
 					// repeated in every path that removes the controlled ship.
-					game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-					game.MainScreen.Flags &= ~0x08;
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 				}
 
 				if ( autoPilotMenuOpen )													// If the autopilot menu was open then shut it, we don't need it anymore
@@ -1682,8 +1682,8 @@ public class Ship : RelativityObject
 					game.MainScreen.EmptyPopupList();
 					game.MainScreen.CameraPullObject = new ObjectLink();
 					game.MainScreen.CameraPullRange = 100f;
-					game.MainScreen.Flags &= ~0x10;
-					game.MainScreen.Flags &= ~0x08;
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					game.MainScreen.CameraFadeInTime = 1f;
 					autoPilotMenuOpen = false;
 				}
@@ -1713,7 +1713,7 @@ public class Ship : RelativityObject
 			else																		// otherwise land, and notify
 			{
 				// The human player gets the full service
-				if ( ownerGod == 0 )
+				if ( ownerGod == God.GOD_HUMAN )
 				{
 					// Notify handlers
 					game.CurrentFlowController.PlanetSettled( plan, this );					// Notify flow controller we landed someplace
@@ -1732,8 +1732,8 @@ public class Ship : RelativityObject
 					if ( game.MainScreen.ControlledShip == this )								// If we're controling this ship set that pointer to nil so the controller no longer thinks the ship is in play
 					{
 						game.MainScreen.ControlledShip = null;
-						game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-						game.MainScreen.Flags &= ~0x08;
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					}
 
 					if ( autoPilotMenuOpen )													// If the autopilot menu was open then shut it, we don't need it anymore
@@ -1741,8 +1741,8 @@ public class Ship : RelativityObject
 						game.MainScreen.EmptyPopupList();
 						game.MainScreen.CameraPullObject = new ObjectLink();
 						game.MainScreen.CameraPullRange = 100f;
-						game.MainScreen.Flags &= ~0x10;
-						game.MainScreen.Flags &= ~0x08;
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 						autoPilotMenuOpen = false;
 						game.MainScreen.CameraFadeInTime = 1f;
 					}
@@ -1758,7 +1758,7 @@ public class Ship : RelativityObject
 						game.MainScreen.CentralWheelMenu = null;
 					}
 
-					game.Gods[ 0 ].AddTempHappinessAllPlanets( 110.0f, 200.0f );
+					game.Gods[ God.GOD_HUMAN ].AddTempHappinessAllPlanets( 110.0f, 200.0f );
 
 					SoundManager.The().RequestVoice( SoundManager.VOICE_SETTLED );
 
@@ -1797,8 +1797,8 @@ public class Ship : RelativityObject
 			if ( game.MainScreen.ControlledShip == this )								// If we're controling this ship set that pointer to nil so the controller no longer thinks the ship is in play
 			{
 				game.MainScreen.ControlledShip = null;
-				game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-				game.MainScreen.Flags &= ~0x08;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			}
 
 			if ( autoPilotMenuOpen )													// If the autopilot menu was open then shut it, we don't need it anymore
@@ -1806,8 +1806,8 @@ public class Ship : RelativityObject
 				game.MainScreen.EmptyPopupList();
 				game.MainScreen.CameraPullObject = new ObjectLink();
 				game.MainScreen.CameraPullRange = 100f;
-				game.MainScreen.Flags &= ~0x10;
-				game.MainScreen.Flags &= ~0x08;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 				autoPilotMenuOpen = false;
 				game.MainScreen.CameraFadeInTime = 1f;
 			}
@@ -1824,7 +1824,7 @@ public class Ship : RelativityObject
 				game.MainScreen.CentralWheelMenu = null;
 			}
 
-			if ( ownerGod == 0 )
+			if ( ownerGod == God.GOD_HUMAN )
 			{
 				game.LogWithLevel( "Player_Ship_Attack" );
 			}
@@ -1861,8 +1861,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )								// If we're controling this ship set that pointer to nil so the controller no longer thinks the ship is in play
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;	
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;	
 			game.CurrentFlowController.ShipDestroyed( this, true );
 		}
 		else if ( game.CurrentFlowController != null && bAddParticles )					// Otherwise still notify the flow controller, but we dont need to get our focus back
@@ -1873,8 +1873,8 @@ public class Ship : RelativityObject
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.CameraPullObject = new ObjectLink();
 			game.MainScreen.CameraPullRange = 100f;
-			game.MainScreen.Flags &= ~0x10;
-			game.MainScreen.Flags &= ~0x08;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			autoPilotMenuOpen = false;
 			game.MainScreen.CameraFadeInTime = 1f;
 		}
@@ -1894,8 +1894,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )							// If we're the controlled ship let the flow controller know we're dead and shut us off
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			game.CurrentFlowController.ShipBurnedUp( this, plan, true );
 		}
 
@@ -1904,8 +1904,8 @@ public class Ship : RelativityObject
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.CameraPullObject = new ObjectLink();
 			game.MainScreen.CameraPullRange = 100f;
-			game.MainScreen.Flags &= ~0x10;
-			game.MainScreen.Flags &= ~0x08;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			autoPilotMenuOpen = false;
 			game.MainScreen.CameraFadeInTime = 1f;
 		}
@@ -1926,8 +1926,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )							// If we're the controlled ship let the flow controller know we're dead and shut us off
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;	
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;	
 			game.CurrentFlowController.ShipOutOfFuel( this );
 			SoundManager.The().RequestVoice( SoundManager.VOICE_OUTOFFUEL );
 		}
@@ -1956,11 +1956,11 @@ public class Ship : RelativityObject
 			wave.StrengthAtCentre = 34f;
 			wave.Position = position;
 			wave.Setup();
-			wave.OwnerGod = 0;
+			wave.OwnerGod = God.GOD_HUMAN;
 
 			game.TheGalaxy.AddHeavyObject ( wave );												// Add the wave to the system heavy objects list
 
-			SoundManager.The().PlaySFX( 1 );
+			SoundManager.The().PlaySFX( SoundManager.SFX_BOMB );
 			Destroy( true );
 			game.CurrentFlowController.BombExploded( this, wave );
 			
@@ -1983,8 +1983,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )							// If we're the controlled ship let the flow controller know we're dead and shut us off
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;	
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;	
 			game.CurrentFlowController.ShipOutOfTime( this );
 			SoundManager.The().RequestVoice( SoundManager.VOICE_OUTOFTIME );
 		}
@@ -2182,7 +2182,7 @@ public class Ship : RelativityObject
 			}
 		}
 
-		if (this.ownerGod == 1)
+		if (this.ownerGod == God.GOD_ALIEN)
 		{	
 			Vector3 point	= Camera.main.WorldToViewportPoint(Position3D);
 			bool bOnScreen = (point.z > 0 && point.x > 0 && point.x < 1 && point.y > 0 && point.y < 1);
@@ -2200,7 +2200,7 @@ public class Ship : RelativityObject
 	public float GetShipCombatScore()
 	{
 		/////////////// FALL OVER CASES
-		if ( ownerGod == 1 )	// The squishian value is the amount of shield they have left to display it correctly
+		if ( ownerGod == God.GOD_ALIEN )	// The squishian value is the amount of shield they have left to display it correctly
 		{
 			float deductShield = currentShield;
 			if ( deductShield < 500f )
@@ -2241,7 +2241,7 @@ public class Ship : RelativityObject
 			{
 				Color proColour = new Color(1f, 0f, 0f);
 
-				if ( ownerGod == 1 )
+				if ( ownerGod == God.GOD_ALIEN )
 					proColour = new Color(1f, 0f, 0f);
 				else if ( lasersLevel == 1)
 					proColour = new Color(0.1f, 0.1f, 1f);
@@ -2258,7 +2258,7 @@ public class Ship : RelativityObject
 
 				float magnitudeLocalisedVelocity = velocity.magnitude;
 
-				if ( ownerGod == 1 )			// The squishian ships still have good range, they're like box cutters
+				if ( ownerGod == God.GOD_ALIEN )			// The squishian ships still have good range, they're like box cutters
 					if ( magnitudeLocalisedVelocity > 16f )
 						p.Range = 290f;
 					else
@@ -2353,7 +2353,7 @@ public class Ship : RelativityObject
 
 		
 		// Squishian ships don't show boost particles
-		if ( ownerGod == 1 )
+		if ( ownerGod == God.GOD_ALIEN )
 		{
 			bShipOnScreen = false;
 		}
@@ -2643,7 +2643,7 @@ public class Ship : RelativityObject
 						wave.Velocity = newAccel;
 						wave.Position = newPos;
 						wave.Setup();
-						wave.OwnerGod = 0;
+						wave.OwnerGod = God.GOD_HUMAN;
 						
 						game.TheGalaxy.AddHeavyObject ( wave );
 						SoundManager.The().PlaySFX( SoundManager.SFX_SPACE_TIME_WAVE );

@@ -237,14 +237,14 @@ using UnityEngine;
 		{
 			if(Obj.Type == ObjectType_Wormhole)
 			{
-				if(dist < 400.0f)
+				if(dist < Wormhole.MAX_DAMP_RADIUS)
 				{
 					
 					// Inside 220 units of a wormhole the damping is the full 0.4; between 220 and
 					// 400 it eases linearly from 0.4 up to 1.0.
-					if(dist < 400.0f - 180.0f)
+					if(dist < Wormhole.FULL_DAMP_RADIUS)
 					{
-						float dampFactorMulti = 0.4f;
+						float dampFactorMulti = Wormhole.MAX_DAMP_PERC;
 						
 						waveDamp *= dampFactorMulti;
 					}
@@ -252,9 +252,9 @@ using UnityEngine;
 					{
 						// For example, dist 310 gives dampFactor 0.5 and multi 0.7; the value is
 						// multiplied in on every call, so the damping compounds.
-						float dampFactor = (400.0f-dist) / 180.0f;
+						float dampFactor = (Wormhole.MAX_DAMP_RADIUS-dist) / (Wormhole.MAX_DAMP_RADIUS-Wormhole.FULL_DAMP_RADIUS);
 						
-						float multi = 0.6f*(1.0f-dampFactor) + 0.4f;
+						float multi = 0.6f*(1.0f-dampFactor) + Wormhole.MAX_DAMP_PERC;
 						
 						waveDamp *= multi;
 					}

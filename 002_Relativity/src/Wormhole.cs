@@ -60,7 +60,7 @@ public class Wormhole : RelativityObject
         isEnd = Convert.ToBoolean(line);
 
         // Only the player-1 entry end is counted, matching the decrement in Destroy.
-        if (!IsEnd && ownerGod == 1)
+        if (!IsEnd && ownerGod == God.GOD_ALIEN)
         {
             game.Gods[ownerGod].NumDefenceWormholes++;
         }
@@ -89,7 +89,7 @@ public class Wormhole : RelativityObject
             linkedWormhole.AsWormhole().NonVirtualDestroy(bAddParticles);
         }
 
-        if (ownerGod == 1 && !IsEnd)
+        if (ownerGod == God.GOD_ALIEN && !IsEnd)
         {
             game.Gods[ownerGod].NumDefenceWormholes--;
         }
@@ -172,7 +172,7 @@ public class Wormhole : RelativityObject
             }
         }
 
-        if (ownerGod == 1 && calmingWaves[0])
+        if (ownerGod == God.GOD_ALIEN && calmingWaves[0])
         {
             game.MainScreen.Tip(10);
         }
