@@ -137,7 +137,7 @@ public abstract partial class RelativityObject
 		speedModifier = 1.0f;
 		gravityModifier = 1.0f;
 		
-		width = MAP_FLASH_LENGTH;
+		width = 0.7f;
 		
 		addInTime = 3.0f;
 		currentAddInTime = 0.0f;

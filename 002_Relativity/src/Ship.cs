@@ -2312,17 +2312,16 @@ public class Ship : RelativityObject
 
 				// Just for the graphics really, shoot a bit longer if on autopilot
 				if ( this.onAutoPilot )
-					shootTimer += MAP_FLASH_LENGTH;
+					shootTimer += 0.7f;
 			}
 		}
 	}
 	protected void DoShooting( float X, float Y )
 	{
-		// Stick input is inverted to get the firing direction. The same MAP_FLASH_LENGTH value is
-		// used as the dead zone.
+		// Stick input is inverted to get the firing direction, with a dead zone of 0.7.
 		Vector2 dir = new Vector2( -X, -Y );
 
-		if ( dir.magnitude > MAP_FLASH_LENGTH)
+		if ( dir.magnitude > 0.7f)
 		{
 			ShootInDirection( dir );
 		}
@@ -2379,7 +2378,7 @@ public class Ship : RelativityObject
 				mainBoostParticleTimer += elapsedUncorrectedSecs;
 				
 				Vector3 boosterPosition = new Vector3( position.x, height, position.y );
-				boosterPosition -= localFront * MAP_FLASH_LENGTH * radius;
+				boosterPosition -= localFront * 0.7f * radius;
 
 
 				backBoosterTimer = BOOSTER_DESTROY_DELAY;
@@ -2393,7 +2392,7 @@ public class Ship : RelativityObject
 				reverseBoostParticleTimer += elapsedUncorrectedSecs;
 				
 				Vector3 boosterPosition = new Vector3( position.x, height, position.y );
-				boosterPosition += localFront * MAP_FLASH_LENGTH * radius;
+				boosterPosition += localFront * 0.7f * radius;
 				
 
 				frontBoosterTimer = BOOSTER_DESTROY_DELAY;
@@ -2451,7 +2450,7 @@ public class Ship : RelativityObject
 				sideBoostParticleTimer += elapsedUncorrectedSecs;
 				
 				Vector3 boosterPosition = new Vector3( position.x, height, position.y );
-				boosterPosition += dirToUse * MAP_FLASH_LENGTH * radius;
+				boosterPosition += dirToUse * 0.7f * radius;
 
 
 				// The sign of the cross product's y decides whether the side thrust fires the left

@@ -110,7 +110,7 @@ using UnityEngine;
 		
 		public override Color GetMapColor()
 		{
-			return new Color(MAP_FLASH_LENGTH, MAP_FLASH_LENGTH, 0.0f, 0.4f);
+			return new Color(0.7f, 0.7f, 0.0f, 0.4f);
 		}
 		
 		public override void Update(RelativityObject objectListHead,float gameTime)
