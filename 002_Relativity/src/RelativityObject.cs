@@ -1167,17 +1167,17 @@ public abstract partial class RelativityObject
 			// Trial velocity after this step's acceleration, divided by gamma squared so faster
 			// bodies respond less. Its magnitude over the 40 speed cap drives the gamma used
 			// below; e.g. a trial speed of 20 gives 0.5, so gamma = 1/sqrt(1 - 0.25) ≈ 1.155.
-			Vector2 accel = velocity + workerTime * 12.0f * (gravityModifier * gravityAccel + externalAccel) / 
+			Vector2 trialVelocity = velocity + workerTime * 12.0f * (gravityModifier * gravityAccel + externalAccel) / 
 				(gamma * gamma);
 			
-			float workerComponent = accel.magnitude / 40.0f;
+			float speedRatio = trialVelocity.magnitude / 40.0f;
 
 			// At or above the cap the gamma formula would divide by zero or take the square root
 			// of a negative number, so gamma is left as it was and acceleration is applied only
 			// when it lowers the speed.
-			if (workerComponent >= 1.0f)
+			if (speedRatio >= 1.0f)
 			{
-				if (accel.magnitude < velocity.magnitude)
+				if (trialVelocity.magnitude < velocity.magnitude)
 				{
 					velocity += workerTime * 12.0f * (gravityModifier * gravityAccel + externalAccel) / 
 						(gamma * gamma);
@@ -1185,7 +1185,7 @@ public abstract partial class RelativityObject
 			}
 			else
 			{
-				gamma = 1.0f - (workerComponent * workerComponent);
+				gamma = 1.0f - (speedRatio * speedRatio);
 				gamma = Mathf.Sqrt(gamma);
 				gamma = 1.0f / gamma;
 

@@ -1200,9 +1200,9 @@ public class Ship : RelativityObject
 				if ( autoPilotAvoidingPlanet )
 				{
 					strictTimer = 3f;
-					Vector3 alsoStoreInVector3 = new Vector3( autoPlanetDir.x, 0f, autoPlanetDir.y );
-					alsoStoreInVector3.Normalize();
-					AccelInDirection( alsoStoreInVector3, gameTime );
+					Vector3 avoidDirection = new Vector3( autoPlanetDir.x, 0f, autoPlanetDir.y );
+					avoidDirection.Normalize();
+					AccelInDirection( avoidDirection, gameTime );
 				}
 				else if ( velocity.magnitude > enginePower * 0.005f )
 				{
@@ -1649,13 +1649,13 @@ public class Ship : RelativityObject
 
 		// Speed is measured relative to the planet, so a planet moving with the ship allows
 		// landing at high absolute speed.
-		Vector2 tmp = Velocity - plan.Velocity;											// Move the planet into the ships velocity vector
-		float velocity = tmp.magnitude;													// velocity now holds our velocity relative to the planets speed, i.e. how fast in collision stats we are going
+		Vector2 relativeVelocity = Velocity - plan.Velocity;											// Move the planet into the ships velocity vector
+		float relativeSpeed = relativeVelocity.magnitude;													// relativeSpeed now holds our velocity relative to the planets speed, i.e. how fast in collision stats we are going
 
 		if ( plan.OwnerGod == ownerGod )												// Its ours, so just land there anyway.
 		{
 			// Handle our planet collision IN OUR OWN PLANET
-			if ( velocity > 30f + maxEntryVelocityPerPower * enginePower )	// If we're travelling to fast to be caught by the atmoshpere
+			if ( relativeSpeed > 30f + maxEntryVelocityPerPower * enginePower )	// If we're travelling to fast to be caught by the atmoshpere
 			{
 				BurnUp(plan);
 				return;
@@ -1705,7 +1705,7 @@ public class Ship : RelativityObject
 		}
 		else if ( plan.HabitableLevel <= game.Gods[ownerGod].TerraformLevel && plan.OwnerGod < 0 )	// If its a habitable planet and we have the tech to survive set colony flags
 		{
-			if ( velocity > 30f + maxEntryVelocityPerPower * enginePower )				// If we're travelling too fast to be caught by the atmosphere
+			if ( relativeSpeed > 30f + maxEntryVelocityPerPower * enginePower )				// If we're travelling too fast to be caught by the atmosphere
 			{
 				BurnUp(plan);
 				return;
@@ -2155,7 +2155,7 @@ public class Ship : RelativityObject
 		if ( proj.OwnerGod == ownerGod )					// Let them shoot themselves
 			return;
 
-		float cShieldOb = currentShield;
+		float shieldBefore = currentShield;
 
 		currentShield -= proj.Damage;						// Subtract it, no sense keeping it simple!
 
@@ -2187,11 +2187,11 @@ public class Ship : RelativityObject
 			Vector3 point	= Camera.main.WorldToViewportPoint(Position3D);
 			bool bOnScreen = (point.z > 0 && point.x > 0 && point.x < 1 && point.y > 0 && point.y < 1);
 			
-			// The popup shows the drop from cShieldOb to the new shield. It appears only when the
+			// The popup shows the drop from shieldBefore to the new shield. It appears only when the
 			// ship survived and is inside the camera viewport.
 			if ( bOnScreen && currentShield >= 0 )
 			{
-				PopulationChangePopup popChange = new PopulationChangePopup(this, cShieldOb, currentShield, 1.0f);
+				PopulationChangePopup popChange = new PopulationChangePopup(this, shieldBefore, currentShield, 1.0f);
 				game.MainScreen.AddNewPopup( popChange );
 			}
 		}
@@ -2367,9 +2367,8 @@ public class Ship : RelativityObject
 		// (back booster). A dot above 0.1 means braking (front booster).
 		float dot = Vector3.Dot( boostDir, localFront );
 		
-		// This holds the speed itself, not its square. The 38 and 36 limits compare against plain
-		// speed.
-		float speedSq = velocity.magnitude;
+		// The 38 and 36 limits compare against plain speed.
+		float speed = velocity.magnitude;
 		
 		if ( dot < -0.1f )						// In our direction
 		{
@@ -2401,12 +2400,12 @@ public class Ship : RelativityObject
 			
 			// Ships with engines at level 2 or higher are clamped to speed 38 when they brake hard
 			// (dot above 0.5). The slowdown effect repeats at most once per second.
-			if ( enginesLevel >= 2 && dot > 0.5f && speedSq > 38f )				// limited Speed
+			if ( enginesLevel >= 2 && dot > 0.5f && speed > 38f )				// limited Speed
 			{
 				velocity.Normalize();
-				speedSq = 38f;
+				speed = 38f;
 
-				velocity *= speedSq;
+				velocity *= speed;
 
 				// This reads the render object's transform directly, so a render object must exist
 				// when the speed clamp triggers.
@@ -2434,7 +2433,7 @@ public class Ship : RelativityObject
 			Vector2 newVelocity = ( 1 - wt ) * normVelocity + wt * new Vector2( -boostDir.x, -boostDir.z );
 			newVelocity.Normalize();
 
-			velocity = (float) speedSq * newVelocity;
+			velocity = (float) speed * newVelocity;
 		}
 
 		
@@ -2471,7 +2470,7 @@ public class Ship : RelativityObject
 
 		// Engine level 1 ships lose 1% of velocity per boosting call when moving above 36, while
 		// particles are being shown.
-		if ( enginesLevel == 1 && bCreateParticles && speedSq > 36f )
+		if ( enginesLevel == 1 && bCreateParticles && speed > 36f )
 		{
 			velocity *= 0.99f;
 		}
