@@ -10,10 +10,7 @@ public class Nebula : RelativityObject {
 	
 	override protected RenderObject CreateRenderObject()
 	{
-		RenderObject newObj = new RenderObject_Quad(this);
-		
-		
-		return newObj;
+		return new RenderObject_Quad(this);
 	}
 	
 	/// <summary>

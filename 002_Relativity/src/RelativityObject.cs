@@ -481,8 +481,7 @@ public abstract partial class RelativityObject
 			interp = 2.0f * (0.5f - fracFlashTime);
 		}
 		
-		Color retVal = (interp * Color.red) + ((1.0f - interp) * basecol);
-		return retVal;
+		return (interp * Color.red) + ((1.0f - interp) * basecol);
 	}
 	
 

@@ -1400,7 +1400,7 @@ public class Ship : RelativityObject
 		if ( shipType != ShipType_PlayerShip ) return;
 		// At low graphics detail, autopilot ships skip booster particles. Patrolling ships show
 		// them only at high detail.
-		if ( onAutoPilot && (int) UserSettings.graphicsLOD == (int) GraphicsLOD.LOW ) return;
+		if ( onAutoPilot && UserSettings.graphicsLOD == GraphicsLOD.LOW ) return;
 		if ( onPatrol && UserSettings.graphicsLOD != GraphicsLOD.HIGH ) return;
 
 		UpdateOneBooster( elapsed, ref backBoosterTimer, 0, ParticleSystemType.ShipBackBooster );
@@ -2433,7 +2433,7 @@ public class Ship : RelativityObject
 			Vector2 newVelocity = ( 1 - wt ) * normVelocity + wt * new Vector2( -boostDir.x, -boostDir.z );
 			newVelocity.Normalize();
 
-			velocity = (float) speed * newVelocity;
+			velocity = speed * newVelocity;
 		}
 
 		
@@ -2610,8 +2610,7 @@ public class Ship : RelativityObject
 				// flight.
 				Vector3 Direction = new Vector3( X, 0f, -Y );
 				
-				float time = gameTime;
-				AccelInDirection( Direction, time );
+				AccelInDirection( Direction, gameTime );
 			} else 
 			{ 
 				float magnitude = Mathf.Sqrt(X*X + Y*Y);

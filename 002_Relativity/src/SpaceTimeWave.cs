@@ -189,8 +189,7 @@ using UnityEngine;
 				effectMax = position + new Vector2(wWidth, wWidth);
 				
 				
-				float dt = gameTime;
-				wWidth += dt * spreadSpeed;
+				wWidth += gameTime * spreadSpeed;
 				// The outward wave removes itself once its radius passes maxSpread; at 20 units
 				// per second that takes 40 seconds from zero to 800.
 				if(wWidth > maxSpread)
