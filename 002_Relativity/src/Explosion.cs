@@ -44,17 +44,17 @@ public static class Explosion
 	/// </summary>
 	private static UnityEngine.Object[] LoadExplosions(string prefix)
 	{
-		List<UnityEngine.Object> uiObjects = new List<UnityEngine.Object>();
+		List<UnityEngine.Object> prefabs = new List<UnityEngine.Object>();
 		int iExplosionNumber = 0;
 		UnityEngine.Object explosion = Resources.Load(prefix + iExplosionNumber);
 		while (explosion != null)
 		{
-			uiObjects.Add(explosion);
+			prefabs.Add(explosion);
 			iExplosionNumber++;
 			explosion = Resources.Load(prefix + iExplosionNumber);
 		}
 		
-		return uiObjects.ToArray();
+		return prefabs.ToArray();
 	}
 	
 	private static UnityEngine.Object GetRandom(Type type)

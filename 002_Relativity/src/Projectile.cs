@@ -68,7 +68,7 @@ public class Projectile : RelativityObject {
 		gravityAccel = new Vector2(0,0);
 		
 		
-		Vector2 sublot = new Vector2(0,0);
+		Vector2 gradient = new Vector2(0,0);
 
 		RelativityObject itr = objectListHead;
 		
@@ -84,8 +84,8 @@ public class Projectile : RelativityObject {
 
 								// Heights and gradient pulls from overlapping objects add up, so
 								// two equal sources double the pull.
-								newHeight += itr.GetProjectileHeightandGradientModifier(position, ref sublot, this);
-								gravityAccel += sublot;
+								newHeight += itr.GetProjectileHeightandGradientModifier(position, ref gradient, this);
+								gravityAccel += gradient;
 						}
 						
 

@@ -1075,14 +1075,14 @@ public abstract partial class RelativityObject
 
 				float dx = px - (x * gridSize);
 
-				float distance = (dx * dx) + pz2;
+				float distSq = (dx * dx) + pz2;
 
-				if (distance > maxR2)
+				if (distSq > maxR2)
 				{
 				}
-				else if (distance > lin2)
+				else if (distSq > lin2)
 				{		
-					float realDist = Mathf.Sqrt(distance);
+					float realDist = Mathf.Sqrt(distSq);
 				
 					float ratio = effGravity / realDist;
 					
@@ -1092,7 +1092,7 @@ public abstract partial class RelativityObject
 				}
 				else
 				{
-					float realDist = Mathf.Sqrt(distance);
+					float realDist = Mathf.Sqrt(distSq);
 
 					if (realDist < radius)
 					{
