@@ -137,7 +137,7 @@ public abstract partial class RelativityObject
 		speedModifier = 1.0f;
 		gravityModifier = 1.0f;
 		
-		width = MAP_FLASH_LENGTH;
+		width = 0.7f;
 		
 		addInTime = 3.0f;
 		currentAddInTime = 0.0f;
@@ -481,8 +481,7 @@ public abstract partial class RelativityObject
 			interp = 2.0f * (0.5f - fracFlashTime);
 		}
 		
-		Color retVal = (interp * Color.red) + ((1.0f - interp) * basecol);
-		return retVal;
+		return (interp * Color.red) + ((1.0f - interp) * basecol);
 	}
 	
 
@@ -548,11 +547,11 @@ public abstract partial class RelativityObject
 			
 			if (type == ObjectType_Planet)
 			{
-				SoundManager.The().PlaySFX(6, gain);
+				SoundManager.The().PlaySFX(SoundManager.SFX_PLANETEXPLOSION, gain);
 			}
 			else
 			{
-				SoundManager.The().PlaySFX(8, gain);
+				SoundManager.The().PlaySFX(SoundManager.SFX_SHIPEXPLOSION, gain);
 			}
 		}
 	}
@@ -1076,14 +1075,14 @@ public abstract partial class RelativityObject
 
 				float dx = px - (x * gridSize);
 
-				float distance = (dx * dx) + pz2;
+				float distSq = (dx * dx) + pz2;
 
-				if (distance > maxR2)
+				if (distSq > maxR2)
 				{
 				}
-				else if (distance > lin2)
+				else if (distSq > lin2)
 				{		
-					float realDist = Mathf.Sqrt(distance);
+					float realDist = Mathf.Sqrt(distSq);
 				
 					float ratio = effGravity / realDist;
 					
@@ -1093,7 +1092,7 @@ public abstract partial class RelativityObject
 				}
 				else
 				{
-					float realDist = Mathf.Sqrt(distance);
+					float realDist = Mathf.Sqrt(distSq);
 
 					if (realDist < radius)
 					{
@@ -1167,17 +1166,17 @@ public abstract partial class RelativityObject
 			// Trial velocity after this step's acceleration, divided by gamma squared so faster
 			// bodies respond less. Its magnitude over the 40 speed cap drives the gamma used
 			// below; e.g. a trial speed of 20 gives 0.5, so gamma = 1/sqrt(1 - 0.25) ≈ 1.155.
-			Vector2 accel = velocity + workerTime * 12.0f * (gravityModifier * gravityAccel + externalAccel) / 
+			Vector2 trialVelocity = velocity + workerTime * 12.0f * (gravityModifier * gravityAccel + externalAccel) / 
 				(gamma * gamma);
 			
-			float workerComponent = accel.magnitude / 40.0f;
+			float speedRatio = trialVelocity.magnitude / 40.0f;
 
 			// At or above the cap the gamma formula would divide by zero or take the square root
 			// of a negative number, so gamma is left as it was and acceleration is applied only
 			// when it lowers the speed.
-			if (workerComponent >= 1.0f)
+			if (speedRatio >= 1.0f)
 			{
-				if (accel.magnitude < velocity.magnitude)
+				if (trialVelocity.magnitude < velocity.magnitude)
 				{
 					velocity += workerTime * 12.0f * (gravityModifier * gravityAccel + externalAccel) / 
 						(gamma * gamma);
@@ -1185,7 +1184,7 @@ public abstract partial class RelativityObject
 			}
 			else
 			{
-				gamma = 1.0f - (workerComponent * workerComponent);
+				gamma = 1.0f - (speedRatio * speedRatio);
 				gamma = Mathf.Sqrt(gamma);
 				gamma = 1.0f / gamma;
 

@@ -832,7 +832,7 @@ public class Ship : RelativityObject
 			if ( ShipType == ShipType_PlayerShip )
 			{
 				Launched();
-				if ( ownerGod == 0 )
+				if ( ownerGod == God.GOD_HUMAN )
 					SoundManager.The().RequestVoice( SoundManager.VOICE_SHIPLAUNCHED );
 			}
 		}
@@ -901,7 +901,7 @@ public class Ship : RelativityObject
 
 			float vel = Velocity.magnitude;
 
-			if ( ownerGod == 1 )			// You'll be in big trouble if you fly too fast past a squishian ship
+			if ( ownerGod == God.GOD_ALIEN )			// You'll be in big trouble if you fly too fast past a squishian ship
 				if ( vel > 16f )
 					checkRadius = 240f;
 				else
@@ -931,7 +931,7 @@ public class Ship : RelativityObject
 
 	public override bool ShouldUserFire()
 	{
-		if ( ownerGod == 1 )
+		if ( ownerGod == God.GOD_ALIEN )
 			return true;
 
 		return false;
@@ -1156,7 +1156,7 @@ public class Ship : RelativityObject
 			bool distMakesUsHurry = false;
 			// Player ships with upgraded engines brake only within 120 units of the target. The
 			// others brake once they have flown past autoPilotAccelDist.
-			if ( (enginesLevel > 0) && ownerGod == 0 )						// leaving the last bit to the depatures class
+			if ( (enginesLevel > 0) && ownerGod == God.GOD_HUMAN )						// leaving the last bit to the depatures class
 			{
 				if ( distToTargetPlanet < 120f )
 					distMakesUsHurry = true;
@@ -1200,9 +1200,9 @@ public class Ship : RelativityObject
 				if ( autoPilotAvoidingPlanet )
 				{
 					strictTimer = 3f;
-					Vector3 alsoStoreInVector3 = new Vector3( autoPlanetDir.x, 0f, autoPlanetDir.y );
-					alsoStoreInVector3.Normalize();
-					AccelInDirection( alsoStoreInVector3, gameTime );
+					Vector3 avoidDirection = new Vector3( autoPlanetDir.x, 0f, autoPlanetDir.y );
+					avoidDirection.Normalize();
+					AccelInDirection( avoidDirection, gameTime );
 				}
 				else if ( velocity.magnitude > enginePower * 0.005f )
 				{
@@ -1400,7 +1400,7 @@ public class Ship : RelativityObject
 		if ( shipType != ShipType_PlayerShip ) return;
 		// At low graphics detail, autopilot ships skip booster particles. Patrolling ships show
 		// them only at high detail.
-		if ( onAutoPilot && (int) UserSettings.graphicsLOD == (int) GraphicsLOD.LOW ) return;
+		if ( onAutoPilot && UserSettings.graphicsLOD == GraphicsLOD.LOW ) return;
 		if ( onPatrol && UserSettings.graphicsLOD != GraphicsLOD.HIGH ) return;
 
 		UpdateOneBooster( elapsed, ref backBoosterTimer, 0, ParticleSystemType.ShipBackBooster );
@@ -1649,13 +1649,13 @@ public class Ship : RelativityObject
 
 		// Speed is measured relative to the planet, so a planet moving with the ship allows
 		// landing at high absolute speed.
-		Vector2 tmp = Velocity - plan.Velocity;											// Move the planet into the ships velocity vector
-		float velocity = tmp.magnitude;													// velocity now holds our velocity relative to the planets speed, i.e. how fast in collision stats we are going
+		Vector2 relativeVelocity = Velocity - plan.Velocity;											// Move the planet into the ships velocity vector
+		float relativeSpeed = relativeVelocity.magnitude;													// relativeSpeed now holds our velocity relative to the planets speed, i.e. how fast in collision stats we are going
 
 		if ( plan.OwnerGod == ownerGod )												// Its ours, so just land there anyway.
 		{
 			// Handle our planet collision IN OUR OWN PLANET
-			if ( velocity > 30f + maxEntryVelocityPerPower * enginePower )	// If we're travelling to fast to be caught by the atmoshpere
+			if ( relativeSpeed > 30f + maxEntryVelocityPerPower * enginePower )	// If we're travelling to fast to be caught by the atmoshpere
 			{
 				BurnUp(plan);
 				return;
@@ -1673,8 +1673,8 @@ public class Ship : RelativityObject
 					game.MainScreen.ControlledShip = null;
 					// Clears the two main screen flag bits that mark a controlled ship. This is
 					// repeated in every path that removes the controlled ship.
-					game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-					game.MainScreen.Flags &= ~0x08;
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 				}
 
 				if ( autoPilotMenuOpen )													// If the autopilot menu was open then shut it, we don't need it anymore
@@ -1682,8 +1682,8 @@ public class Ship : RelativityObject
 					game.MainScreen.EmptyPopupList();
 					game.MainScreen.CameraPullObject = new ObjectLink();
 					game.MainScreen.CameraPullRange = 100f;
-					game.MainScreen.Flags &= ~0x10;
-					game.MainScreen.Flags &= ~0x08;
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+					game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					game.MainScreen.CameraFadeInTime = 1f;
 					autoPilotMenuOpen = false;
 				}
@@ -1705,7 +1705,7 @@ public class Ship : RelativityObject
 		}
 		else if ( plan.HabitableLevel <= game.Gods[ownerGod].TerraformLevel && plan.OwnerGod < 0 )	// If its a habitable planet and we have the tech to survive set colony flags
 		{
-			if ( velocity > 30f + maxEntryVelocityPerPower * enginePower )				// If we're travelling too fast to be caught by the atmosphere
+			if ( relativeSpeed > 30f + maxEntryVelocityPerPower * enginePower )				// If we're travelling too fast to be caught by the atmosphere
 			{
 				BurnUp(plan);
 				return;
@@ -1713,7 +1713,7 @@ public class Ship : RelativityObject
 			else																		// otherwise land, and notify
 			{
 				// The human player gets the full service
-				if ( ownerGod == 0 )
+				if ( ownerGod == God.GOD_HUMAN )
 				{
 					// Notify handlers
 					game.CurrentFlowController.PlanetSettled( plan, this );					// Notify flow controller we landed someplace
@@ -1732,8 +1732,8 @@ public class Ship : RelativityObject
 					if ( game.MainScreen.ControlledShip == this )								// If we're controling this ship set that pointer to nil so the controller no longer thinks the ship is in play
 					{
 						game.MainScreen.ControlledShip = null;
-						game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-						game.MainScreen.Flags &= ~0x08;
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 					}
 
 					if ( autoPilotMenuOpen )													// If the autopilot menu was open then shut it, we don't need it anymore
@@ -1741,8 +1741,8 @@ public class Ship : RelativityObject
 						game.MainScreen.EmptyPopupList();
 						game.MainScreen.CameraPullObject = new ObjectLink();
 						game.MainScreen.CameraPullRange = 100f;
-						game.MainScreen.Flags &= ~0x10;
-						game.MainScreen.Flags &= ~0x08;
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+						game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 						autoPilotMenuOpen = false;
 						game.MainScreen.CameraFadeInTime = 1f;
 					}
@@ -1758,7 +1758,7 @@ public class Ship : RelativityObject
 						game.MainScreen.CentralWheelMenu = null;
 					}
 
-					game.Gods[ 0 ].AddTempHappinessAllPlanets( 110.0f, 200.0f );
+					game.Gods[ God.GOD_HUMAN ].AddTempHappinessAllPlanets( 110.0f, 200.0f );
 
 					SoundManager.The().RequestVoice( SoundManager.VOICE_SETTLED );
 
@@ -1797,8 +1797,8 @@ public class Ship : RelativityObject
 			if ( game.MainScreen.ControlledShip == this )								// If we're controling this ship set that pointer to nil so the controller no longer thinks the ship is in play
 			{
 				game.MainScreen.ControlledShip = null;
-				game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-				game.MainScreen.Flags &= ~0x08;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			}
 
 			if ( autoPilotMenuOpen )													// If the autopilot menu was open then shut it, we don't need it anymore
@@ -1806,8 +1806,8 @@ public class Ship : RelativityObject
 				game.MainScreen.EmptyPopupList();
 				game.MainScreen.CameraPullObject = new ObjectLink();
 				game.MainScreen.CameraPullRange = 100f;
-				game.MainScreen.Flags &= ~0x10;
-				game.MainScreen.Flags &= ~0x08;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 				autoPilotMenuOpen = false;
 				game.MainScreen.CameraFadeInTime = 1f;
 			}
@@ -1824,7 +1824,7 @@ public class Ship : RelativityObject
 				game.MainScreen.CentralWheelMenu = null;
 			}
 
-			if ( ownerGod == 0 )
+			if ( ownerGod == God.GOD_HUMAN )
 			{
 				game.LogWithLevel( "Player_Ship_Attack" );
 			}
@@ -1861,8 +1861,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )								// If we're controling this ship set that pointer to nil so the controller no longer thinks the ship is in play
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;	
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;	
 			game.CurrentFlowController.ShipDestroyed( this, true );
 		}
 		else if ( game.CurrentFlowController != null && bAddParticles )					// Otherwise still notify the flow controller, but we dont need to get our focus back
@@ -1873,8 +1873,8 @@ public class Ship : RelativityObject
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.CameraPullObject = new ObjectLink();
 			game.MainScreen.CameraPullRange = 100f;
-			game.MainScreen.Flags &= ~0x10;
-			game.MainScreen.Flags &= ~0x08;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			autoPilotMenuOpen = false;
 			game.MainScreen.CameraFadeInTime = 1f;
 		}
@@ -1894,8 +1894,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )							// If we're the controlled ship let the flow controller know we're dead and shut us off
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			game.CurrentFlowController.ShipBurnedUp( this, plan, true );
 		}
 
@@ -1904,8 +1904,8 @@ public class Ship : RelativityObject
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.CameraPullObject = new ObjectLink();
 			game.MainScreen.CameraPullRange = 100f;
-			game.MainScreen.Flags &= ~0x10;
-			game.MainScreen.Flags &= ~0x08;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
 			autoPilotMenuOpen = false;
 			game.MainScreen.CameraFadeInTime = 1f;
 		}
@@ -1926,8 +1926,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )							// If we're the controlled ship let the flow controller know we're dead and shut us off
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;	
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;	
 			game.CurrentFlowController.ShipOutOfFuel( this );
 			SoundManager.The().RequestVoice( SoundManager.VOICE_OUTOFFUEL );
 		}
@@ -1956,11 +1956,11 @@ public class Ship : RelativityObject
 			wave.StrengthAtCentre = 34f;
 			wave.Position = position;
 			wave.Setup();
-			wave.OwnerGod = 0;
+			wave.OwnerGod = God.GOD_HUMAN;
 
 			game.TheGalaxy.AddHeavyObject ( wave );												// Add the wave to the system heavy objects list
 
-			SoundManager.The().PlaySFX( 1 );
+			SoundManager.The().PlaySFX( SoundManager.SFX_BOMB );
 			Destroy( true );
 			game.CurrentFlowController.BombExploded( this, wave );
 			
@@ -1983,8 +1983,8 @@ public class Ship : RelativityObject
 		if ( game.MainScreen.ControlledShip == this )							// If we're the controlled ship let the flow controller know we're dead and shut us off
 		{
 			game.MainScreen.ControlledShip = null;
-			game.MainScreen.Flags &= ~0x10;									// Stop having a controlled ship in the flags
-			game.MainScreen.Flags &= ~0x08;	
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;									// Stop having a controlled ship in the flags
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;	
 			game.CurrentFlowController.ShipOutOfTime( this );
 			SoundManager.The().RequestVoice( SoundManager.VOICE_OUTOFTIME );
 		}
@@ -2155,7 +2155,7 @@ public class Ship : RelativityObject
 		if ( proj.OwnerGod == ownerGod )					// Let them shoot themselves
 			return;
 
-		float cShieldOb = currentShield;
+		float shieldBefore = currentShield;
 
 		currentShield -= proj.Damage;						// Subtract it, no sense keeping it simple!
 
@@ -2182,16 +2182,16 @@ public class Ship : RelativityObject
 			}
 		}
 
-		if (this.ownerGod == 1)
+		if (this.ownerGod == God.GOD_ALIEN)
 		{	
 			Vector3 point	= Camera.main.WorldToViewportPoint(Position3D);
 			bool bOnScreen = (point.z > 0 && point.x > 0 && point.x < 1 && point.y > 0 && point.y < 1);
 			
-			// The popup shows the drop from cShieldOb to the new shield. It appears only when the
+			// The popup shows the drop from shieldBefore to the new shield. It appears only when the
 			// ship survived and is inside the camera viewport.
 			if ( bOnScreen && currentShield >= 0 )
 			{
-				PopulationChangePopup popChange = new PopulationChangePopup(this, cShieldOb, currentShield, 1.0f);
+				PopulationChangePopup popChange = new PopulationChangePopup(this, shieldBefore, currentShield, 1.0f);
 				game.MainScreen.AddNewPopup( popChange );
 			}
 		}
@@ -2200,7 +2200,7 @@ public class Ship : RelativityObject
 	public float GetShipCombatScore()
 	{
 		/////////////// FALL OVER CASES
-		if ( ownerGod == 1 )	// The squishian value is the amount of shield they have left to display it correctly
+		if ( ownerGod == God.GOD_ALIEN )	// The squishian value is the amount of shield they have left to display it correctly
 		{
 			float deductShield = currentShield;
 			if ( deductShield < 500f )
@@ -2241,7 +2241,7 @@ public class Ship : RelativityObject
 			{
 				Color proColour = new Color(1f, 0f, 0f);
 
-				if ( ownerGod == 1 )
+				if ( ownerGod == God.GOD_ALIEN )
 					proColour = new Color(1f, 0f, 0f);
 				else if ( lasersLevel == 1)
 					proColour = new Color(0.1f, 0.1f, 1f);
@@ -2258,7 +2258,7 @@ public class Ship : RelativityObject
 
 				float magnitudeLocalisedVelocity = velocity.magnitude;
 
-				if ( ownerGod == 1 )			// The squishian ships still have good range, they're like box cutters
+				if ( ownerGod == God.GOD_ALIEN )			// The squishian ships still have good range, they're like box cutters
 					if ( magnitudeLocalisedVelocity > 16f )
 						p.Range = 290f;
 					else
@@ -2312,17 +2312,16 @@ public class Ship : RelativityObject
 
 				// Just for the graphics really, shoot a bit longer if on autopilot
 				if ( this.onAutoPilot )
-					shootTimer += MAP_FLASH_LENGTH;
+					shootTimer += 0.7f;
 			}
 		}
 	}
 	protected void DoShooting( float X, float Y )
 	{
-		// Stick input is inverted to get the firing direction. The same MAP_FLASH_LENGTH value is
-		// used as the dead zone.
+		// Stick input is inverted to get the firing direction, with a dead zone of 0.7.
 		Vector2 dir = new Vector2( -X, -Y );
 
-		if ( dir.magnitude > MAP_FLASH_LENGTH)
+		if ( dir.magnitude > 0.7f)
 		{
 			ShootInDirection( dir );
 		}
@@ -2353,7 +2352,7 @@ public class Ship : RelativityObject
 
 		
 		// Squishian ships don't show boost particles
-		if ( ownerGod == 1 )
+		if ( ownerGod == God.GOD_ALIEN )
 		{
 			bShipOnScreen = false;
 		}
@@ -2368,9 +2367,8 @@ public class Ship : RelativityObject
 		// (back booster). A dot above 0.1 means braking (front booster).
 		float dot = Vector3.Dot( boostDir, localFront );
 		
-		// This holds the speed itself, not its square. The 38 and 36 limits compare against plain
-		// speed.
-		float speedSq = velocity.magnitude;
+		// The 38 and 36 limits compare against plain speed.
+		float speed = velocity.magnitude;
 		
 		if ( dot < -0.1f )						// In our direction
 		{
@@ -2379,7 +2377,7 @@ public class Ship : RelativityObject
 				mainBoostParticleTimer += elapsedUncorrectedSecs;
 				
 				Vector3 boosterPosition = new Vector3( position.x, height, position.y );
-				boosterPosition -= localFront * MAP_FLASH_LENGTH * radius;
+				boosterPosition -= localFront * 0.7f * radius;
 
 
 				backBoosterTimer = BOOSTER_DESTROY_DELAY;
@@ -2393,7 +2391,7 @@ public class Ship : RelativityObject
 				reverseBoostParticleTimer += elapsedUncorrectedSecs;
 				
 				Vector3 boosterPosition = new Vector3( position.x, height, position.y );
-				boosterPosition += localFront * MAP_FLASH_LENGTH * radius;
+				boosterPosition += localFront * 0.7f * radius;
 				
 
 				frontBoosterTimer = BOOSTER_DESTROY_DELAY;
@@ -2402,12 +2400,12 @@ public class Ship : RelativityObject
 			
 			// Ships with engines at level 2 or higher are clamped to speed 38 when they brake hard
 			// (dot above 0.5). The slowdown effect repeats at most once per second.
-			if ( enginesLevel >= 2 && dot > 0.5f && speedSq > 38f )				// limited Speed
+			if ( enginesLevel >= 2 && dot > 0.5f && speed > 38f )				// limited Speed
 			{
 				velocity.Normalize();
-				speedSq = 38f;
+				speed = 38f;
 
-				velocity *= speedSq;
+				velocity *= speed;
 
 				// This reads the render object's transform directly, so a render object must exist
 				// when the speed clamp triggers.
@@ -2435,7 +2433,7 @@ public class Ship : RelativityObject
 			Vector2 newVelocity = ( 1 - wt ) * normVelocity + wt * new Vector2( -boostDir.x, -boostDir.z );
 			newVelocity.Normalize();
 
-			velocity = (float) speedSq * newVelocity;
+			velocity = speed * newVelocity;
 		}
 
 		
@@ -2451,7 +2449,7 @@ public class Ship : RelativityObject
 				sideBoostParticleTimer += elapsedUncorrectedSecs;
 				
 				Vector3 boosterPosition = new Vector3( position.x, height, position.y );
-				boosterPosition += dirToUse * MAP_FLASH_LENGTH * radius;
+				boosterPosition += dirToUse * 0.7f * radius;
 
 
 				// The sign of the cross product's y decides whether the side thrust fires the left
@@ -2472,7 +2470,7 @@ public class Ship : RelativityObject
 
 		// Engine level 1 ships lose 1% of velocity per boosting call when moving above 36, while
 		// particles are being shown.
-		if ( enginesLevel == 1 && bCreateParticles && speedSq > 36f )
+		if ( enginesLevel == 1 && bCreateParticles && speed > 36f )
 		{
 			velocity *= 0.99f;
 		}
@@ -2612,8 +2610,7 @@ public class Ship : RelativityObject
 				// flight.
 				Vector3 Direction = new Vector3( X, 0f, -Y );
 				
-				float time = gameTime;
-				AccelInDirection( Direction, time );
+				AccelInDirection( Direction, gameTime );
 			} else 
 			{ 
 				float magnitude = Mathf.Sqrt(X*X + Y*Y);
@@ -2643,7 +2640,7 @@ public class Ship : RelativityObject
 						wave.Velocity = newAccel;
 						wave.Position = newPos;
 						wave.Setup();
-						wave.OwnerGod = 0;
+						wave.OwnerGod = God.GOD_HUMAN;
 						
 						game.TheGalaxy.AddHeavyObject ( wave );
 						SoundManager.The().PlaySFX( SoundManager.SFX_SPACE_TIME_WAVE );
