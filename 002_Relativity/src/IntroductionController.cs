@@ -28,7 +28,7 @@ public class IntroductionController : FlowController
 			spaceJunk[i] = new ObjectLink(null);
 		}
 		
-		Type = 1;
+		Type = FlowType_Intro;
 		game.BuildModifier = 1.0f;
 		if (!GameSettings.isFree)
 		{
@@ -48,11 +48,11 @@ public class IntroductionController : FlowController
 		SoundManager.The().PlayMusic(1, 1.0f, 0.4f);
 		// Marks every invention and building as already seen so no first-time popups break into
 		// the script.
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < RelativityGame.NumInventions; i++)
 		{
 			inventionInventedBefore[i] = true;
 		}
-		for (int i = 0; i < 11; i++)
+		for (int i = 0; i < RelativityGame.NumBuilds; i++)
 		{
 			buildingBuiltBefore[i] = true;
 		}
@@ -195,7 +195,7 @@ public class IntroductionController : FlowController
 	
 	public override int GetFrom()
 	{
-		return 2;
+		return PauseMenuPopup.FROM_INTRO_LEVEL;
 	}
 
 	public override string GetSaveInfo()
@@ -218,20 +218,21 @@ public class IntroductionController : FlowController
 	}
 	
 	/// <summary>
-	/// Rules are checked in order and the first match wins. Stage 29 returns true for action 2
-	/// before any later block rule can apply; anything not matched falls through to the base class.
+	/// Rules are checked in order and the first match wins. Stage 29 returns true for
+	/// Action_CloseMenu before any later block rule can apply; anything not matched falls through to
+	/// the base class.
 	/// </summary>
 	public override bool ActionAllowed(int action, int area)
 	{
-		if (action == 5)
+		if (action == Action_PlayVoice)
 		{
 			return false;
 		}
 		if (stage == 52 || stage == 44 || stage == 46 || stage == 12 || stage == 1)
 		{
-			if (action == 1)
+			if (action == Action_OpenMenu)
 			{
-				if (area == 5 || area == 4 || area == 3)
+				if (area == Area_BuildMenu || area == Area_InventionsMenu || area == Area_WeaponsMenu)
 				{
 					return false;
 				}
@@ -239,24 +240,24 @@ public class IntroductionController : FlowController
 		}
 		if (stage == 13 || stage == 14 || stage == 46 || stage == 44 || stage == 29)
 		{
-			if (action == 4)
+			if (action == Action_AutoPilotShip)
 			{
 				return false;
 			}
 		}
-		if (stage == 23 && action == 1 && area != 4)
+		if (stage == 23 && action == Action_OpenMenu && area != Area_InventionsMenu)
 		{
 			return false;
 		}
 		if (stage == 29)
 		{
-			if (action == 2)
+			if (action == Action_CloseMenu)
 			{
 				return true;
 			}
-			if (action == 1)
+			if (action == Action_OpenMenu)
 			{
-				if (area != 2)
+				if (area != Area_ShipsMenu)
 				{
 					return false;
 				}
@@ -264,51 +265,51 @@ public class IntroductionController : FlowController
 		}
 		if (stage >= 140 && stage <= 190)
 		{
-			if (area == 6 || area == 7)
+			if (area == Area_AutoPilotMenu || area == Area_PlanetSelect)
 			{
 				return false;
 			}
-			if (action == 1)
+			if (action == Action_OpenMenu)
 			{
-				if (area != 2 && area != 1)
+				if (area != Area_ShipsMenu && area != Area_CentralWheel)
 				{
 					return false;
 				}
 			}
-			if (action == 4)
+			if (action == Action_AutoPilotShip)
 			{
 				return false;
 			}
 		}
-		if (game.MainScreen.ControlledShip != null && action == 1 && area == 7)
+		if (game.MainScreen.ControlledShip != null && action == Action_OpenMenu && area == Area_PlanetSelect)
 		{
 			return false;
 		}
-		if (stage == 42 && action == 1)
+		if (stage == 42 && action == Action_OpenMenu)
 		{
 			return false;
 		}
-		if (area == 7 && stage < 41)
+		if (area == Area_PlanetSelect && stage < 41)
 		{
 			return false;
 		}
 		if (stage == 41)
 		{
-			if (action == 1 && area != 7)
+			if (action == Action_OpenMenu && area != Area_PlanetSelect)
 			{
 				return false;
 			}
 		}
-		if (stage == 42 && completeTimer > 0.0f && action == 2)
+		if (stage == 42 && completeTimer > 0.0f && action == Action_CloseMenu)
 		{
 			return false;
 		}
-		if (stage > 50 && stage < 59 && action == 3)
+		if (stage > 50 && stage < 59 && action == Action_LaunchShip)
 		{
 			return false;
 		}
-		// Area 6 is allowed only in stages 51 to 58 and from 240 upward.
-		if (area == 6)
+		// Area_AutoPilotMenu is allowed only in stages 51 to 58 and from 240 upward.
+		if (area == Area_AutoPilotMenu)
 		{
 			if (stage <= 50)
 			{
@@ -353,9 +354,9 @@ public class IntroductionController : FlowController
 		
 		float elapsedTime = gameTime;
 		
-		// Flag 2 is set when the level ends at stage 300, so all tutorial logic freezes once the
-		// pause popup is showing.
-		if ((game.MainScreen.Flags & 2) != 0)
+		// Flag_Paused is set when the level ends at stage 300, so all tutorial logic freezes once
+		// the pause popup is showing.
+		if ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0)
 		{
 			return;
 		}
@@ -408,8 +409,8 @@ public class IntroductionController : FlowController
 		}
 	}
 	
-	// Stage 42's timer only counts down. While it is positive, ActionAllowed blocks action 2 for
-	// the first 3 seconds of the stage.
+	// Stage 42's timer only counts down. While it is positive, ActionAllowed blocks
+	// Action_CloseMenu for the first 3 seconds of the stage.
 	if (completeTimer > 0.0f && stage == 42)
 	{
 		completeTimer -= elapsedTime;
@@ -446,7 +447,7 @@ public class IntroductionController : FlowController
 		}
 		break;
 	case 12:
-		if ((game.MainScreen.LookAtObject.Object == homePlanet.Object) && (game.MainScreen.Flags & 8) != 0)
+		if ((game.MainScreen.LookAtObject.Object == homePlanet.Object) && (game.MainScreen.Flags & RelativityScreen.Flag_LockLookAt) != 0)
 		{
 			bChangeStage = true;
 			stage ++;
@@ -610,7 +611,7 @@ public class IntroductionController : FlowController
             ss.isModel = true;
             ss.Radius = 2.5f;
             ss.CurrentShield = 1000.0f;
-			ss.OwnerGod = 1;
+			ss.OwnerGod = God.GOD_ALIEN;
 			ss.FuelCapacity = 10000000.0f;
 			ss.Fuel = 10000000.0f;
 			ss.FuelConsumptionPerSec = 0.0f;
@@ -744,7 +745,7 @@ public class IntroductionController : FlowController
 	}
 	public override void InventionQueued(int idx)
 	{
-		if (stage == 25 && idx == 12)
+		if (stage == 25 && idx == RelativityGame.Invent_LifespanV1)
 		{
 			bChangeStage = true;
 			stage ++;
@@ -752,7 +753,7 @@ public class IntroductionController : FlowController
 	}
 	public override void InventionDeQueued(int idx)
 	{
-		if (stage == 26 && idx == 1)
+		if (stage == 26 && idx == RelativityGame.Invent_LasersV2)
 		{
 			bChangeStage = true;
 			stage ++;
@@ -763,7 +764,7 @@ public class IntroductionController : FlowController
 	{
 		if (stage == 26 || stage == 27)
 		{
-			if (idx == 12)
+			if (idx == RelativityGame.Invent_LifespanV1)
 			{
 				bChangeStage = true;
 				stage = 28;
@@ -819,7 +820,7 @@ public class IntroductionController : FlowController
 	{
 		if (stage == 21)
 		{
-			game.MainScreen.Flags |= 8;
+			game.MainScreen.Flags |= RelativityScreen.Flag_LockLookAt;
 		}
 		// Taking control of a ship at any of these stages sends the tutorial to the free-flight
 		// stage 140. Failure handlers pick a stage from 150 to 190 by cause, and 140 rebuilds the
@@ -828,7 +829,7 @@ public class IntroductionController : FlowController
 		{
 			bChangeStage = true;
 		    stage = 140;
-			game.MainScreen.Flags |= 8;
+			game.MainScreen.Flags |= RelativityScreen.Flag_LockLookAt;
 		}
 	}
 	
@@ -836,7 +837,7 @@ public class IntroductionController : FlowController
 	{
 		if (!controlled) { return; }
 		
-		if (ship.ShipType == 2)
+		if (ship.ShipType == Ship.ShipType_Bomb)
 		{
 			if (ship.TimeRemaining > 0.0f)
 			{
@@ -901,7 +902,7 @@ public class IntroductionController : FlowController
 	{
 		if (!control) { return; }
 		
-		if (ship.ShipType == 2)
+		if (ship.ShipType == Ship.ShipType_Bomb)
 		{
 			if (ship.TimeRemaining > 0.0f)
 			{
@@ -946,7 +947,7 @@ public class IntroductionController : FlowController
 	
 	public override void LaserDestroyedShip(Ship deb, Projectile proj)
 	{
-		if (stage == 44 && deb.OwnerGod == 1)
+		if (stage == 44 && deb.OwnerGod == God.GOD_ALIEN)
 		{
 			junkToDestroy --;
 			game.MainScreen.EmptyPopupList();
@@ -1031,7 +1032,7 @@ public class IntroductionController : FlowController
 			{
 					game.MainScreen.EmptyPopupList();
 			}
-			game.MainScreen.Flags |= 256;
+			game.MainScreen.Flags |= RelativityScreen.Flag_SkipFrameAPress;
 		}
 			break;
 		case 5:
@@ -1083,9 +1084,9 @@ public class IntroductionController : FlowController
 			pop.SetTimeUntilTextScrolls(float.MaxValue);
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 16;
-			game.MainScreen.Flags |= 128;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockCameraMovement;
 			bChangeStage = false;
 			
 			game.TheCamera.CameraLookAt = new Vector3(0, 0, 15);
@@ -1125,9 +1126,9 @@ public class IntroductionController : FlowController
 				game.TheCamera.CameraLookAt = new Vector3(homePlanet.Object.Position.x, 0, homePlanet.Object.Position.y + 15);
 			}
 
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 16;
-			game.MainScreen.Flags |= 128;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockCameraMovement;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(7);
 
@@ -1149,10 +1150,10 @@ public class IntroductionController : FlowController
 				{
 					game.TheCamera.CameraLookAt = new Vector3(homePlanet.Object.Position.x, 0, homePlanet.Object.Position.y + 15);
 				}
-				game.MainScreen.Flags |= 1;
-				game.MainScreen.Flags |= 16;
-				game.MainScreen.Flags |= 128;
-				game.MainScreen.Flags |= 1024;
+				game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+				game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+				game.MainScreen.Flags |= RelativityScreen.Flag_BlockCameraMovement;
+				game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelectPlanet;
 				SoundManager.The().PlayIntro(8);
 
 				bChangeStage = false;	
@@ -1214,9 +1215,9 @@ public class IntroductionController : FlowController
 				habitablePlanet.AsPlanet().AddRenderObject();
 
 		
-				homePlanet.AsPlanet().PlayerPlanet.BuildFlags[4] |= 1;
-				homePlanet.AsPlanet().PlayerPlanet.BuildFlags[5] |= 1;
-				homePlanet.AsPlanet().PlayerPlanet.BuildFlags[6] |= 1;
+				homePlanet.AsPlanet().PlayerPlanet.BuildFlags[RelativityGame.Build_Dome] |= PlayerPlanet.BuildFlags_Built;
+				homePlanet.AsPlanet().PlayerPlanet.BuildFlags[RelativityGame.Build_Amidium] |= PlayerPlanet.BuildFlags_Built;
+				homePlanet.AsPlanet().PlayerPlanet.BuildFlags[RelativityGame.Build_Defence] |= PlayerPlanet.BuildFlags_Built;
 			}
 			game.TheCamera.CameraLookAt = new Vector3(homePlanet.Object.Position.x, 0, homePlanet.Object.Position.y + 15);
 			pop = new TextPopup();
@@ -1228,10 +1229,10 @@ public class IntroductionController : FlowController
 			
 			game.MainScreen.CameraPullObject = new ObjectLink(habitablePlanet.Object);
 			game.MainScreen.CameraPullRange = 10.0f;
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags &= ~32;
-			game.MainScreen.Flags |= 16;
-			game.MainScreen.Flags &= ~128;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockCameraMovement;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(11);
 
@@ -1245,10 +1246,10 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 10.0f;
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
-			game.MainScreen.Flags &= ~1024;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelectPlanet;
 
 			bChangeStage = false;	
 			
@@ -1275,8 +1276,8 @@ public class IntroductionController : FlowController
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			game.MainScreen.CameraPullRange = 30.0f;
 			habitablePlanet.AsPlanet().HabitableLevel = 0;
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;	
 			SoundManager.The().PlayIntro(13);
 			CameraPan.singleton.forceTarget = 1.8f;
@@ -1284,11 +1285,11 @@ public class IntroductionController : FlowController
 			break;
 		case 14:
 			game.MainScreen.EmptyPopupList();
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags &= ~32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;	
 			SoundManager.The().PlayIntro(14);
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			break;
 		case 19:
 			pop = new TextPopup();
@@ -1298,9 +1299,9 @@ public class IntroductionController : FlowController
 			game.MainScreen.AddPopup(pop);
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			game.MainScreen.CameraPullRange = 20.0f;
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32 | 16;
-			game.MainScreen.Flags |= 1024;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap | RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelectPlanet;
 			bChangeStage = false;	
 			SoundManager.The().PlayIntro(19);
 
@@ -1328,12 +1329,12 @@ public class IntroductionController : FlowController
 			game.MainScreen.AddPopup(pop);
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 20.0f;
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(20);
 
-			game.MainScreen.Flags |= 16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 			break;
 		case 21:
 			stage ++;
@@ -1348,13 +1349,13 @@ public class IntroductionController : FlowController
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~1024;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelectPlanet;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(23);
 
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			game.MainScreen.CameraPullRange = 20.0f;
 			break;
 		case 24:
@@ -1362,11 +1363,11 @@ public class IntroductionController : FlowController
 			break;
 		case 25:
 			game.MainScreen.EmptyPopupList();
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags &= ~32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(25);
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 30.0f;
 			break;
@@ -1391,9 +1392,9 @@ public class IntroductionController : FlowController
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Center, TextPopupButtonLayout.None);
-			game.MainScreen.Flags |= 1;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
 			bChangeStage = false;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 100.0f;
 			break;
@@ -1405,13 +1406,13 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.CenterOnly);
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(28);
 
-			game.MainScreen.Flags &= ~8;
-			game.MainScreen.Flags |= 16;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 30.0f;
 			if (game.MainScreen.CentralWheelMenu != null)
@@ -1428,13 +1429,13 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.CenterOnly);
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(29);
 
-			game.MainScreen.Flags &= ~8;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 30.0f;
 			game.MainScreen.CentralWheelMenu = null;
@@ -1448,9 +1449,9 @@ public class IntroductionController : FlowController
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.CenterOnly);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags |= 16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(40);
 
@@ -1462,9 +1463,9 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags |= 16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(41);
 
@@ -1472,14 +1473,14 @@ public class IntroductionController : FlowController
 		case 42:
 			pop = new TextPopup();
 			pop.AddTextFrom("Introduction/introduction42", 0, 0, true);
-			pop.buttonType = 3;
+			pop.buttonType = ButtonType_B;
 			pop.MessageTo = this;
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Bottom, TextPopupButtonLayout.None);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(42);
 
@@ -1492,24 +1493,24 @@ public class IntroductionController : FlowController
 			pop.MessageTo = this;
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags |= 16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			SoundManager.The().PlayIntro(43);
 
-			game.CurrentFlowController.InventionFlags[2] |= 1;
-			game.CurrentFlowController.InventionFlags[7] |= 1;
-			game.CurrentFlowController.InventionFlags[15] |= 1;
-			game.CurrentFlowController.InventionFlags[16] |= 1;
-			game.CurrentFlowController.InventionFlags[1] |= 1;
-			game.CurrentFlowController.InventionFlags[8] |= 1;
-			game.CurrentFlowController.InventionFlags[17] |= 1;
-			game.CurrentFlowController.InventionFlags[12] |= 1;
-			game.CurrentFlowController.InventionFlags[0] |= 1;
-			game.CurrentFlowController.InventionFlags[6] |= 1;
-			game.CurrentFlowController.InventionFlags[13] |= 1;
-			game.CurrentFlowController.InventionFlags[14] |= 1;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_LasersV3] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_EnginesV2] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_TerraformingV1] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_TerraformingV2] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_LasersV2] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_EnginesV3] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_TerraformingV3] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_LifespanV1] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_LasersV1] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_EngineV1] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_LifespanV2] |= InventionFlags_Invented;
+			game.CurrentFlowController.InventionFlags[RelativityGame.Invent_LifespanV3] |= InventionFlags_Invented;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			targetPlanet = new ObjectLink(null);
 			break;
@@ -1524,9 +1525,9 @@ public class IntroductionController : FlowController
 				junkToDestroy = 5;
 			}
 			game.MainScreen.EmptyPopupList();
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;	
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			CameraPan.singleton.forceTarget = 2.8f;
@@ -1561,11 +1562,11 @@ public class IntroductionController : FlowController
 				squishianPlanet.AsPlanet().PlayerPlanet.Population = 4000.0f;
 				targetPlanet = new ObjectLink(start);
 			}
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
-			game.MainScreen.Flags &= ~8;
-			game.MainScreen.Flags &= ~1024;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelectPlanet;
 			bChangeStage = false;	
 			SoundManager.The().PlayIntro(45);
 
@@ -1583,9 +1584,9 @@ public class IntroductionController : FlowController
 			game.MainScreen.AddPopup(pop);
 			completeTimer = 5.0f;
 			bChangeStage = false;	
-			game.MainScreen.Flags &= ~16;
-			game.MainScreen.Flags &= ~8;
-			game.MainScreen.Flags &= ~1024;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_LockLookAt;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelectPlanet;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			break;
 		case 50:
@@ -1596,9 +1597,9 @@ public class IntroductionController : FlowController
 			game.MainScreen.AddPopup(pop);
 			SoundManager.The().PlayIntro(50);
 
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags |= 16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags |= RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			game.MainScreen.ControlledShip = null;
 			game.MainScreen.CameraPullObject = new ObjectLink(squishianPlanet.Object);
@@ -1611,18 +1612,18 @@ public class IntroductionController : FlowController
 			pop.MessageTo = this;
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			game.MainScreen.ControlledShip = null;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			break;
 		case 52:
 			game.MainScreen.EmptyPopupList();
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			SoundManager.The().PlayIntro(52);
@@ -1636,9 +1637,9 @@ public class IntroductionController : FlowController
 			game.MainScreen.AddPopup(pop);
 			SoundManager.The().PlayIntro(60);
 	
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			game.MainScreen.ControlledShip = null;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
@@ -1647,9 +1648,9 @@ public class IntroductionController : FlowController
 			break;
 		case 61:
 			game.MainScreen.EmptyPopupList();
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
 			SoundManager.The().PauseCommentry();
@@ -1669,9 +1670,9 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 			SoundManager.The().PlayIntro(62);
 
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			game.MainScreen.ControlledShip = null;
 			game.MainScreen.CameraPullObject = new ObjectLink(null);
@@ -1693,8 +1694,8 @@ public class IntroductionController : FlowController
 			game.MainScreen.EmptyPopupList();
 			game.MainScreen.AddPopup(pop);
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			break;
 		case 150:
@@ -1708,8 +1709,8 @@ public class IntroductionController : FlowController
 
 			game.MainScreen.CameraPullObject = new ObjectLink(homePlanet.Object);
 			game.MainScreen.CameraPullRange = 20.0f;
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			break;
 		case 160:
@@ -1722,8 +1723,8 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
 			SoundManager.The().PlayIntro(76);
 
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			break;
 		case 180:
@@ -1736,8 +1737,8 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
 			SoundManager.The().PlayIntro(78);
 
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			break;
 		case 190:
@@ -1750,15 +1751,15 @@ public class IntroductionController : FlowController
 			((TextPopupController)pop.PopupController).SetParams(TextPopupType.Top, TextPopupButtonLayout.None);
 			SoundManager.The().PlayIntro(79);
 
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 			bChangeStage = false;
 			break;
 		case 300:
 			game.MainScreen.EmptyPopupList();
-			game.MainScreen.Flags |= 1;
-			game.MainScreen.Flags |= 32;
-			game.MainScreen.Flags &= ~16;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_BlockSelection;
 			bChangeStage = false;
 			SoundManager.The().PlayLevelEndedMusic();
 			IsLevelComplete = true;
@@ -1767,7 +1768,7 @@ public class IntroductionController : FlowController
 			// this point.
 			game.MainScreen.PausePopup = new PauseMenuPopup(game.CurrentFlowController.IsLevelComplete,
 				game.CurrentFlowController.IsLevelFailed, game.CurrentFlowController.GetFrom(), false);
-			game.MainScreen.Flags |= 2;
+			game.MainScreen.Flags |= RelativityScreen.Flag_Paused;
 			break;
 		default:
 			break;

@@ -201,8 +201,8 @@ public class RelativityScreen : GameScreen
 				oldShip = controlledShip.AsShip();
 		
 			// controlledShip is always replaced with a new link, even for null, so callers can
-			// read .Object without a null check. Ship types 2 and 3 start or stop the bomb loop
-			// sound as they gain or lose control.
+			// read .Object without a null check. Bomb and wormhole ships start or stop the bomb
+			// loop sound as they gain or lose control.
 			controlledShip = new ObjectLink(value);
 			
 			// Releasing a ship removes the gauges, clears the camera pull, starts a 3-second
@@ -223,7 +223,7 @@ public class RelativityScreen : GameScreen
                 }
 				if (oldShip != null)
 				{
-					if (oldShip.ShipType == 2 || oldShip.ShipType == 3)
+					if (oldShip.ShipType == Ship.ShipType_Bomb || oldShip.ShipType == Ship.ShipType_Wormhole)
 					{
 						SoundManager.The().StopSpaceTimeBombLoop();
 					}
@@ -258,7 +258,7 @@ public class RelativityScreen : GameScreen
 				{
 					shieldGauge.AddToScene();
 				}
-				if ((value != null) && (value.ShipType == 2 || value.ShipType == 3))
+				if ((value != null) && (value.ShipType == Ship.ShipType_Bomb || value.ShipType == Ship.ShipType_Wormhole))
 				{
 					SoundManager.The().StartSpaceTimeBombLoop();
 				}
@@ -620,20 +620,20 @@ public void UpdateHUD()
 				{
 					if(game.CurrentPlanetSelect!=null)
 					{
-						SoundManager.The().PlaySFX(11);
+						SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 						
 						PlanetSelect=null;
 						game.MainScreen.CentralWheelMenu=null;
 					}
 					else
 					{
-						SoundManager.The().PlaySFX(10);
+						SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
 						game.MainScreen.OpenPlanetNavigateMenu();
 					}
 				}
 				else
 				{
-					SoundManager.The().PlaySFX(5);
+					SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
 				}
 			}
 		}
@@ -692,7 +692,7 @@ public void UpdateHUD()
         }
         
         // bomber ships get the wormhole button
-        if (ControlledShip!=null && (ControlledShip.ShipType == 3 || ControlledShip.ShipType == 2))
+        if (ControlledShip!=null && (ControlledShip.ShipType == Ship.ShipType_Wormhole || ControlledShip.ShipType == Ship.ShipType_Bomb))
         {
 		
 			if (wormholeHUDbutton==null)
@@ -1178,9 +1178,9 @@ public void UpdateHUD()
 	public override void PlanetSelected(Planet planet, int selFlags){
 		if (centralWheelMenu != null)
 		{
-			// Bit 4 of selFlags forces a new wheel menu to replace an open one. Without it, a
-			// second open request is ignored.
-			if ((selFlags & 4) == 0)
+			// Flag_FromPlanetSelect in selFlags forces a new wheel menu to replace an open one.
+			// Without it, a second open request is ignored.
+			if ((selFlags & Flag_FromPlanetSelect) == 0)
 			{
 				//If already opened then ignore signal to open another central menu.
 				return;
@@ -1215,9 +1215,9 @@ public void UpdateHUD()
             lookAtObject = new ObjectLink(planet);
             flags |= Flag_LockLookAt;
 			
-			// Bit 128 of selFlags makes the wheel popup start inactive. The static flag is cleared
-			// right after the popup is built, so it affects only this one popup.
-			if ((selFlags & 128) != 0)
+			// Flag_DontOpenWheel in selFlags makes the wheel popup start inactive. The static flag
+			// is cleared right after the popup is built, so it affects only this one popup.
+			if ((selFlags & Flag_DontOpenWheel) != 0)
 			{
 				//in the cause of planet selection popup
 				//the pop up shouldnt stay in active state after opening
@@ -1225,9 +1225,9 @@ public void UpdateHUD()
 			}
 			Popup newPop = null;
 			
-			// Planets with OwnerGod 0 get the full wheel menu and notify the flow controller. All
-			// other planets get the CentralWheelPopupOther menu.
-			if (planet.OwnerGod == 0)
+			// The player's planets (God.GOD_HUMAN) get the full wheel menu and notify the flow
+			// controller. All other planets get the CentralWheelPopupOther menu.
+			if (planet.OwnerGod == God.GOD_HUMAN)
 			{
 				// new wheel menu
 				newPop = new Relativity.CentralWheelPopup();
@@ -1243,9 +1243,9 @@ public void UpdateHUD()
 			//we are done with currently opened popup, enabling it for the upcoming popups
 			Relativity.CentralWheelPopup.startInactive=false;
 
-			// Bit 1 of selFlags lets the camera pull toward the selected planet. Without it, the
-			// pull is blocked.
-			if ((selFlags & 1) == 0)
+			// Flag_MoveCamera in selFlags lets the camera pull toward the selected planet. Without
+			// it, the pull is blocked.
+			if ((selFlags & Flag_MoveCamera) == 0)
             {
                 flags |= Flag_BlockSelectedPull;
             }
@@ -1263,9 +1263,9 @@ public void UpdateHUD()
             CentralWheelMenu = null;
 		}
 
-        // Bit 2 of selFlags ends planet selection: the map returns and the camera fades in over 2
-        // seconds.
-        if ((selFlags & 2) != 0)
+        // Flag_Close in selFlags ends planet selection: the map returns and the camera fades in
+        // over 2 seconds.
+        if ((selFlags & Flag_Close) != 0)
         {
         	flags |= Flag_RenderMap;
 			flags &= ~Flag_BlockSelection;
@@ -1436,12 +1436,12 @@ public void UpdateHUD()
 		// only allow selection of close objects when not moving
 		if ((flags & Flag_LockLookAt) == 0)
 		{
-			// Without a look-at lock, the look-at target becomes the selectable object (flag bit
-			// 4) nearest the camera's view line. The 1e10 start value means any candidate wins at
-			// first.
+			// Without a look-at lock, the look-at target becomes the selectable object
+			// (ObjFlag_Selectable) nearest the camera's view line. The 1e10 start value means any
+			// candidate wins at first.
 			for (RelativityObject robj = currentGalaxy.HeavyObjectListHead; robj != null; robj = robj.Next)
 			{
-				if ((robj.ObjectFlags & 4)!=0)
+				if ((robj.ObjectFlags & RelativityObject.ObjFlag_Selectable)!=0)
 				{
 					float temp = robj.FindDistance(tempPos, tempVec);
 					if (temp < minDist)
@@ -1491,10 +1491,10 @@ public void UpdateHUD()
         Ship ship = ControlledShip;
         if (ship != null && ship.DockedWith != null)
         {
-			// Type 1 ships docked at a planet with a set guide direction get the wave indicator;
+			// Wave ships docked at a planet with a set guide direction get the wave indicator;
 			// all others get the standard launch indicator. Each indicator is attached only once
 			// while it is in use.
-			if (ship.ShipType == 1 && ship.DockedWith.guideDir.magnitude > 0.01f)
+			if (ship.ShipType == Ship.ShipType_Wave && ship.DockedWith.guideDir.magnitude > 0.01f)
 			{
 				if (waveLaunchIndicator.attachedTo == null)
 				{
@@ -1826,7 +1826,7 @@ public void UpdateHUD()
 		if(planetRenderingHUD!=null){
 			RelativityObject ot=game.MainScreen.LookAtObject.Object;
 			
-			if(ot!=null && ot.Type==1){
+			if(ot!=null && ot.Type==RelativityObject.ObjectType_Planet){
 				Planet planet=(Planet)ot;
 				// When the look-at planet changes while a HUD is showing, the HUD moves to the new
 				// planet without being torn down and rebuilt.
@@ -1847,7 +1847,7 @@ public void UpdateHUD()
 			//ok, this can get actual planet to show HUD.
 	        RelativityObject ot=game.MainScreen.LookAtObject.Object;
 			
-			if(ot!=null && ot.Type==1){
+			if(ot!=null && ot.Type==RelativityObject.ObjectType_Planet){
 				Planet planet=(Planet)ot;
 				planet.RenderSelectedHUD();
 				planetRenderingHUD=planet;
