@@ -417,7 +417,7 @@ public class RelativityScreen : GameScreen
         currentTouchTime = 0;
         PausePopup = null;
         pauseButton = null;
-		((Priralin.UIControl_Container)game.ui).RemoveAll();
+		game.ui.RemoveAll();
 
 		SoundManager.The().Reset();
 		
@@ -478,9 +478,9 @@ public void AddPlanetSelect()
 {
     selectRoute = Priralin.UISystem.CreateControl<Priralin.UIControl>("PlanetSelectButton");
 
-    ((Priralin.UIControl_Container)game.ui).Add<Priralin.UIControl>(selectRoute, true, -1);
+    game.ui.Add<Priralin.UIControl>(selectRoute, true, -1);
 	
-	planetSelButton = ((Priralin.UIControl_Container)game.ui).FindControl<Priralin.UIControl_Button>("plan_sel_button", true);
+	planetSelButton = game.ui.FindControl<Priralin.UIControl_Button>("plan_sel_button", true);
 }
 
 public void RemovePlanetSelect()
@@ -489,7 +489,7 @@ public void RemovePlanetSelect()
 	{
 		if (selectRoute.visible)
         {
-			((Priralin.UIControl_Container)game.ui).Remove(selectRoute);
+			game.ui.Remove(selectRoute);
 		}
 		selectRoute = null;
 		planetSelButton = null;
@@ -505,14 +505,14 @@ public void AddLevelTimer()
 	}
 	timerRoute = Priralin.UISystem.CreateControl<Priralin.UIControl>("LevelTimer");
 	
-	((Priralin.UIControl_Container)game.ui).Add<Priralin.UIControl>(timerRoute, true, -1);
+	game.ui.Add<Priralin.UIControl>(timerRoute, true, -1);
 }
 
 public void RemoveLevelTimer()
 {
 	if(timerRoute!=null)
 	{
-		((Priralin.UIControl_Container)game.ui).Remove(timerRoute);
+		game.ui.Remove(timerRoute);
 		timerRoute = null;
 	}
 }
@@ -520,10 +520,10 @@ public void RemoveLevelTimer()
 public void AddHUDControls()
 {
     hudRoute = Priralin.UISystem.CreateControl<Priralin.UIControl>("HUDRoot");
-    ((Priralin.UIControl_Container)game.ui).Add<Priralin.UIControl>(hudRoute, true, -1);
+    game.ui.Add<Priralin.UIControl>(hudRoute, true, -1);
 
-    pauseButton = ((Priralin.UIControl_Container)game.ui).FindControl<Priralin.UIControl_Button>("pause_button", true);
-    eButton = ((Priralin.UIControl_Container)game.ui).FindControl<Priralin.UIControl_Button>("e_button", true);
+    pauseButton = game.ui.FindControl<Priralin.UIControl_Button>("pause_button", true);
+    eButton = game.ui.FindControl<Priralin.UIControl_Button>("e_button", true);
 
     if (zoomSlider != null)
     {
@@ -535,7 +535,7 @@ public void RemoveHUDControls()
 {
     if (hudRoute != null)
 	{
-		((Priralin.UIControl_Container)game.ui).Remove(hudRoute);
+		game.ui.Remove(hudRoute);
 
         pauseButton = null;
         eButton = null;
@@ -550,12 +550,12 @@ public void RemoveHUDControls()
 public void AddWormholeHUD()
 {
 	wormholeHUDbutton = Priralin.UISystem.CreateControl<Priralin.UIControl_Button>("wormhole_button");
-    ((Priralin.UIControl_Container)game.ui).Add<Priralin.UIControl_Button>(wormholeHUDbutton, true, -1);
+    game.ui.Add<Priralin.UIControl_Button>(wormholeHUDbutton, true, -1);
 }
 
 public void RemoveWormholeHUD()
 {
-	((Priralin.UIControl_Container)game.ui).Remove(wormholeHUDbutton);
+	game.ui.Remove(wormholeHUDbutton);
 	wormholeHUDbutton = null;
 }
 
@@ -812,18 +812,16 @@ public void UpdateHUD()
     {
         // The left margin is 1.1 grid squares per square and the top margin 1.3. DrawMax uses 1.2
         // for the bottom, so the area is not symmetric.
-        Vector2 result = new Vector2(
+        return new Vector2(
                     game.TheCamera.CameraLookAt.x - continuum.GetLeftGridSquares() * continuum.GridSize * 1.1f,
                     game.TheCamera.CameraLookAt.z - continuum.GetUpGridSquares() * continuum.GridSize * 1.3f);
-        return result;
     }
 
     public Vector2 DrawMax()
     {
-        Vector2 result = new Vector2(
+        return new Vector2(
                     game.TheCamera.CameraLookAt.x + continuum.GetRightGridSquares() * continuum.GridSize * 1.1f,
                     game.TheCamera.CameraLookAt.z + continuum.GetDownGridSquares() * continuum.GridSize * 1.2f);
-        return result;
     }
 
    
@@ -1163,7 +1161,7 @@ public void UpdateHUD()
         PausePopup = null;
         pauseButton = null;
         eButton = null;
-		((Priralin.UIControl_Container)game.ui).RemoveAll();
+		game.ui.RemoveAll();
 		if (galaxyMap != null && galaxyMap.addedToScene)
 		{
 			galaxyMap.Destroy(false);
