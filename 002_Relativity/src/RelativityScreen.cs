@@ -1018,26 +1018,26 @@ public void UpdateHUD()
         flags &= ~Flag_Paused;
     }
 
-    public void Tip(int num)
+    public void Tip(int tipNumber)
     {
-        int shown = PersistentData.GetInt("TipShown_" + num.ToString(), 0);
+        int shown = PersistentData.GetInt("TipShown_" + tipNumber.ToString(), 0);
         // Tips 3 and 9 are shown every time; every other tip is shown only once per saved profile.
-        if (shown > 0 && num != 9 && num != 3)
+        if (shown > 0 && tipNumber != 9 && tipNumber != 3)
         {
             // we've shown this before, just quit
             return;
         }
 
-        PersistentData.SetInt("TipShown_" + num.ToString(), 1);
+        PersistentData.SetInt("TipShown_" + tipNumber.ToString(), 1);
         TextPopup tmpPop = new TextPopup();
         ((TextPopupController)tmpPop.PopupController).SetParams(TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
         tmpPop.MessageTo = this;
         // Numbers below 10 are zero-padded to two digits, so 7 gives "tip07" and 12 gives "tip12".
         // A negative number gives "tip0-1".
-        string filename = "Introduction/tip0" + num.ToString();
-        if (num > 9)
+        string filename = "Introduction/tip0" + tipNumber.ToString();
+        if (tipNumber > 9)
         {
-            filename = "Introduction/tip" + num.ToString();
+            filename = "Introduction/tip" + tipNumber.ToString();
         }
         float timeTillContinue = 1;
 		using (StreamReader config = TextAssetStreamReader.Create(filename)){
@@ -1426,9 +1426,9 @@ public void UpdateHUD()
 		// point.
 		game.TheCamera.CameraPosition = nearPosition + new Vector3(0f, 45f, 55f);
 	
-		Vector3 tempPos = game.TheCamera.CameraPosition;
-		Vector3 tempVec = game.TheCamera.CameraLookAt - game.TheCamera.CameraPosition;
-		tempVec.Normalize();
+		Vector3 cameraPos = game.TheCamera.CameraPosition;
+		Vector3 viewDir = game.TheCamera.CameraLookAt - game.TheCamera.CameraPosition;
+		viewDir.Normalize();
 		
 		float minDist = 1e10f;
 		// only allow selection of close objects when not moving
@@ -1441,10 +1441,10 @@ public void UpdateHUD()
 			{
 				if ((robj.ObjectFlags & RelativityObject.ObjFlag_Selectable)!=0)
 				{
-					float temp = robj.FindDistance(tempPos, tempVec);
-					if (temp < minDist)
+					float distance = robj.FindDistance(cameraPos, viewDir);
+					if (distance < minDist)
 					{
-						minDist = temp;
+						minDist = distance;
 						lookAtObject = new ObjectLink(robj);
 					}
 				}
