@@ -782,12 +782,12 @@ public class CampaignController : FlowController
         int i, j;
         int numWormholes = 0;
 
-        int numPlanets = 0;
+        int startSide = 0;
         int numShips = 0;
-        int planetStart = 0;
-        int shipStart = 0;
-        int numwobs = 0;
-        int hppp = 0;
+        int playerPlanets = 0;
+        int squishianPlanets = 0;
+        int maxStars = 0;
+        int randomSeed = 0;
 
         string sLine;
         string planetName = string.Empty;
@@ -808,15 +808,15 @@ public class CampaignController : FlowController
             // a label, so the field order here must match the file exactly.
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
-            hppp = System.Convert.ToInt32(sLine);
+            randomSeed = System.Convert.ToInt32(sLine);
 
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
-            numwobs = System.Convert.ToInt32(sLine);
+            maxStars = System.Convert.ToInt32(sLine);
 
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
-            numPlanets = System.Convert.ToInt32(sLine);
+            startSide = System.Convert.ToInt32(sLine);
 
             // The label is skipped and the home planet name is kept as raw text, not a number.
             sLine = sr.ReadLine();
@@ -824,7 +824,7 @@ public class CampaignController : FlowController
 
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
-            planetStart = System.Convert.ToInt32(sLine);
+            playerPlanets = System.Convert.ToInt32(sLine);
 
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
@@ -836,7 +836,7 @@ public class CampaignController : FlowController
 
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
-            shipStart = System.Convert.ToInt32(sLine);
+            squishianPlanets = System.Convert.ToInt32(sLine);
 
             sLine = sr.ReadLine();
             sLine = sr.ReadLine();
@@ -883,13 +883,14 @@ public class CampaignController : FlowController
         // the file was read, so it copied the previous level's values.
         GetStartInventionFlags(inventionFlags);
 
-        // Level 1 caps the drones at 3. Every other level passes an effectively unlimited count.
-        int numdrones = 10000000;
+        // Level 1 allows at most 3 planets of habitable level 0. Every other level passes an
+        // effectively unlimited count.
+        int restrictHabitable = 10000000;
         if (level == 1)
         {
-            numdrones = 3;
+            restrictHabitable = 3;
         }
-        CreateGalaxy(hppp, 0, planetStart, shipStart, numPlanets, numdrones, numwobs);
+        CreateGalaxy(randomSeed, 0, playerPlanets, squishianPlanets, startSide, restrictHabitable, maxStars);
 
         game.Gods[0].Planets[0].Name = planetName;
         game.Gods[0].Planets[0].TextureName = game.GetPlanetTextureForLevel(level);

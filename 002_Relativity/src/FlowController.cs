@@ -262,8 +262,8 @@ public class FlowController : Messenger {
 				// the happiness bonus. Both must stay in step.
 				game.Gods[0].AddTempHappinessAllPlanets (100, 150);
 
-				for (int planIdx = i; planIdx < numInventionQueue - 1; ++planIdx) {
-					inventionQueue[planIdx] = inventionQueue[planIdx + 1];
+				for (int queueIdx = i; queueIdx < numInventionQueue - 1; ++queueIdx) {
+					inventionQueue[queueIdx] = inventionQueue[queueIdx + 1];
 				}
 
 				--numInventionQueue;
@@ -281,8 +281,8 @@ public class FlowController : Messenger {
 				inventionFlags[idx] &= ~InventionFlags_Queued;
 				game.CurrentFlowController.InventionDeQueued (idx);
 				
-				for (int planIdx = i; planIdx < numInventionQueue - 1; ++planIdx) {
-					inventionQueue[planIdx] = inventionQueue[planIdx + 1];
+				for (int queueIdx = i; queueIdx < numInventionQueue - 1; ++queueIdx) {
+					inventionQueue[queueIdx] = inventionQueue[queueIdx + 1];
 				}
 				
 				--numInventionQueue;
@@ -517,8 +517,8 @@ public class FlowController : Messenger {
 			int starIdx = galaxyRandom.Next(0, numStars);
 			// Player home worlds come only from each star's middle habitable band, whose range is
 			// [FirstHabitable, FirstHabitable + NumHabitable).
-			int num = galaxyRandom.Next (galaxyStars[starIdx].FirstHabitable, galaxyStars[starIdx].FirstHabitable + galaxyStars[starIdx].NumHabitable);
-			Planet plan = galaxyStars[starIdx].StarPlanets[num];
+			int planetIdx = galaxyRandom.Next (galaxyStars[starIdx].FirstHabitable, galaxyStars[starIdx].FirstHabitable + galaxyStars[starIdx].NumHabitable);
+			Planet plan = galaxyStars[starIdx].StarPlanets[planetIdx];
 
 			bool correctDirection = false;
 			// axis picks the half of the map the player starts in: 1 means x > 0, 3 means x < 0, 2
@@ -548,8 +548,8 @@ public class FlowController : Messenger {
 		// player loop, so the two sides start on opposite halves.
 		while (squishyPlanets > 0) {
 			int starIdx = galaxyRandom.Next (0, numStars);
-			int num = galaxyRandom.Next (0, galaxyStars[starIdx].NumStarPlanets);
-			Planet plan = galaxyStars[starIdx].StarPlanets[num];
+			int planetIdx = galaxyRandom.Next (0, galaxyStars[starIdx].NumStarPlanets);
+			Planet plan = galaxyStars[starIdx].StarPlanets[planetIdx];
 
 			bool correctDirection = false;
 			if (axis == 0) { correctDirection = true; }
@@ -579,7 +579,7 @@ public class FlowController : Messenger {
 	
 	public Star CreatePlanetarySystem (Vector2 position, int randSeed, int galax, ref int restrictHabitable) {
 		int i;
-		float orbitMin = 10f, orbitMax = 5f;
+		float orbitMin = 10f, orbitSpread = 5f;
 		System.Random random = new System.Random(randSeed);
 		
 		Star star = new Star();
@@ -614,7 +614,7 @@ public class FlowController : Messenger {
 			planet.Radius = 2.5f + (float)random.NextDouble () * 1f;
 			// Each gap is 10 to 15 units plus the planet's own radius on both sides, so
 			// neighbouring planet surfaces stay apart.
-			radius += orbitMin + (float)random.NextDouble () * orbitMax;
+			radius += orbitMin + (float)random.NextDouble () * orbitSpread;
 			radius += planet.Radius;
 			
 			float angle = (float)random.NextDouble () * 2f * Mathf.PI;
@@ -663,7 +663,7 @@ public class FlowController : Messenger {
 			star.AddPlanet(planet);
 			
 			planet.Radius = 3.5f + (float)random.NextDouble () * 2f;
-			radius += orbitMin + (float)random.NextDouble () * orbitMax;
+			radius += orbitMin + (float)random.NextDouble () * orbitSpread;
 			radius += planet.Radius;
 			
 			float angle = (float)random.NextDouble () * 2f * Mathf.PI;
@@ -719,7 +719,7 @@ public class FlowController : Messenger {
 			star.AddPlanet(planet);
 			
 			planet.Radius = 3.5f + (float)random.NextDouble () * 4f;
-			radius += orbitMin + (float)random.NextDouble () * orbitMax;
+			radius += orbitMin + (float)random.NextDouble () * orbitSpread;
 			radius += planet.Radius;
 			
 			float angle = (float)random.NextDouble () * 2f * Mathf.PI;
@@ -787,11 +787,11 @@ public class FlowController : Messenger {
 			// Research speed depends on the player's most populated planet, capped at 8000, plus
 			// 2000. It also grows with research labs, counting up to 3. Example: with 5000 pop and
 			// 2 labs, speed is (0.75 + 0.6) * 7000 = 9450 * BuildModifier per second.
-			float biggestPlanet = 0;
+			float biggestPop = 0;
 			for(i = 0; i < game.Gods[0].NumPlanets; i++){
-				if(game.Gods [0].Planets[i].PlayerPlanet != null && game.Gods [0].Planets[i].PlayerPlanet.Population > biggestPlanet) biggestPlanet = game.Gods [0].Planets[i].PlayerPlanet.Population;
+				if(game.Gods [0].Planets[i].PlayerPlanet != null && game.Gods [0].Planets[i].PlayerPlanet.Population > biggestPop) biggestPop = game.Gods [0].Planets[i].PlayerPlanet.Population;
 			}
-			float invPlanetPop = biggestPlanet;
+			float invPlanetPop = biggestPop;
 			if(invPlanetPop > 8000) invPlanetPop = 8000;
 			
 			int numResLabs = game.Gods[0].CountResearch();

@@ -504,10 +504,10 @@ public class Planet : RelativityObject
 		// Sets up a one-second population drain at twice what the lead attacker can take out. For
 		// example, a ship able to take out 50 gives popLossPerSec = 100 for the next second. This
 		// reads attackListHead, so it must only be called while an attacker is queued.
-		float height = attackListHead.GetMaxPopulationToTakeOut();
+		float pop = attackListHead.GetMaxPopulationToTakeOut();
 		attackTimer = 1f;
-		height *= 2f;
-		popLossPerSec = height / attackTimer;
+		pop *= 2f;
+		popLossPerSec = pop / attackTimer;
 		bAttackerWins = false;
 	}
 
@@ -655,9 +655,9 @@ public class Planet : RelativityObject
 				// The loss is scaled by a random factor in [0.5,1.5). Armor plating then cuts it
 				// to 60%, and it is divided by the happiness adjustment. The total is spread over
 				// the 7-14 s interval: a loss of 70 over 7 s drains 10 per second.
-				float vel = 0.5f + (float)game.GeneralRandom.NextDouble();
+				float randomFactor = 0.5f + (float)game.GeneralRandom.NextDouble();
 				attackTimer = game.GetRandFloat(MIN_TIME_BETWEEN_POPATTACKS, MAX_TIME_BETWEEN_POPATTACKS);
-				pop *= vel;
+				pop *= randomFactor;
 				if((playerPlanet.BuildFlags[RelativityGame.Build_ArmorPlating] & PlayerPlanet.BuildFlags_Built) != 0)
 				{
 					pop *= 0.6f;
@@ -828,14 +828,14 @@ public class Planet : RelativityObject
 		}
 		if(renderObj != null)
 		{
-			GameObject thisObj = renderObj.SetParticleSystem(terraformInProgress ? ParticleSystemType.HabitablePlanet : ParticleSystemType.None, 0);
-			if(thisObj != null)
+			GameObject particleObj = renderObj.SetParticleSystem(terraformInProgress ? ParticleSystemType.HabitablePlanet : ParticleSystemType.None, 0);
+			if(particleObj != null)
 			{
 				// 2*sqrt(r*r/2) equals r*sqrt(2). A radius of 5 gives a diameter of about 7.07 and
 				// a scale of about 0.707.
 				float diamCurrent = 2.0f * Mathf.Sqrt(Radius * Radius / 2.0f);
 				float scale = diamCurrent / 10.0f;
-				thisObj.transform.localScale = new Vector3(scale, scale, scale);
+				particleObj.transform.localScale = new Vector3(scale, scale, scale);
 			}
 		}
 
@@ -896,13 +896,13 @@ public class Planet : RelativityObject
 	/// Takes over the HUD popup and controller from the given planet and clears them there, so only
 	/// one planet drives them.
 	/// </summary>
-	public void TransferControlOfHUD(Planet playerPlanet)
+	public void TransferControlOfHUD(Planet fromPlanet)
     {
 		this.hasAddedHUDToScene = true;
-		this.hudPopup = playerPlanet.hudPopup;
-		this.hudController = playerPlanet.hudController;
-		playerPlanet.hudPopup = null;
-		playerPlanet.hudController = null;
+		this.hudPopup = fromPlanet.hudPopup;
+		this.hudController = fromPlanet.hudController;
+		fromPlanet.hudPopup = null;
+		fromPlanet.hudController = null;
     }
 	
 	public void RenderBattleInfo()

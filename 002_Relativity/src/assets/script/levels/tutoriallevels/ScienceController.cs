@@ -999,9 +999,9 @@ namespace assets.script.levels.tutoriallevels
                         // Replaces the stage 5 lone planet and debris with a generated system.
                         game.TheGalaxy.ClearHeavyObjectList();
 
-                        int starIndex = 0;
+                        int restrictHabitable = 0;
 
-                        this.CreatePlanetarySystem(new Vector2(400.0f, 300.0f), 6, 0, ref starIndex);
+                        this.CreatePlanetarySystem(new Vector2(400.0f, 300.0f), 6, 0, ref restrictHabitable);
 
 
                         // find my planet, texture and resize it
@@ -1220,22 +1220,22 @@ namespace assets.script.levels.tutoriallevels
 
                             // Bombs sit 80 units from the star on +x, -x, -y and +y, and target their
                             // own start point so they hold position.
-                            Vector2 newPos2 = new Vector2(80.0f, 0.0f);
+                            Vector2 bombOffset = new Vector2(80.0f, 0.0f);
                             if (i == 1) 
                             {
-                                newPos2 = new Vector2(-80.0f, 0.0f);
+                                bombOffset = new Vector2(-80.0f, 0.0f);
                             }
                             else if (i == 2)
                             {
-                                newPos2 = new Vector2(0.0f, -80.0f);
+                                bombOffset = new Vector2(0.0f, -80.0f);
                             }
                             else if (i == 3)
                             {
-                                newPos2 = new Vector2(0.0f, 80.0f);
+                                bombOffset = new Vector2(0.0f, 80.0f);
                             }
 
-                            newBomb.Position = starL.Position + newPos2;
-                            newBomb.TargetPos = starL.Position + newPos2;
+                            newBomb.Position = starL.Position + bombOffset;
+                            newBomb.TargetPos = starL.Position + bombOffset;
 
                             newBomb.OwnerGod = 0;
                             game.TheGalaxy.AddHeavyObject(newBomb);
