@@ -25,9 +25,9 @@ public class CampaignController : FlowController
 
     public float weaponTimer = -1000;
 
-    protected int[] startInventionFlags = new int[20];
+    protected int[] startInventionFlags = new int[RelativityGame.NumInventions];
 
-    protected int[] startBuildFlags = new int[10 + 1];
+    protected int[] startBuildFlags = new int[RelativityGame.NumBuilds];
 
     public CampaignController()
         : base()
@@ -53,7 +53,7 @@ public class CampaignController : FlowController
         // planetsToComplete starts at NUM_TIPS (10) until ChangeLevel reads the real goal from the
         // level file.
         planetsToComplete = NUM_TIPS;
-        Type = 2;
+        Type = FlowType_Campaign;
         // The build speed multiplier is 1, or 10 on dev setups. Reset sets it again.
         game.BuildModifier = 1.0f;
         if (game.DEV_SETUP)
@@ -61,11 +61,11 @@ public class CampaignController : FlowController
             game.BuildModifier = 10.0f;
         }
 
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < RelativityGame.NumInventions; i++)
         {
             startInventionFlags[i] = 0;
         }
-        for (int i = 0; i < 10 + 1; i++)
+        for (int i = 0; i < RelativityGame.NumBuilds; i++)
         {
             startBuildFlags[i] = 0;
         }
@@ -134,12 +134,12 @@ public class CampaignController : FlowController
 
     public void Reset()
     {
-        Type = 2;
-        for (int i = 0; i < 15; i++)
+        Type = FlowType_Campaign;
+        for (int i = 0; i < MaxInventionQueueSize; i++)
         {
             inventionQueue[i] = -1;
         }
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < RelativityGame.NumInventions; i++)
         {
             inventionWorkDone[i] = 0.0f;
         }
@@ -178,11 +178,11 @@ public class CampaignController : FlowController
 
         // The write order must mirror LoadData line for line, including the base data last. Both
         // use fixed counts: 20 invention flags, 11 build flags and NUM_TIPS pairs.
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < RelativityGame.NumInventions; i++)
         {
             HelperFunctions.Write(sw, startInventionFlags[i]);
         }
-        for (int i = 0; i < 10 + 1; i++)
+        for (int i = 0; i < RelativityGame.NumBuilds; i++)
         {
             HelperFunctions.Write(sw, startBuildFlags[i]);
         }
@@ -210,12 +210,12 @@ public class CampaignController : FlowController
         sLine = sr.ReadLine();
         planetsToComplete = System.Convert.ToInt32(sLine);
 
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < RelativityGame.NumInventions; i++)
         {
             sLine = sr.ReadLine();
             startInventionFlags[i] = System.Convert.ToInt32(sLine);
         }
-        for (int i = 0; i < 10 + 1; i++)
+        for (int i = 0; i < RelativityGame.NumBuilds; i++)
         {
             sLine = sr.ReadLine();
             startBuildFlags[i] = System.Convert.ToInt32(sLine);
@@ -254,7 +254,7 @@ public class CampaignController : FlowController
         {
             case 1:
                 {
-                    if (game.Gods[0].NumPlanets < 3)
+                    if (game.Gods[God.GOD_HUMAN].NumPlanets < 3)
                     {
                         infoPop.AddText("You need to build ships from the build menu and fly them to the planets that appear green on the map. Inventing engine upgrades would help you out.", 0);
                     }
@@ -367,7 +367,7 @@ public class CampaignController : FlowController
 
     public override void GetStartBuildFlags(int[] buildFlags)
     {
-        for (int i = 0; i < 10 + 1; i++)
+        for (int i = 0; i < RelativityGame.NumBuilds; i++)
         {
             buildFlags[i] = startBuildFlags[i];
         }
@@ -375,7 +375,7 @@ public class CampaignController : FlowController
 
     public override void GetStartInventionFlags(int[] inventionFlags)
     {
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < RelativityGame.NumInventions; i++)
         {
             inventionFlags[i] = startInventionFlags[i];
         }
@@ -544,11 +544,11 @@ public class CampaignController : FlowController
                         game.MainScreen.FirstTimeBuilt(NUM_TIPS);
                     }
                 }
-                for (int i = 0; i < game.Gods[0].NumPlanets; i++)
+                for (int i = 0; i < game.Gods[God.GOD_HUMAN].NumPlanets; i++)
                 {
-                    if (game.Gods[0].Planets[i].PlayerPlanet.NumSpaceTimeBombs < 1)
+                    if (game.Gods[God.GOD_HUMAN].Planets[i].PlayerPlanet.NumSpaceTimeBombs < 1)
                     {
-                        game.Gods[0].Planets[i].PlayerPlanet.NumSpaceTimeBombs = 4;
+                        game.Gods[God.GOD_HUMAN].Planets[i].PlayerPlanet.NumSpaceTimeBombs = 4;
                     }
                 }
             }
@@ -568,10 +568,10 @@ public class CampaignController : FlowController
         // planetsToComplete is also a mode code: 999 means wiping out god 1, and values above
         // 10000 mean surviving for (value - 10000) seconds. For example, 10300 means 300 seconds,
         // and 300 planets can never be reached.
-        bool won = game.Gods[0].NumPlanets >= planetsToComplete;
+        bool won = game.Gods[God.GOD_HUMAN].NumPlanets >= planetsToComplete;
         if (planetsToComplete == 999)
         {
-            if (game.Gods[1].NumPlanets == 0)
+            if (game.Gods[God.GOD_ALIEN].NumPlanets == 0)
             {
                 won = true;
             }
@@ -635,7 +635,7 @@ public class CampaignController : FlowController
 
         // The level is lost when the player owns no planets. IsLevelFailed keeps this from
         // repeating every frame.
-        if (!bChangeLevel && !IsLevelFailed && game.Gods[0].NumPlanets < 1)
+        if (!bChangeLevel && !IsLevelFailed && game.Gods[God.GOD_HUMAN].NumPlanets < 1)
         {
             game.MainScreen.PausePopup = new PauseMenuPopup(false, true, 0, false);
             game.MainScreen.Flags |= RelativityScreen.Flag_LockLeftButtons;
@@ -695,15 +695,15 @@ public class CampaignController : FlowController
     {
         // A tip fires at most once: setting its tipLevels entry to -1 stops it from matching any
         // level again.
-        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.TimeRemaining > 0 && tipLevels[6] > 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.TimeRemaining > 0 && tipLevels[TIP_TIMEOUT_SHIPS] > 0)
         {
             game.MainScreen.Tip(TIP_TIMEOUT_SHIPS);
-            tipLevels[6] = -1;
+            tipLevels[TIP_TIMEOUT_SHIPS] = -1;
         }
 
         // When the level's startBuildFlags[0] is 2, losing a player warship fails the level. This
         // is repeated in ShipOutOfFuel and ShipOutOfTime.
-        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == God.GOD_HUMAN)
         {
             if (startBuildFlags[0] == 2)
             {
@@ -711,7 +711,7 @@ public class CampaignController : FlowController
             }
         }
 
-        if (ship.OwnerGod == 1)
+        if (ship.OwnerGod == God.GOD_ALIEN)
         {
             shipsDestroyed++;
         }
@@ -720,7 +720,7 @@ public class CampaignController : FlowController
 
     public override void ShipOutOfFuel(Ship ship)
     {
-        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == God.GOD_HUMAN)
         {
             if (startBuildFlags[0] == 2)
             {
@@ -731,7 +731,7 @@ public class CampaignController : FlowController
 
     public override void ShipOutOfTime(Ship ship)
     {
-        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == 0)
+        if (ship.ShipType == Ship.ShipType_PlayerShip && ship.OwnerGod == God.GOD_HUMAN)
         {
             if (startBuildFlags[0] == 2)
             {
@@ -752,7 +752,7 @@ public class CampaignController : FlowController
 
     public override void PlanetAttacked(Planet plan, Ship ship)
     {
-        if (ship.OwnerGod == 0 &&
+        if (ship.OwnerGod == God.GOD_HUMAN &&
             ship.LasersLevel == 0 &&
             tipLevels[5] > 0)
         {
@@ -848,7 +848,7 @@ public class CampaignController : FlowController
             sLine = sr.ReadLine();
             aiName += sLine;
 
-            Squishian sq = (Squishian)game.Gods[1];
+            Squishian sq = (Squishian)game.Gods[God.GOD_ALIEN];
             game.The.AIFileName = aiName;
             sq.LoadAIInfo(aiName);
 
@@ -856,7 +856,7 @@ public class CampaignController : FlowController
             // Game Start flags
             //*******************
             sLine = sr.ReadLine();
-            for (i = 0; i < 20; i++)
+            for (i = 0; i < RelativityGame.NumInventions; i++)
             {
                 sLine = sr.ReadLine();
                 startInventionFlags[i] = System.Convert.ToInt32(sLine);
@@ -866,7 +866,7 @@ public class CampaignController : FlowController
             // Building Start flags
             //*******************
             sLine = sr.ReadLine();
-            for (i = 0; i < 10 + 1; i++)
+            for (i = 0; i < RelativityGame.NumBuilds; i++)
             {
                 sLine = sr.ReadLine();
                 startBuildFlags[i] = System.Convert.ToInt32(sLine);
@@ -892,34 +892,34 @@ public class CampaignController : FlowController
         }
         CreateGalaxy(randomSeed, 0, playerPlanets, squishianPlanets, startSide, restrictHabitable, maxStars);
 
-        game.Gods[0].Planets[0].Name = planetName;
-        game.Gods[0].Planets[0].TextureName = game.GetPlanetTextureForLevel(level);
-        game.Gods[0].Planets[0].forceTint = level;
+        game.Gods[God.GOD_HUMAN].Planets[0].Name = planetName;
+        game.Gods[God.GOD_HUMAN].Planets[0].TextureName = game.GetPlanetTextureForLevel(level);
+        game.Gods[God.GOD_HUMAN].Planets[0].forceTint = level;
         // The render object is rebuilt so that the new texture and tint show up.
-        game.Gods[0].Planets[0].RemoveRenderObject();
-        game.Gods[0].Planets[0].AddRenderObject();
+        game.Gods[God.GOD_HUMAN].Planets[0].RemoveRenderObject();
+        game.Gods[God.GOD_HUMAN].Planets[0].AddRenderObject();
         if (planetName == "Home")
         {
-            game.Gods[0].Planets[0].MaxPopulation = 30000;
+            game.Gods[God.GOD_HUMAN].Planets[0].MaxPopulation = 30000;
         }
         if (level == 1)
         {
             // On level 1 the second object after the home planet in the Next list is made
             // uninhabitable. This assumes at least two objects follow it.
-            Planet tutplanet = (Planet)game.Gods[0].Planets[0].Next;
+            Planet tutplanet = (Planet)game.Gods[God.GOD_HUMAN].Planets[0].Next;
             tutplanet = (Planet)tutplanet.Next;
             tutplanet.HabitableLevel = 0;
         }
 
-        for (i = 0; i < game.Gods[0].NumPlanets; i++)
+        for (i = 0; i < game.Gods[God.GOD_HUMAN].NumPlanets; i++)
         {
             for (j = 0; j < numShips; j++)
             {
-                game.Gods[0].Planets[i].PlayerPlanet.AddNewShip();
+                game.Gods[God.GOD_HUMAN].Planets[i].PlayerPlanet.AddNewShip();
             }
             for (j = 0; j < numWormholes; j++)
             {
-                game.Gods[0].Planets[i].PlayerPlanet.AddNewWormhole();
+                game.Gods[God.GOD_HUMAN].Planets[i].PlayerPlanet.AddNewWormhole();
             }
         }
 
@@ -927,13 +927,13 @@ public class CampaignController : FlowController
 
         ShowMissionBrief();
 
-        Star star_here = game.Gods[0].Planets[0].PlanetStar.AsStar();
+        Star star_here = game.Gods[God.GOD_HUMAN].Planets[0].PlanetStar.AsStar();
         if (star_here != null)
         {
             game.TheCamera.CameraLookAt = new Vector3(star_here.Position.x, 0, star_here.Position.y);
         }
 
-        game.Gods[0].NumDefenceDrones = 0;
+        game.Gods[God.GOD_HUMAN].NumDefenceDrones = 0;
 
         ChangeToBackGroundForLevel();
     }

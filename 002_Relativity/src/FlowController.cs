@@ -43,24 +43,24 @@ public class FlowController : Messenger {
 	protected bool bChangeLevel;
 	protected bool inventionPopOpen;
 	
-	protected bool[] inventionInventedBefore = new bool[20];
-	protected bool[] buildingBuiltBefore = new bool[11];
+	protected bool[] inventionInventedBefore = new bool[RelativityGame.NumInventions];
+	protected bool[] buildingBuiltBefore = new bool[RelativityGame.NumBuilds];
 
-	protected int[] inventionFlags = new int[20];
-	protected float[] inventionWorkDone = new float[20];
+	protected int[] inventionFlags = new int[RelativityGame.NumInventions];
+	protected float[] inventionWorkDone = new float[RelativityGame.NumInventions];
 	protected int[] inventionQueue = new int[MaxInventionQueueSize];
 
 	public FlowController () {
 		type = FlowType_Base;
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			inventionInventedBefore[i] = false;
 		}
 
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			inventionWorkDone[i] = 0f;
 		}
 
-		for (int i = 0; i < 11; i++) {
+		for (int i = 0; i < RelativityGame.NumBuilds; i++) {
 			buildingBuiltBefore[i] = false;
 		}
 		
@@ -174,7 +174,7 @@ public class FlowController : Messenger {
 	public virtual void LoadData(TextReader sr) {
 		string line;
 		
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			line = sr.ReadLine();	inventionFlags[i] = Convert.ToInt32(line);
 			// Uses the invariant culture, so saves parse the same whatever the device locale.
 			line = sr.ReadLine();	inventionWorkDone[i] = (float)Convert.ToDouble (line, CultureInfo.InvariantCulture); 
@@ -186,11 +186,11 @@ public class FlowController : Messenger {
 		
 		line = sr.ReadLine();	numInventionQueue = Convert.ToInt32(line);
 
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			line = sr.ReadLine();	inventionInventedBefore[i] = Convert.ToBoolean(line);
 		}
 
-		for (int i = 0; i < 11; i++) {
+		for (int i = 0; i < RelativityGame.NumBuilds; i++) {
 			line = sr.ReadLine();	buildingBuiltBefore[i] = Convert.ToBoolean(line);
 		}
 
@@ -203,7 +203,7 @@ public class FlowController : Messenger {
 	}
 	
 	public virtual void SaveData(StringWriter sw) {
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			HelperFunctions.Write (sw, inventionFlags[i]);
 			HelperFunctions.Write (sw, inventionWorkDone[i]);
 		}
@@ -214,11 +214,11 @@ public class FlowController : Messenger {
 		
 		HelperFunctions.Write (sw, numInventionQueue);
 
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			HelperFunctions.Write (sw, inventionInventedBefore[i]);
 		}
 
-		for (int i = 0; i < 11; i++) {
+		for (int i = 0; i < RelativityGame.NumBuilds; i++) {
 			HelperFunctions.Write (sw, buildingBuiltBefore[i]);
 		}
 
@@ -247,7 +247,7 @@ public class FlowController : Messenger {
 		inventionFlags[idx] |= InventionFlags_Queued;
 		game.CurrentFlowController.InventionQueued (idx);
 		++numInventionQueue;
-		SoundManager.The ().PlaySFX (15, -1f);
+		SoundManager.The ().PlaySFX (SoundManager.SFX_ADD_TO_QUEUE, -1f);
 		return true;
 	}
 
@@ -260,7 +260,7 @@ public class FlowController : Messenger {
 				game.CurrentFlowController.InventionInvented (idx);
 				// This path mirrors the completion in Update: the flag update, the callback and
 				// the happiness bonus. Both must stay in step.
-				game.Gods[0].AddTempHappinessAllPlanets (100, 150);
+				game.Gods[God.GOD_HUMAN].AddTempHappinessAllPlanets (100, 150);
 
 				for (int queueIdx = i; queueIdx < numInventionQueue - 1; ++queueIdx) {
 					inventionQueue[queueIdx] = inventionQueue[queueIdx + 1];
@@ -372,7 +372,7 @@ public class FlowController : Messenger {
 	}
 	
 	public virtual void InventionInvented(int idx) {
-		SoundManager.The ().RequestVoice (1);
+		SoundManager.The ().RequestVoice (SoundManager.VOICE_INVENTED);
 
 		// Both the in-save array and the persistent key must still be unset. That way the
 		// first-time screen shows only once per device, even across new saves.
@@ -383,13 +383,13 @@ public class FlowController : Messenger {
 			inventionInventedBefore[idx] = true;
 			PersistentData.SetInt("FirstTimeInvented_" + idx, 1);
 		}
-		SoundManager.The ().PlaySFX (16, -1f);
+		SoundManager.The ().PlaySFX (SoundManager.SFX_INVENTION_COMPLETE, -1f);
 	}
 
 	public virtual void BuildFinished(int idx) {
 		if (game.Builds [idx].Type == 0) {
-			SoundManager.The ().RequestVoice (2);
-			SoundManager.The ().PlaySFX (17, -1f);
+			SoundManager.The ().RequestVoice (SoundManager.VOICE_BUILDING);
+			SoundManager.The ().PlaySFX (SoundManager.SFX_BUILDING_COMPLETE, -1f);
 		}
 
 		int firstTime = PersistentData.GetInt ("FirstTimeBuilt_" + idx, 0);
@@ -401,13 +401,13 @@ public class FlowController : Messenger {
 	}
 	
 	public override void ButtonClicked (int button, Messenger clicker) {
-		if (button == 3) {
+		if (button == ButtonType_B) {
 			if (game.MainScreen.PopupListHead != null) {
-				game.MainScreen.PopupListHead.PassButtonPress (3, 0);
+				game.MainScreen.PopupListHead.PassButtonPress (ButtonType_B, 0);
 			}
 			
-			if (game.MainScreen.CentralWheelMenu != null && (game.MainScreen.Flags & 16) == 0) {
-				game.MainScreen.CentralWheelMenu.PassButtonPress (3, 0);
+			if (game.MainScreen.CentralWheelMenu != null && (game.MainScreen.Flags & RelativityScreen.Flag_BlockSelection) == 0) {
+				game.MainScreen.CentralWheelMenu.PassButtonPress (ButtonType_B, 0);
 			}
 		}
 		
@@ -427,23 +427,23 @@ public class FlowController : Messenger {
 	}
 
 	/// <summary>
-	/// Every building starts flagged 2 except type 0, which starts at 0.
+	/// Every building starts flagged unavailable except type 0, which starts at 0.
 	/// </summary>
 	public virtual void GetStartBuildFlags(int[] buildFlags) {
-		for (int i = 0; i < 11; i++) {
-			buildFlags[i] = 2;
+		for (int i = 0; i < RelativityGame.NumBuilds; i++) {
+			buildFlags[i] = PlayerPlanet.BuildFlags_UnAvailiable;
 		}
 		
 		buildFlags[0] = 0;
 	}
 
 	public virtual void GetStartInventionFlags(int[] inventionFlags) {
-		for (int i = 0; i < 20; i++) {
+		for (int i = 0; i < RelativityGame.NumInventions; i++) {
 			inventionFlags[i] = InventionFlags_UnAvailiable;
 		}
 		
 		// Only invention 12 starts available. All the others start flagged unavailable.
-		inventionFlags[12] = 0;
+		inventionFlags[RelativityGame.Invent_LifespanV1] = 0;
 	}
 	
 	public bool CreateGalaxy(int randSeed, int galax, int userPlanets, int squishyPlanets, int axis, int restrictHabitable, int limitStars) {
@@ -571,8 +571,8 @@ public class FlowController : Messenger {
 		}
 		
 		
-		game.MainScreen.Flags |= 1;
-		game.MainScreen.Flags |= 32;
+		game.MainScreen.Flags |= RelativityScreen.Flag_RenderContinuum;
+		game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 		
 		return success;
 	}
@@ -773,8 +773,8 @@ public class FlowController : Messenger {
 			delta = 0.1f;
 		}
 
-		// MainScreen flag 2 freezes the play timer and research.
-		if ((game.MainScreen.Flags & 2) != 0) {
+		// Flag_Paused freezes the play timer and research.
+		if ((game.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0) {
 			return;
 		}
 		
@@ -788,13 +788,13 @@ public class FlowController : Messenger {
 			// 2000. It also grows with research labs, counting up to 3. Example: with 5000 pop and
 			// 2 labs, speed is (0.75 + 0.6) * 7000 = 9450 * BuildModifier per second.
 			float biggestPop = 0;
-			for(i = 0; i < game.Gods[0].NumPlanets; i++){
-				if(game.Gods [0].Planets[i].PlayerPlanet != null && game.Gods [0].Planets[i].PlayerPlanet.Population > biggestPop) biggestPop = game.Gods [0].Planets[i].PlayerPlanet.Population;
+			for(i = 0; i < game.Gods[God.GOD_HUMAN].NumPlanets; i++){
+				if(game.Gods [God.GOD_HUMAN].Planets[i].PlayerPlanet != null && game.Gods [God.GOD_HUMAN].Planets[i].PlayerPlanet.Population > biggestPop) biggestPop = game.Gods [God.GOD_HUMAN].Planets[i].PlayerPlanet.Population;
 			}
 			float invPlanetPop = biggestPop;
 			if(invPlanetPop > 8000) invPlanetPop = 8000;
 			
-			int numResLabs = game.Gods[0].CountResearch();
+			int numResLabs = game.Gods[God.GOD_HUMAN].CountResearch();
 			if(numResLabs > 3) numResLabs = 3;
 			float resMod = 0.75f + 0.3f * numResLabs;
 
@@ -814,14 +814,14 @@ public class FlowController : Messenger {
 				inventionFlags[idx] |= InventionFlags_Invented;
 				
 				game.CurrentFlowController.InventionInvented (idx);
-				game.Gods[0].AddTempHappinessAllPlanets (100, 150);
+				game.Gods[God.GOD_HUMAN].AddTempHappinessAllPlanets (100, 150);
 			}
 		}
 		else {
 			// When the queue is empty, this only checks whether any available invention (flags ==
 			// 0) has all its prerequisites met, so a voice prompt can suggest one.
 			bool possible = false;
-			for (i = 0; i < 20; i++) { // Add invention if all re-quisites are met.
+			for (i = 0; i < RelativityGame.NumInventions; i++) { // Add invention if all re-quisites are met.
 				if (game.CurrentFlowController.InventionFlags[i] == 0) {
 					bool thisPossible = true;
 					for (j = 0; j < game.Inventions[i].NumRequisites; j++) {
@@ -840,9 +840,9 @@ public class FlowController : Messenger {
 							bool foundBuilding = false;
 							
 							
-							for (k = 0; k < game.Gods[0].NumPlanets; k++) {
-								if ((game.Gods[0].Planets[k].PlayerPlanet.BuildFlags[prereq] & 1) != 0 ||
-								    (game.Gods[0].Planets[k].PlayerPlanet.BuildFlags[prereq] & 2) != 0) {
+							for (k = 0; k < game.Gods[God.GOD_HUMAN].NumPlanets; k++) {
+								if ((game.Gods[God.GOD_HUMAN].Planets[k].PlayerPlanet.BuildFlags[prereq] & PlayerPlanet.BuildFlags_Built) != 0 ||
+								    (game.Gods[God.GOD_HUMAN].Planets[k].PlayerPlanet.BuildFlags[prereq] & PlayerPlanet.BuildFlags_UnAvailiable) != 0) {
 									foundBuilding = true;
 								}
 							}
@@ -861,7 +861,7 @@ public class FlowController : Messenger {
 			}
 			
 			if (possible && SayInventNext ()) {
-				SoundManager.The ().RequestVoice (3);
+				SoundManager.The ().RequestVoice (SoundManager.VOICE_INVENTNEXT);
 			}
 		}
 	}

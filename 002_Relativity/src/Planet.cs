@@ -864,21 +864,21 @@ public class Planet : RelativityObject
 			this.hudController.SetSidebarValues(this.CountDockedShips(), this.playerPlanet.NumSpaceTimeBombs, this.playerPlanet.NumSpaceTimeWaves, this.playerPlanet.NumWormholes, this.playerPlanet.NumBuildQueue);
 		}
 
-		// Owner index 1 always shows the top indicator regardless of happiness. Unowned planets
-		// default to happiness 300, which shows indicator 2.
-		if (this.OwnerGod == 1)
+		// A GOD_ALIEN planet always shows the top indicator regardless of happiness. Unowned
+		// planets default to happiness 300, which shows indicator 2.
+		if (this.OwnerGod == God.GOD_ALIEN)
 		{
 			happinessIndicator = 5;
-		} else if (happiness > 400f)
+		} else if (happiness > PlayerPlanet.HAPPINESS_LEVEL_HIGH)
         {
 			happinessIndicator = 4;
-        } else if (happiness > 300f)
+        } else if (happiness > PlayerPlanet.HAPPINESS_LEVEL_MEDHIGH)
         {
 			happinessIndicator = 3;
-        } else if (happiness > 200f)
+        } else if (happiness > PlayerPlanet.HAPPINESS_LEVEL_MED)
         {
 			happinessIndicator = 2;
-        } else if (happiness > 100f)
+        } else if (happiness > PlayerPlanet.HAPPINESS_LEVEL_MEDLOW)
         {
 			happinessIndicator = 1;
         } else
@@ -993,11 +993,11 @@ public class Planet : RelativityObject
 	
 	public void RenderSelectedHUD()
 	{
-		// The popup type depends on whether owner index 0 holds the planet. It is created once and
+		// The popup type depends on whether GOD_HUMAN holds the planet. It is created once and
 		// reused until StopRenderSelectedHUD removes it.
 		if(hudPopup == null)
 		{
-			if(OwnerGod == 0)
+			if(OwnerGod == God.GOD_HUMAN)
 				hudPopup = new PlanetHUDPopup(this);
 			else
 				hudPopup = new OtherPlanetHUDPopup(this);

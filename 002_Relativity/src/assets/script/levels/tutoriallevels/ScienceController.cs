@@ -44,10 +44,10 @@ namespace assets.script.levels.tutoriallevels
 
 			// Marks every invention and building as already seen, so none of them are announced as
 			// new during this level.
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < RelativityGame.NumInventions; i++)
 			    this.inventionInventedBefore[i] = true;
 
-			for (int i = 0; i < 11; i++)
+			for (int i = 0; i < RelativityGame.NumBuilds; i++)
 				this.buildingBuiltBefore[i] = true;
 
 		}
@@ -541,7 +541,7 @@ namespace assets.script.levels.tutoriallevels
 		public override void InventionQueued( int idx )
 		{
 			// Stage 25 only advances when invention 12 is queued.
-			if ( this.stage == 25 && idx == 12 )
+			if ( this.stage == 25 && idx == RelativityGame.Invent_LifespanV1 )
 			{
 				bChangeStage = true;
 				stage++;				
@@ -552,7 +552,7 @@ namespace assets.script.levels.tutoriallevels
 		public override void InventionDeQueued( int idx )
 		{
 
-			if ( stage == 26 && idx == 1 )
+			if ( stage == 26 && idx == RelativityGame.Invent_LasersV2 )
 			{
 				bChangeStage = true;
 				stage++;				
@@ -567,7 +567,7 @@ namespace assets.script.levels.tutoriallevels
 		{
 			if ( stage == 26 || stage == 27 )
 			{
-				if ( idx == 12 )
+				if ( idx == RelativityGame.Invent_LifespanV1 )
 				{
 					bChangeStage = true;
 					stage = 28;
@@ -779,7 +779,7 @@ namespace assets.script.levels.tutoriallevels
 			{
                 // With a stage change pending, the click only clears popups instead of advancing
                 // twice.
-                case 0:  // standard, next stage on click
+                case ButtonType_A:  // standard, next stage on click
                     if (!bChangeStage)
                     {
                         bChangeStage = true;
@@ -801,7 +801,7 @@ namespace assets.script.levels.tutoriallevels
 
                     break;
 
-                case 5:
+                case ButtonType_ImageTimer:
                     if (!bChangeStage)
                     {
                         bChangeStage = true;
@@ -1137,7 +1137,7 @@ namespace assets.script.levels.tutoriallevels
                         }
 
                         SpaceTimeWave stw = new SpaceTimeWave();
-                        stw.WaveType = 1;
+                        stw.WaveType = SpaceTimeWave.WaveType_Forwards;
                         Vector2 dir = new Vector2(1.0f, 1.0f);
                         dir.Normalize();
 
@@ -1155,7 +1155,7 @@ namespace assets.script.levels.tutoriallevels
                         // Setup runs after velocity, strength and position are set.
                         stw.Setup();
 
-                        stw.OwnerGod = 0;
+                        stw.OwnerGod = God.GOD_HUMAN;
                         game.TheGalaxy.AddHeavyObject(stw);
 
                         game.MainScreen.CameraPullObject = new ObjectLink(stw);
@@ -1204,7 +1204,7 @@ namespace assets.script.levels.tutoriallevels
                             newBomb.TextureName = "ships/bomb1";
                             newBomb.LoadRelativityContent();
 
-                            newBomb.ShipType = 2;
+                            newBomb.ShipType = Ship.ShipType_Bomb;
 
                             newBomb.EnginePower = 100.0f;
 
@@ -1237,7 +1237,7 @@ namespace assets.script.levels.tutoriallevels
                             newBomb.Position = starL.Position + bombOffset;
                             newBomb.TargetPos = starL.Position + bombOffset;
 
-                            newBomb.OwnerGod = 0;
+                            newBomb.OwnerGod = God.GOD_HUMAN;
                             game.TheGalaxy.AddHeavyObject(newBomb);
 
                         }
