@@ -50,9 +50,9 @@ public class CampaignController : FlowController
     private void Init(int startlevel)
     {
         level = startlevel;
-        // planetsToComplete starts at NUM_TIPS (10) until ChangeLevel reads the real goal from the
+        // planetsToComplete starts at 10 until ChangeLevel reads the real goal from the
         // level file.
-        planetsToComplete = NUM_TIPS;
+        planetsToComplete = 10;
         Type = FlowType_Campaign;
         // The build speed multiplier is 1, or 10 on dev setups. Reset sets it again.
         game.BuildModifier = 1.0f;
@@ -541,7 +541,7 @@ public class CampaignController : FlowController
                     weaponTimer -= frameTime;
                     if (weaponTimer <= -15)
                     {
-                        game.MainScreen.FirstTimeBuilt(NUM_TIPS);
+                        game.MainScreen.FirstTimeBuilt(10);
                     }
                 }
                 for (int i = 0; i < game.Gods[God.GOD_HUMAN].NumPlanets; i++)

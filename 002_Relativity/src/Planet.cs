@@ -222,7 +222,7 @@ public class Planet : RelativityObject
 		else if(habitableLevel <= game.Gods[God.GOD_HUMAN].TerraformLevel)
 			c = new Color(0f, 1f, 0f, 1f);
 		else
-			c = new Color(MAX_ROTATE_SPEED, MAX_ROTATE_SPEED, 0.5f, 0.3f);
+			c = new Color(0.3f, 0.3f, 0.5f, 0.3f);
 		if(mapFlashTimer > 0.0f)
 		{
 			if(c.r > 200f / 255f)
