@@ -412,20 +412,20 @@ public class PlayerPlanet
 		
 		perminantHappiness = HAPPINESS_LEVEL_HIGH * d + 50.0f;
 		
-		// Bit 1 is BuildFlags_Built; each finished building adds a fixed bonus.
-		if ((buildFlags [RelativityGame.Build_ESC] & 1) != 0) {
+		// Each finished building adds a fixed bonus.
+		if ((buildFlags [RelativityGame.Build_ESC] & BuildFlags_Built) != 0) {
 			perminantHappiness += 105.0f;
 		}
 		
-		if ((buildFlags [RelativityGame.Build_Tavern] & 1) != 0) {
+		if ((buildFlags [RelativityGame.Build_Tavern] & BuildFlags_Built) != 0) {
 			perminantHappiness += 200.0f;
 		}
 		
-		if ((buildFlags [RelativityGame.Build_Dome] & 1) != 0) {
+		if ((buildFlags [RelativityGame.Build_Dome] & BuildFlags_Built) != 0) {
 			perminantHappiness += 120.0f;
 		}
 		
-		if ((buildFlags [RelativityGame.Build_Amidium] & 1) != 0) {
+		if ((buildFlags [RelativityGame.Build_Amidium] & BuildFlags_Built) != 0) {
 			perminantHappiness += 150.0f;
 		}
 	}
@@ -562,7 +562,7 @@ public class PlayerPlanet
 		zenLevel = 0;
 		
 		// Defences
-		if ((buildFlags [RelativityGame.Build_Defence] & 1) != 0) {
+		if ((buildFlags [RelativityGame.Build_Defence] & BuildFlags_Built) != 0) {
 			planetDefenceLevel = 1;
 			Owner.CheckRadius = 160.0f;
 		}
@@ -779,9 +779,9 @@ public class PlayerPlanet
 			ship.LifespanLevel = LifespanLevel;
 		}
 		
-		// Ships with a nonzero type are kept at engines and shields 1 and lasers of at most 1,
+		// Ships other than player ships are kept at engines and shields 1 and lasers of at most 1,
 		// overriding the planet levels.
-		if (ship.ShipType != 0) {
+		if (ship.ShipType != Ship.ShipType_PlayerShip) {
 			ship.EnginesLevel = 1;
 			ship.ShipShieldingLevel = 1;
 			
@@ -807,7 +807,7 @@ public class PlayerPlanet
 		// Picks one of five models, since Next's upper bound is exclusive.
 		ret.modelName = "Models/ToodianShips/Toodian" + game.GeneralRandom.Next(0,5);
 		ret.LoadRelativityContent ();
-		ret.ObjectFlags |= 4;
+		ret.ObjectFlags |= RelativityObject.ObjFlag_Selectable;
 		
 		owner.AddDockedShip (ret);
 
@@ -833,7 +833,7 @@ public class PlayerPlanet
 			}else if(idx ==RelativityGame.Build_Superwormhole1)
 			{
 				numSpaceTimeBombs++;	
-			} else if(idx == 8)
+			} else if(idx == RelativityGame.Build_Wormhole)
 			{
 				numWormholes++;
 			}
@@ -924,8 +924,8 @@ public class PlayerPlanet
 			if(!GameSettings.isFree)
 				BUILD_SPEED =RelativityGame.Build_PerMillisecondPaid;
 			
-			// Bit 1 (Built) on build 1 adds a flat 0.4 to build speed.
-			if ((buildFlags [1] & 1) != 0) {
+			// A built factory (build 1) adds a flat 0.4 to build speed.
+			if ((buildFlags [1] & BuildFlags_Built) != 0) {
 				BUILD_SPEED += 0.4f;
 			}
 			

@@ -329,15 +329,15 @@ using System.Globalization;
 				
 				if(rand2 < aIInfo[currentAIInfo].PERC_HIGHESTPOP)
 				{
-					// These branches index Planets[0] of god 0, so the human side must own at
+					// These branches index Planets[0] of GOD_HUMAN, so the human side must own at
 					// least one planet.
-					targetPlanet = game.Gods[0].Planets[0];
+					targetPlanet = game.Gods[GOD_HUMAN].Planets[0];
 				
-					for(int i=1;i<game.Gods[0].NumPlanets;i++)
+					for(int i=1;i<game.Gods[GOD_HUMAN].NumPlanets;i++)
 					{
-						if(game.Gods[0].Planets[i].PlayerPlanet.Population > targetPlanet.PlayerPlanet.Population)
+						if(game.Gods[GOD_HUMAN].Planets[i].PlayerPlanet.Population > targetPlanet.PlayerPlanet.Population)
 						{
-							targetPlanet = game.Gods[0].Planets[i];
+							targetPlanet = game.Gods[GOD_HUMAN].Planets[i];
 						}
 					}
 				}
@@ -347,15 +347,15 @@ using System.Globalization;
 					
 					if(rand3 < aIInfo[currentAIInfo].PERC_NEAREST)
 					{
-						targetPlanet = game.Gods[0].Planets[0];
+						targetPlanet = game.Gods[GOD_HUMAN].Planets[0];
 						
 						// Despite the name, distSqr holds plain distance here, which does not
 						// change which planet comes out nearest.
 						float distSqr = (targetPlanet.Position-fromPlanet.Position).magnitude;
 					
-						for(int i=1;i<game.Gods[0].NumPlanets;i++)
+						for(int i=1;i<game.Gods[GOD_HUMAN].NumPlanets;i++)
 						{
-							Planet plan = game.Gods[0].Planets[i];
+							Planet plan = game.Gods[GOD_HUMAN].Planets[i];
 							
 							
 							float distPlanet = (plan.Position-fromPlanet.Position).magnitude;
@@ -370,8 +370,8 @@ using System.Globalization;
 					}
 					else
 					{
-						int index = game.GeneralRandom.Next(0,game.Gods[0].NumPlanets);
-						targetPlanet = game.Gods[0].Planets[index];
+						int index = game.GeneralRandom.Next(0,game.Gods[GOD_HUMAN].NumPlanets);
+						targetPlanet = game.Gods[GOD_HUMAN].Planets[index];
 					}
 				}
 				
@@ -481,7 +481,7 @@ using System.Globalization;
 				else
 				{
 					
-					int spawnType = 0;
+					int spawnType = SPAWNTYPE_SPAWN;
 					
 					if(techLevel == SQUISHIANTECH_FULL_SPAWN)
 					{

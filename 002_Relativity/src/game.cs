@@ -441,7 +441,7 @@ public partial class game : MonoBehaviour
 			// its level was built and builds it afresh.
 			if (type == FlowController.FlowType_Campaign && AIFileName != string.Empty)
 			{
-				((Squishian)Gods[1]).LoadAIInfo(AIFileName);
+				((Squishian)Gods[God.GOD_ALIEN]).LoadAIInfo(AIFileName);
 			}
 			TheCamera.CameraLookAt = HelperFunctions.ReadVector3(sr);
 			Debug.Log("Level resumed: " + controller.GetType().Name);
