@@ -349,9 +349,7 @@ using System.Globalization;
 					{
 						targetPlanet = game.Gods[GOD_HUMAN].Planets[0];
 						
-						// Despite the name, distSqr holds plain distance here, which does not
-						// change which planet comes out nearest.
-						float distSqr = (targetPlanet.Position-fromPlanet.Position).magnitude;
+						float nearestDist = (targetPlanet.Position-fromPlanet.Position).magnitude;
 					
 						for(int i=1;i<game.Gods[GOD_HUMAN].NumPlanets;i++)
 						{
@@ -360,11 +358,11 @@ using System.Globalization;
 							
 							float distPlanet = (plan.Position-fromPlanet.Position).magnitude;
 							
-							if(distPlanet < distSqr)
+							if(distPlanet < nearestDist)
 							{
 								targetPlanet = plan;
 								
-								distSqr = distPlanet;
+								nearestDist = distPlanet;
 							}
 						}
 					}
@@ -512,7 +510,7 @@ using System.Globalization;
 						// Check if there are any humans close
 						Planet humanPlan = game.Gods[GOD_HUMAN].Planets[0];
 					
-						float distSqr = (humanPlan.Position - plan.Position).magnitude;
+						float nearestHumanDist = (humanPlan.Position - plan.Position).magnitude;
 					
 						for(int i=1;i<game.Gods[GOD_HUMAN].NumPlanets;i++)
 						{
@@ -520,14 +518,14 @@ using System.Globalization;
 							
 							float distHuman = (humanPlan.Position - plan.Position).magnitude;
 							
-							if(distHuman < distSqr)
+							if(distHuman < nearestHumanDist)
 							{
-								distSqr = distHuman;
+								nearestHumanDist = distHuman;
 							}
 						}
 							
 						if(game.Gods[GOD_ALIEN].NumDefenceDrones < aIInfo[currentAIInfo].MAX_DEFENCE_DRONES &&
-							rand1 < aIInfo[currentAIInfo].PERC_DEFENCE && distSqr > 160.0f)
+							rand1 < aIInfo[currentAIInfo].PERC_DEFENCE && nearestHumanDist > 160.0f)
 						{
 							spawnType = SPAWNTYPE_DEFENCE;
 						}
