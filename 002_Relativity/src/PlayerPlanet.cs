@@ -432,7 +432,7 @@ public class PlayerPlanet
 	
 	public void UpdateHappiness (float gameTime )
 	{
-		float dtime = (float)gameTime;
+		float dtime = gameTime;
 		
 		CalculatePerminantHappiness ();
 
@@ -463,7 +463,7 @@ public class PlayerPlanet
 		
 		Owner.CheckRadius = 160.0f;
 			
-		float dtime = (float)gameTime;
+		float dtime = gameTime;
 		
 		if (timeTillNextLazerShot > 0.0f) {
 			timeTillNextLazerShot -= dtime;
@@ -757,25 +757,25 @@ public class PlayerPlanet
 	
 	public void UpdateShipLevels (Ship ship )
 	{
-		bool res = false;
+		bool changed = false;
 		
 		if (ship.EnginesLevel != enginesLevel) {
-			res = true;
+			changed = true;
 			ship.EnginesLevel = enginesLevel;
 		}
 		
 		if (ship.ShipShieldingLevel != shipShieldingLevel) {
-			res = true;
+			changed = true;
 			ship.ShipShieldingLevel = shipShieldingLevel;
 		}
 		
 		if (ship.LasersLevel != lasersLevel) {
-			res = true;
+			changed = true;
 			ship.LasersLevel = lasersLevel;
 		}
 		
 		if (ship.LifespanLevel != LifespanLevel) {
-			res = true;
+			changed = true;
 			ship.LifespanLevel = LifespanLevel;
 		}
 		
@@ -790,7 +790,7 @@ public class PlayerPlanet
 			}
 		}
 		
-		if (res)
+		if (changed)
 			ship.CreateInfoString ();
 	}
 	
