@@ -250,11 +250,11 @@ public class GalaxyMapController : PopupController
 	
 	private void OnColliderClick(object sender)
 	{
-		// Flag bit 2 in MainScreen.Flags suppresses the navigate menu.
+		// The navigate menu does not open while the game is paused.
 		if(allowCreatePlanetSelectScreen && game.MainScreen.ControlledShip == null &&
-			(game.MainScreen.Flags & 2) == 0)
+			(game.MainScreen.Flags & RelativityScreen.Flag_Paused) == 0)
 		{
-            if (game.CurrentFlowController != null && game.CurrentFlowController.ActionAllowed(1, 7))
+            if (game.CurrentFlowController != null && game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_PlanetSelect))
             {
                 SoundManager.The().PlaySFX(SoundManager.SFX_SELECT, -1.0f);
                 game.MainScreen.OpenPlanetNavigateMenu();

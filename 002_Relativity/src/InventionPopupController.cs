@@ -417,8 +417,8 @@ public class InventionPopupController : PopupController
 		UIImageButton button = backEventHandler.GameObj.GetComponent<UIImageButton>();
 		button.SetUnpressed();
 		
-        // The back button is disabled unless the flow allows action (2, 4).
-        if (!game.CurrentFlowController.ActionAllowed(2, 4))
+        // The back button is disabled unless the flow allows closing the inventions menu.
+        if (!game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_InventionsMenu))
 		{
 			button.isEnabled = false;
 		}

@@ -54,8 +54,8 @@ public class PauseMenuPopup : NewSelectionPopup {
 	
 	public override void AddControls()
 	{
-		// Flag bit 2 marks the game as paused; every way out of the menu clears it.
-		game.MainScreen.Flags |= 2;
+		// The game is paused while the menu is up; every way out of the menu clears the flag.
+		game.MainScreen.Flags |= RelativityScreen.Flag_Paused;
 		
 		
 		nextIdx = -1;
@@ -211,7 +211,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 				game.CurrentFlowController.RestartLevel();
 							
 				game.MainScreen.PausePopup = null;
-				game.MainScreen.Flags &= ~2;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 			}
 		}
 	}
@@ -243,7 +243,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 		if(selectedMenuItem == nextIdx) // next level wanted
 		{
 			game.MainScreen.PausePopup = null;
-			game.MainScreen.Flags &= ~2;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 			
 			game.The.OpenCampaignProgress();
 
@@ -266,7 +266,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 				game.CurrentFlowController.RestartLevel();
 							
 				game.MainScreen.PausePopup = null;
-				game.MainScreen.Flags &= ~2;
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 			}
 				
 			return; // restart level
@@ -276,7 +276,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 		if(selectedMenuItem == continueIdx)// not playing, but this lets us continue.
 		{
 			game.MainScreen.PausePopup = null;
-			game.MainScreen.Flags &= ~2; 
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused; 
 				
 			return; // carry on
 		}

@@ -311,7 +311,7 @@ public class PlanetSelectionPopup : SelectionPopup
 			messageTo.PlanetSelected (currentPlanet, messageFlags);
 			if (game.MainScreen.PlanetSelect == this)
 				game.MainScreen.PlanetSelect = null;
-		} else if (index == 1 && game.CurrentFlowController.ActionAllowed (2, 7)) {
+		} else if (index == 1 && game.CurrentFlowController.ActionAllowed (FlowController.Action_CloseMenu, FlowController.Area_PlanetSelect)) {
 			
 			int messageFlags = 0;
 			messageFlags |= Flag_FromPlanetSelect;

@@ -188,9 +188,9 @@ public class ShipSelectPopupController : PopupController {
 	}	
 	
 	void CheckButtonsActive() {
-		// Each button is greyed and disabled when the flow controller forbids its action; the
-		// second argument is 2 for all three.
-		if (!game.CurrentFlowController.ActionAllowed(3, 2)) {
+		// Each button is greyed and disabled when the flow controller forbids its action in the
+		// ships menu.
+		if (!game.CurrentFlowController.ActionAllowed(FlowController.Action_LaunchShip, FlowController.Area_ShipsMenu)) {
 			launchButton.isEnabled = false;
 			
 			launchButton.gameObject.GetComponentInChildren<UISprite>().color = (Color.gray);
@@ -200,7 +200,7 @@ public class ShipSelectPopupController : PopupController {
 			launchButton.gameObject.GetComponentInChildren<UISprite>().color = Color.white;
 		}
 		
-		if (!game.CurrentFlowController.ActionAllowed(4, 2)) {
+		if (!game.CurrentFlowController.ActionAllowed(FlowController.Action_AutoPilotShip, FlowController.Area_ShipsMenu)) {
 			autoPilotButton.isEnabled = false;
 			
 			autoPilotButton.gameObject.GetComponentInChildren<UISprite>().color = (Color.gray);
@@ -210,7 +210,7 @@ public class ShipSelectPopupController : PopupController {
 			autoPilotButton.gameObject.GetComponentInChildren<UISprite>().color = Color.white;
 		}
 		
-		if (!game.CurrentFlowController.ActionAllowed(2, 2)) {
+		if (!game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_ShipsMenu)) {
 			backButton.isEnabled = false;
 			backButton.gameObject.GetComponentInChildren<UISprite>().color = Color.gray;
 		} else {

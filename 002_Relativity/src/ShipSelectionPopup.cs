@@ -8,7 +8,7 @@ public class ShipSelectionPopup : WheelMenuPopup
 {
 	private Ship[] ships;
 
-	public ShipSelectionPopup(Planet plan, int max) : base(plan, max, 2)
+	public ShipSelectionPopup(Planet plan, int max) : base(plan, max, FlowController.Area_ShipsMenu)
 	{
 		ships = new Ship[max];
 	}
@@ -61,15 +61,15 @@ public class ShipSelectionPopup : WheelMenuPopup
 		switch (index)
 		{
 		case 0:
-			if (ship != null && game.CurrentFlowController.ActionAllowed(3, 2))
+			if (ship != null && game.CurrentFlowController.ActionAllowed(FlowController.Action_LaunchShip, FlowController.Area_ShipsMenu))
 			{
 				game.MainScreen.LaunchShip(ship);
 			}
 			break;
 		case 1:
-			if (ship != null && game.CurrentFlowController.ActionAllowed(1, 6))
+			if (ship != null && game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_AutoPilotMenu))
 			{
-				SoundManager.The().PlaySFX(10);
+				SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
 
 				AutoPilotPopup popup = new AutoPilotPopup(ship);
 				NextPopup = popup;
