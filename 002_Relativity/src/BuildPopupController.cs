@@ -237,7 +237,7 @@ public class BuildPopupController : PopupController
 		previousBuildScreenCount = count;
 	}
 
-    void CreateButton(string shipName)
+    void CreateButton(string text)
 	{
 		// Each button gets a drag handler so dragging on it scrolls the list.
 		GameObject button = NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
@@ -252,7 +252,7 @@ public class BuildPopupController : PopupController
 		
 		// Set button text
 		UILabel label = button.GetComponentInChildren<UILabel>();
-		label.text = shipName;
+		label.text = text;
 		
 		// Setup event handlers
 		ButtonPressedEventHandler buttonPressed = button.GetComponent<ButtonPressedEventHandler>();
@@ -263,10 +263,10 @@ public class BuildPopupController : PopupController
 		buttons.Add(button);
 	}
 
-	void CreateBuildingButton(string shipName)
+	void CreateBuildingButton(string text)
 	{
-		GameObject obj = NGUITools.AddChild(inventingMenuList.GridGameObject, buildQueuePrefab);
-		FreemiumButton freemiumButton = obj.GetComponent<FreemiumButton>();
+		GameObject row = NGUITools.AddChild(inventingMenuList.GridGameObject, buildQueuePrefab);
+		FreemiumButton freemiumButton = row.GetComponent<FreemiumButton>();
 		GameObject button = freemiumButton.itemButton;
 
 		// Set button width
@@ -282,7 +282,7 @@ public class BuildPopupController : PopupController
 		
 		// Set button text
 		button = freemiumButton.itemButtonLabel;
-		freemiumButton.SetItemButtonText(shipName);
+		freemiumButton.SetItemButtonText(text);
 						
 		// Setup event handlers
 		button = freemiumButton.itemFinishNowButton;

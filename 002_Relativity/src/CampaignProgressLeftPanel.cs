@@ -42,17 +42,17 @@ public class CampaignProgressLeftPanel : UIControlHandler
 			if (allButtons[buttonIndex].selected && selectedButton != allButtons[buttonIndex])
 			{
 				selectedButton = allButtons[buttonIndex];
-				string s = selectedButton.id;
+				string levelId = selectedButton.id;
 				// Button ids are expected as "level_N"; a shorter id makes Substring throw, and a
 				// non-numeric tail falls through to the error log.
-				s = s.Substring("level_".Length);
-				int i;
-				if (Int32.TryParse(s, out i))
+				levelId = levelId.Substring("level_".Length);
+				int level;
+				if (Int32.TryParse(levelId, out level))
 				{
 					UIControl_Label label = selectedButton.FindControl<UIControl_Label>(true);
 					if (label != null)
 					{
-						UpdatePanelWithLevelInfo(i, label.text);
+						UpdatePanelWithLevelInfo(level, label.text);
 						continue;					
 					}
 				}
@@ -77,23 +77,23 @@ public class CampaignProgressLeftPanel : UIControlHandler
         // CreateAllButtonsArray returns null when no ProgressMenuRoot or toggles exist, and then
         // Update fails on allButtons.Length.
         allButtons = CreateAllButtonsArray();
-		UIControl_Container owner_c = owner as UIControl_Container;
-		if (owner_c != null)
+		UIControl_Container ownerContainer = owner as UIControl_Container;
+		if (ownerContainer != null)
 		{
-			titleLabel = owner_c.FindControl<UIControl_Label>("LevelTitle", true);
-			gridDisplay0 = owner_c.FindControl<UIControl_Label>("GridDisplay0", true);
-			gridDisplay1 = owner_c.FindControl<UIControl_Label>("GridDisplay1", true);
-			gridDisplay2 = owner_c.FindControl<UIControl_Label>("GridDisplay2", true);
+			titleLabel = ownerContainer.FindControl<UIControl_Label>("LevelTitle", true);
+			gridDisplay0 = ownerContainer.FindControl<UIControl_Label>("GridDisplay0", true);
+			gridDisplay1 = ownerContainer.FindControl<UIControl_Label>("GridDisplay1", true);
+			gridDisplay2 = ownerContainer.FindControl<UIControl_Label>("GridDisplay2", true);
 			// These Realign calls run unchecked, so all three grid labels must exist under the
 			// owner.
 			gridDisplay0.Realign();
 			gridDisplay1.Realign();
 			gridDisplay2.Realign();
-			beginButton = owner_c.FindControl<UIControl_Button>("beginbutton", true);
+			beginButton = ownerContainer.FindControl<UIControl_Button>("beginbutton", true);
 		}
-		foreach(UIControl_Container uicc in allButtons)
+		foreach(UIControl_Container levelButton in allButtons)
 		{
-			uicc.customCollideFunc = PlanetButtonCollideFunc;
+			levelButton.customCollideFunc = PlanetButtonCollideFunc;
 		}
 	}
 	
@@ -112,10 +112,10 @@ public class CampaignProgressLeftPanel : UIControlHandler
 	
 	private UIControl_ToggleButton[] CreateAllButtonsArray()
 	{
-		UIControl_Container p = owner.FindParent<UIControl_Container>("ProgressMenuRoot");
-		if (p != null)
+		UIControl_Container menuRoot = owner.FindParent<UIControl_Container>("ProgressMenuRoot");
+		if (menuRoot != null)
 		{
-		    List<UIControl_ToggleButton> result = p.FindControls<UIControl_ToggleButton>();
+		    List<UIControl_ToggleButton> result = menuRoot.FindControls<UIControl_ToggleButton>();
 		    if (result != null)
 		    {
 		        return result.ToArray();

@@ -15,17 +15,17 @@ public class CampaignProgressScreen : GameScreen
 	
 	public void AddControls()
 	{
-	    var prefab = UISystem.CreateControl<UIControl>("ProgressMenuRoot");
-		game.ui.Add(prefab, true);
+	    var menuRoot = UISystem.CreateControl<UIControl>("ProgressMenuRoot");
+		game.ui.Add(menuRoot, true);
 		// Collects level_1, level_2, ... until the first missing id, so the numbering must have no
 		// gaps.
 		int idx = 1;
 		galaxyButtons = new List<UIControl_ToggleButton>();
-		var tmp = game.ui.FindControl<UIControl_ToggleButton>("level_" + idx, true);
-		while (tmp != null)
+		var levelButton = game.ui.FindControl<UIControl_ToggleButton>("level_" + idx, true);
+		while (levelButton != null)
 		{
-			galaxyButtons.Add(tmp);
-			tmp = game.ui.FindControl<UIControl_ToggleButton>("level_" + (++idx), true);
+			galaxyButtons.Add(levelButton);
+			levelButton = game.ui.FindControl<UIControl_ToggleButton>("level_" + (++idx), true);
         }
         goButton = game.ui.FindControl<UIControl_Button>("beginbutton", true);
 	}

@@ -338,29 +338,29 @@ public class GalaxyMapController : PopupController
 		}
 		
 		Vector3 bg = GetBackgroundScale();
-		RelativityObject obj = galaxy.HeavyObjectListHead;
+		RelativityObject heavyObject = galaxy.HeavyObjectListHead;
 		int counter = 0;
-		while(obj != null)
+		while(heavyObject != null)
 		{
             // Normalised map coordinates. Only objects strictly inside (0,1) get a dot, so objects
             // on the boundary are skipped.
-            float x = ((obj.Position.x - galaxy.TopCorner.x) / (2 * galaxy.Extents.x));
-			float y = ((obj.Position.y - galaxy.TopCorner.y) / (2 * galaxy.Extents.y));
+            float x = ((heavyObject.Position.x - galaxy.TopCorner.x) / (2 * galaxy.Extents.x));
+			float y = ((heavyObject.Position.y - galaxy.TopCorner.y) / (2 * galaxy.Extents.y));
 			// Read next before the body runs so the loop walks the list the way it was at the
 			// start.
-			RelativityObject next = obj.Next;
+			RelativityObject next = heavyObject.Next;
 			
 			if(x > 0 && x < 1f && y > 0 && y < 1f)
 			{
-				Color mapColor = obj.GetMapColor();
+				Color mapColor = heavyObject.GetMapColor();
 				
 				// Map colour alpha only picks the dot size; the sprite colour is compared and set
 				// on RGB alone.
 				bool isBigDot = (mapColor.a > 0.5f);
                 bool isSpacetimeWave = false;
-                if (obj.Type == RelativityObject.ObjectType_Wave)
+                if (heavyObject.Type == RelativityObject.ObjectType_Wave)
                 {
-                    SpaceTimeWave wave = (SpaceTimeWave)obj;
+                    SpaceTimeWave wave = (SpaceTimeWave)heavyObject;
                     if (wave.WaveType == SpaceTimeWave.WaveType_Forwards)
                     {
                         isSpacetimeWave = true;
@@ -394,9 +394,9 @@ public class GalaxyMapController : PopupController
 
                         // (vy, -vx) is perpendicular to the velocity. A zero velocity normalises
                         // to zero, so all three dots stack up.
-                        Vector2 spreadIt = new Vector2(obj.Velocity.y, -obj.Velocity.x);
-                        spreadIt.Normalize();
-                        Vector2 dotPos = new Vector2(x - .5f + (0.08f * (i - 1) * spreadIt.x), y - .5f + (0.08f * (i - 1) * spreadIt.y));
+                        Vector2 spreadDirection = new Vector2(heavyObject.Velocity.y, -heavyObject.Velocity.x);
+                        spreadDirection.Normalize();
+                        Vector2 dotPos = new Vector2(x - .5f + (0.08f * (i - 1) * spreadDirection.x), y - .5f + (0.08f * (i - 1) * spreadDirection.y));
                         // Both axes are negated, so the map is drawn mirrored compared with
                         // normalised galaxy space.
                         galaxyMapDots[counter].transform.localPosition = new Vector3(dotPos.x * bg.x * -1f, dotPos.y * bg.y * -1f);
@@ -444,7 +444,7 @@ public class GalaxyMapController : PopupController
                     ++counter;
                 }
 			}
-			obj = next;
+			heavyObject = next;
 		}
 		
 		// cleanup
@@ -477,10 +477,10 @@ public class GalaxyMapController : PopupController
 	
     private void CreateMapDot(bool bBig)
     {
-		GameObject obj = (GameObject)GameObject.Instantiate(UIPrefabReference.Instance.GalaxyMapDot, Vector3.zero, Quaternion.identity);
-		obj.transform.parent = dotsRoot.transform;
-		obj.transform.localPosition = Vector3.zero;
-		UIObjectScaler scaler = obj.GetComponent<UIObjectScaler>();
+		GameObject dot = (GameObject)GameObject.Instantiate(UIPrefabReference.Instance.GalaxyMapDot, Vector3.zero, Quaternion.identity);
+		dot.transform.parent = dotsRoot.transform;
+		dot.transform.localPosition = Vector3.zero;
+		UIObjectScaler scaler = dot.GetComponent<UIObjectScaler>();
         if (bBig)
         {
             scaler.ScaleAtBaseRes = new Vector2((float)BIG_SIZE, (float)BIG_SIZE);
@@ -490,30 +490,30 @@ public class GalaxyMapController : PopupController
             scaler.ScaleAtBaseRes = new Vector2((float)SMALL_SIZE, (float)SMALL_SIZE);
         }
 		
-		galaxyMapDotSplicedSprites.Add(obj.GetComponentInChildren<UISprite>());
-		galaxyMapDots.Add(obj);
+		galaxyMapDotSplicedSprites.Add(dot.GetComponentInChildren<UISprite>());
+		galaxyMapDots.Add(dot);
     }
 	
 	private void CreateSelectionDot()
 	{
-		GameObject obj = (GameObject)GameObject.Instantiate(UIPrefabReference.Instance.GalaxyMapDot, Vector3.zero, Quaternion.identity);
-		obj.transform.parent = dotsRoot.transform;
-		obj.transform.localPosition = Vector3.zero;
+		GameObject dot = (GameObject)GameObject.Instantiate(UIPrefabReference.Instance.GalaxyMapDot, Vector3.zero, Quaternion.identity);
+		dot.transform.parent = dotsRoot.transform;
+		dot.transform.localPosition = Vector3.zero;
 		// The selection dot is scaled directly, without a UIObjectScaler size.
-		obj.transform.localScale = Vector3.one * 4;
-		selectionDot = obj;
+		dot.transform.localScale = Vector3.one * 4;
+		selectionDot = dot;
 	}
 	
 	private void CreateCameraSprite()
 	{
 		if(cameraSprite == null)
 		{
-			GameObject obj = (GameObject)GameObject.Instantiate(UIPrefabReference.Instance.GalaxyMapCamera, Vector3.zero, Quaternion.identity);
-			obj.transform.parent = dotsRoot.transform;
-			obj.transform.localPosition = Vector3.zero;
-			UIObjectScaler scaler = obj.GetComponent<UIObjectScaler>();
+			GameObject marker = (GameObject)GameObject.Instantiate(UIPrefabReference.Instance.GalaxyMapCamera, Vector3.zero, Quaternion.identity);
+			marker.transform.parent = dotsRoot.transform;
+			marker.transform.localPosition = Vector3.zero;
+			UIObjectScaler scaler = marker.GetComponent<UIObjectScaler>();
             scaler.ScaleAtBaseRes = new Vector2(CAMERA_FUSTRUM, CAMERA_FUSTRUM);
-			cameraSprite = obj;
+			cameraSprite = marker;
 		}
 	}
 	

@@ -239,32 +239,32 @@ public class InventionPopupController : PopupController
         previousInventionScreenCount = count;
     }
 
-	private void CreateButton(string shipName)
+	private void CreateButton(string text)
 	{
-		GameObject obj = (GameObject)NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
-		obj.AddComponent("UIDragPanelContents");
+		GameObject button = (GameObject)NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
+		button.AddComponent("UIDragPanelContents");
 		
-		BoxCollider boxcollider = obj.GetComponentInChildren<BoxCollider>();
+		BoxCollider boxcollider = button.GetComponentInChildren<BoxCollider>();
 		boxcollider.size = new Vector3(buttonWidth, boxcollider.size.y, boxcollider.size.z);
-        Transform bg = obj.transform.GetChild(0);
+        Transform bg = button.transform.GetChild(0);
         bg.localScale = new Vector3(buttonWidth, bg.localScale.y, bg.localScale.z);
 		
-		UILabel label = obj.GetComponentInChildren<UILabel>();
-		label.text = shipName;
+		UILabel label = button.GetComponentInChildren<UILabel>();
+		label.text = text;
 		
-		ButtonPressedEventHandler listener = obj.GetComponent<ButtonPressedEventHandler>();
+		ButtonPressedEventHandler listener = button.GetComponent<ButtonPressedEventHandler>();
 		listener.buttonClicked = new ActionDelegate(InventionPressed);
 		
-		NGUITools.SetActive(obj, false);
-		buttons.Add(obj);
+		NGUITools.SetActive(button, false);
+		buttons.Add(button);
 	}
 
-    private void CreateInventingButton(string shipName)
+    private void CreateInventingButton(string text)
     {
-        GameObject obj = (GameObject)NGUITools.AddChild(inventingMenulist.GridGameObject, inventionQueuePrefab);
-        FreemiumButton fb = obj.GetComponent<FreemiumButton>();
+        GameObject row = (GameObject)NGUITools.AddChild(inventingMenulist.GridGameObject, inventionQueuePrefab);
+        FreemiumButton freemiumButton = row.GetComponent<FreemiumButton>();
 
-        GameObject itemButton = fb.itemButton;
+        GameObject itemButton = freemiumButton.itemButton;
         BoxCollider boxcollider = itemButton.GetComponentInChildren<BoxCollider>();
         boxcollider.size = new Vector3(inventingButtonWidth, boxcollider.size.y, boxcollider.size.z);
         Transform bg = itemButton.transform.GetChild(0);
@@ -273,15 +273,15 @@ public class InventionPopupController : PopupController
         ButtonPressedEventHandler listener = itemButton.GetComponent<ButtonPressedEventHandler>();
         listener.buttonClicked = new ActionDelegate(InventingButtonPressed);
 
-        itemButton = fb.itemButtonLabel;
-        fb.SetItemButtonText(shipName);
+        itemButton = freemiumButton.itemButtonLabel;
+        freemiumButton.SetItemButtonText(text);
 
-        itemButton = fb.itemFinishNowButton;
+        itemButton = freemiumButton.itemFinishNowButton;
         listener = itemButton.GetComponent<ButtonPressedEventHandler>();
         listener.buttonClicked = new ActionDelegate(InventingFinishNowButton);
 
-        NGUITools.SetActive(fb.gameObject, false);
-        inventingButtons.Add(fb);
+        NGUITools.SetActive(freemiumButton.gameObject, false);
+        inventingButtons.Add(freemiumButton);
     }
 	
 	private void InventionPressed(object sender) 

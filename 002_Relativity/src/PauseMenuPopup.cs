@@ -15,7 +15,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 	/// <summary>
 	/// An index that no row uses (-1, 5, 6, 7 or 10 here) leaves its action unreachable.
 	/// </summary>
-	int helpIdx, exitIdx, nextIdx, continueIdx, reIdx, moveOnIdx, optionsIdx;
+	int helpIdx, exitIdx, nextIdx, continueIdx, restartIdx, moveOnIdx, optionsIdx;
 	
 	protected int fromLev;
 	
@@ -25,14 +25,14 @@ public class PauseMenuPopup : NewSelectionPopup {
 	
 	public bool shipLevel;
 	
-	public PauseMenuPopup(bool gameFin, bool gameFailed, int fr, bool ship)
+	public PauseMenuPopup(bool gameFin, bool gameFailed, int fromLevel, bool ship)
 	{
 		gameFinished = gameFin;
 		shipLevel = ship;
 		moveOnIdx = 10;
 		
 		bFailed = gameFailed;
-		fromLev = fr;
+		fromLev = fromLevel;
 		// The constructor stops sounds and autosaves every time the pause menu opens.
 		game.TheGalaxy.StopAllSounds();
 		AddControls();
@@ -62,7 +62,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 		continueIdx = -1;
 		helpIdx = -1;
 		exitIdx = -1;
-		reIdx = -1;
+		restartIdx = -1;
 		optionsIdx = -1;
 		
 		if(gameFinished)
@@ -88,7 +88,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 					continueIdx = 1;
 					helpIdx = 2;
 					exitIdx = 3;
-					reIdx = 6;
+					restartIdx = 6;
 				}
 				else
 				{
@@ -120,7 +120,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 				continueIdx = 1;
 				helpIdx = 2;
 				exitIdx = 3;
-				reIdx = 6;
+				restartIdx = 6;
 			}
 		}
 		else
@@ -140,7 +140,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 				lines[0] = "Restart Level";
 				lines[1] = "Help";
 				lines[2] = "Quit";
-				reIdx = 0;
+				restartIdx = 0;
 				helpIdx = 1;
 				exitIdx = 2;
 				nextIdx = 5;
@@ -158,7 +158,7 @@ public class PauseMenuPopup : NewSelectionPopup {
 				lines[4] = "Quit";
 				continueIdx = 0;
 				helpIdx = 1;
-				reIdx = 2;
+				restartIdx = 2;
 				optionsIdx = 3;			
 				exitIdx = 4;
 			}
@@ -250,11 +250,11 @@ public class PauseMenuPopup : NewSelectionPopup {
 			return;
 		}
 		
-		if(selectedMenuItem == reIdx) // restart level
+		if(selectedMenuItem == restartIdx) // restart level
 		{
 		
 			// Only the Paused layout puts restart at row 2, so only there is a prompt shown.
-			if(reIdx == 2) // restart from the pause menu - ask first.
+			if(restartIdx == 2) // restart from the pause menu - ask first.
 			{
 				RemoveControls();
 				SurePopup sp = new SurePopup(this, 2, "Restart Level - Are you sure?");

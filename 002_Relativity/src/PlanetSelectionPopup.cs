@@ -192,13 +192,13 @@ public class PlanetSelectionPopup : SelectionPopup
 			break;
 		case SelectType_UnInhabited:
 			
-			RelativityObject obj = game.TheGalaxy.HeavyObjectListHead;
+			RelativityObject heavyObject = game.TheGalaxy.HeavyObjectListHead;
 			int listIdx = 0;
 			
-			while (obj != null) {
+			while (heavyObject != null) {
 				
-				if (obj.Type == RelativityObject.ObjectType_Planet) {
-					Planet plan = (Planet)obj;
+				if (heavyObject.Type == RelativityObject.ObjectType_Planet) {
+					Planet plan = (Planet)heavyObject;
 					
 					// Only unowned planets the player can currently settle, given its terraform
 					// level, are listed.
@@ -212,7 +212,7 @@ public class PlanetSelectionPopup : SelectionPopup
 					}
 				}
 				
-				obj = obj.Next;
+				heavyObject = heavyObject.Next;
 			}
 			
 			break;
@@ -364,7 +364,7 @@ public class PlanetSelectionPopup : SelectionPopup
 		
 		((PlanetSelectionPopupController)controller).Reset();
 		((PlanetSelectionPopupController)controller).InitWithGalaxy ( game.MainScreen.CurrentGalaxy, true, planets, maxRange, title);
-		((PlanetSelectionPopupController)controller).allowOverideCam = autoPilot;
+		((PlanetSelectionPopupController)controller).allowOverrideCam = autoPilot;
 		((PlanetSelectionPopupController)controller).buttonClicked = new ButtonClickedDelegate (ButtonPressed);
 		((PlanetSelectionPopupController)controller).menuButtonClicked = new ButtonClickedDelegate (MenuButtonPressed);
 	}

@@ -8,7 +8,7 @@ public class PlanetSelectionPopupController : PopupController {
 	/// planet, so a planet array longer than this throws.
 	/// </summary>
 	public const int MAX_BUTTON_BUFFER = 32;
-	public const float DOUBLE_CLICK_CUFOFF = 0.7f;
+	public const float DOUBLE_CLICK_CUTOFF = 0.7f;
 	public MenuList menuList;
 	public GameObject GalaxyMap;
 	public GameObject Background;
@@ -29,7 +29,7 @@ public class PlanetSelectionPopupController : PopupController {
 	private Planet[] planets;
 	private int lastSelectedIndex = -1;
 	public float mapClickTimer = 0.0f;
-	public bool allowOverideCam;
+	public bool allowOverrideCam;
 	
 	public override void OnStart() {
 		
@@ -65,7 +65,7 @@ public class PlanetSelectionPopupController : PopupController {
 		}
 	}
 	
-	void CreateButton(string shipName) {
+	void CreateButton(string text) {
 		GameObject newButton = NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
 		newButton.AddComponent("UIDragPanelContents");
 		BoxCollider coll = newButton.GetComponentInChildren<BoxCollider>();
@@ -73,7 +73,7 @@ public class PlanetSelectionPopupController : PopupController {
 		Transform trans = newButton.transform.GetChild(0);
 		trans.localScale = new Vector3(buttonWidth, trans.localScale.y, trans.localScale.z);
 		UILabel label = newButton.GetComponentInChildren<UILabel>();
-		label.text = shipName;
+		label.text = text;
 		ButtonPressedEventHandler buttonEventHandler = newButton.GetComponent<ButtonPressedEventHandler>();
 		buttonEventHandler.buttonClicked = PlanetButtonPressed;
 		NGUITools.SetActive(newButton, false);
@@ -112,7 +112,7 @@ public class PlanetSelectionPopupController : PopupController {
 			button.SetPressed();
 			
 			lastSelectedIndex = index;
-			if (allowOverideCam) {
+			if (allowOverrideCam) {
 				galaxyMapController.overrideCamObject = planets[index];
 			}
 			
@@ -142,7 +142,7 @@ public class PlanetSelectionPopupController : PopupController {
 		lastSelectedIndex = index;
 		// This starts the double-click window, so a second map click on the same planet within 0.7
 		// s confirms it.
-		mapClickTimer = DOUBLE_CLICK_CUFOFF;
+		mapClickTimer = DOUBLE_CLICK_CUTOFF;
 		
 		menuList.ScrollToItem(index);
 		
