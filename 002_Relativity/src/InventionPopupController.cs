@@ -241,7 +241,7 @@ public class InventionPopupController : PopupController
 
 	private void CreateButton(string text)
 	{
-		GameObject button = (GameObject)NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
+		GameObject button = NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
 		button.AddComponent("UIDragPanelContents");
 		
 		BoxCollider boxcollider = button.GetComponentInChildren<BoxCollider>();
@@ -261,7 +261,7 @@ public class InventionPopupController : PopupController
 
     private void CreateInventingButton(string text)
     {
-        GameObject row = (GameObject)NGUITools.AddChild(inventingMenulist.GridGameObject, inventionQueuePrefab);
+        GameObject row = NGUITools.AddChild(inventingMenulist.GridGameObject, inventionQueuePrefab);
         FreemiumButton freemiumButton = row.GetComponent<FreemiumButton>();
 
         GameObject itemButton = freemiumButton.itemButton;

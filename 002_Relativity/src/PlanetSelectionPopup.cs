@@ -77,8 +77,7 @@ public class PlanetSelectionPopup : SelectionPopup
 		// swallowed.
 		if (bRight == false && numSelections > 0) {
 			if (moveTimer > 0.0f) {
-				float dtime = gameTime;
-				moveTimer -= dtime;
+				moveTimer -= gameTime;
 			} else {
 				float absY = Mathf.Abs (Y);
 						
