@@ -77,8 +77,7 @@ public class PlanetSelectionPopup : SelectionPopup
 		// swallowed.
 		if (bRight == false && numSelections > 0) {
 			if (moveTimer > 0.0f) {
-				float dtime = gameTime;
-				moveTimer -= dtime;
+				moveTimer -= gameTime;
 			} else {
 				float absY = Mathf.Abs (Y);
 						
@@ -192,13 +191,13 @@ public class PlanetSelectionPopup : SelectionPopup
 			break;
 		case SelectType_UnInhabited:
 			
-			RelativityObject obj = game.TheGalaxy.HeavyObjectListHead;
+			RelativityObject heavyObject = game.TheGalaxy.HeavyObjectListHead;
 			int listIdx = 0;
 			
-			while (obj != null) {
+			while (heavyObject != null) {
 				
-				if (obj.Type == RelativityObject.ObjectType_Planet) {
-					Planet plan = (Planet)obj;
+				if (heavyObject.Type == RelativityObject.ObjectType_Planet) {
+					Planet plan = (Planet)heavyObject;
 					
 					// Only unowned planets the player can currently settle, given its terraform
 					// level, are listed.
@@ -212,7 +211,7 @@ public class PlanetSelectionPopup : SelectionPopup
 					}
 				}
 				
-				obj = obj.Next;
+				heavyObject = heavyObject.Next;
 			}
 			
 			break;
@@ -311,7 +310,7 @@ public class PlanetSelectionPopup : SelectionPopup
 			messageTo.PlanetSelected (currentPlanet, messageFlags);
 			if (game.MainScreen.PlanetSelect == this)
 				game.MainScreen.PlanetSelect = null;
-		} else if (index == 1 && game.CurrentFlowController.ActionAllowed (2, 7)) {
+		} else if (index == 1 && game.CurrentFlowController.ActionAllowed (FlowController.Action_CloseMenu, FlowController.Area_PlanetSelect)) {
 			
 			int messageFlags = 0;
 			messageFlags |= Flag_FromPlanetSelect;
@@ -364,7 +363,7 @@ public class PlanetSelectionPopup : SelectionPopup
 		
 		((PlanetSelectionPopupController)controller).Reset();
 		((PlanetSelectionPopupController)controller).InitWithGalaxy ( game.MainScreen.CurrentGalaxy, true, planets, maxRange, title);
-		((PlanetSelectionPopupController)controller).allowOverideCam = autoPilot;
+		((PlanetSelectionPopupController)controller).allowOverrideCam = autoPilot;
 		((PlanetSelectionPopupController)controller).buttonClicked = new ButtonClickedDelegate (ButtonPressed);
 		((PlanetSelectionPopupController)controller).menuButtonClicked = new ButtonClickedDelegate (MenuButtonPressed);
 	}
