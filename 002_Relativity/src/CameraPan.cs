@@ -111,10 +111,10 @@ public class CameraPan : MonoBehaviour
 		{
 			zoomInModifierTimer -= Time.deltaTime;
 			// Starts at 8 and eases to 0 over three seconds: with 1.5s left, (0.5)^3 * 8 = 1.
-			float delta = Mathf.Clamp01(zoomInModifierTimer / ZoomInInterpolationTime);
+			float fraction = Mathf.Clamp01(zoomInModifierTimer / ZoomInInterpolationTime);
 			// Cubic ease out
-			delta = delta * delta * delta;
-			zoomInModifier = 8.0f * delta;
+			fraction = fraction * fraction * fraction;
+			zoomInModifier = 8.0f * fraction;
 		}
 		else
 		{

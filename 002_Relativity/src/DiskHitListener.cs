@@ -44,7 +44,7 @@ public class DiskHitListener : MonoBehaviour
 		if(game.MainScreen != null && (game.MainScreen.Flags & 2) != 0)
 			return;
 
-		DiskHitListener info = null;
+		DiskHitListener hitListener = null;
 		RaycastHit hit;
 		if(Application.platform == RuntimePlatform.IPhonePlayer || 
 		   Application.platform == RuntimePlatform.Android ||
@@ -76,15 +76,15 @@ public class DiskHitListener : MonoBehaviour
 						GameObject hitObj = hit.transform.gameObject;
 						if(hitObj != null)
 						{
-							info = hitObj.GetComponent<DiskHitListener>();
-							if(info != null)
+							hitListener = hitObj.GetComponent<DiskHitListener>();
+							if(hitListener != null)
 								break;
 						}
 					}
 				}
 			}
 		}
-		else if(info == null && Input.GetMouseButtonUp(0))
+		else if(hitListener == null && Input.GetMouseButtonUp(0))
 		{
 			float leftScreenBound = 0.12f * Screen.width;
 			float rightScreenBound = 0.88f * Screen.width;
@@ -106,12 +106,12 @@ public class DiskHitListener : MonoBehaviour
 				GameObject hitObj = hit.transform.gameObject;
 				if(hitObj != null)
 				{
-					info = hitObj.GetComponent<DiskHitListener>();
+					hitListener = hitObj.GetComponent<DiskHitListener>();
 				}
 	        }
 		}
 
-		if(info != null)
-			info.HitDisk();
+		if(hitListener != null)
+			hitListener.HitDisk();
 	}
 }

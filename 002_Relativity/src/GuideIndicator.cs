@@ -64,10 +64,10 @@ public class GuideIndicator : RelativityObject {
 		if (aimAt != null)
 		{
 			dir = (aimAt.Position - attachedTo.Position);
-			float tmp = dir.magnitude;
+			float distance = dir.magnitude;
 			// Clamped so the arrow is never placed beyond the target.
-			if (tmp < radDist)
-				radDist = tmp;
+			if (distance < radDist)
+				radDist = distance;
 			
 			radDist = radDist + extraDist;
 		}

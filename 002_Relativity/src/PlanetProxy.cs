@@ -23,10 +23,10 @@ public class PlanetProxyInitialiser : UIControlHandler
 				string s = button.id;
 				// Uses the same "level_N" id format as the level panel.
 				s = s.Substring("level_".Length);
-				int i;
-				if (int.TryParse(s, out i))
+				int level;
+				if (int.TryParse(s, out level))
 				{
-					uip.prefabInstance.GetComponent<PlanetProxy>().CreatePlanetProxy(i);
+					uip.prefabInstance.GetComponent<PlanetProxy>().CreatePlanetProxy(level);
 					return false;
 				}
 			}
@@ -47,9 +47,9 @@ public class PlanetProxy : MonoBehaviour
     {
 		// The level number chooses both the texture and the tint, so each level button shows its
 		// own planet.
-		RenderObject_Planet test = new RenderObject_Planet(new Planet() { TextureName = game.GetPlanetTextureForLevel(level), forceTint = level });
-		test.StartRendering();
-		GameObject go = test.gameObject;
+		RenderObject_Planet preview = new RenderObject_Planet(new Planet() { TextureName = game.GetPlanetTextureForLevel(level), forceTint = level });
+		preview.StartRendering();
+		GameObject go = preview.gameObject;
 		go.AddComponent<RotatePlanet>();
 		go.transform.parent = gameObject.transform;
 		go.transform.localPosition = Vector3.zero;

@@ -40,15 +40,15 @@ public class RenderObject_Prefab : RenderObject
 	/// </summary>
 	public override GameObject CreateGameObject()
 	{
-		Object playerModelResource = Resources.Load(prefabPath);
+		Object prefab = Resources.Load(prefabPath);
         
-        if (playerModelResource == null)
+        if (prefab == null)
         {
             Debug.LogError("Error loading prefab " + prefabPath);
             return null;
         }
         
-		GameObject result = Object.Instantiate(playerModelResource) as GameObject;
+		GameObject result = Object.Instantiate(prefab) as GameObject;
 		return result;
 	}
 

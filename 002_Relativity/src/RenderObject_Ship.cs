@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class RenderObject_Ship : RenderObject_LoadedMesh
 {
-	public RenderObject_Ship(RelativityObject obj, string meshN) : base(obj, meshN)
+	public RenderObject_Ship(RelativityObject obj, string meshName) : base(obj, meshName)
 	{
 		lastScale = -1;
 	}
@@ -43,8 +43,8 @@ public class RenderObject_Ship : RenderObject_LoadedMesh
 		sphereCollider.radius = lastColliderSize;
 		sphereCollider.isTrigger = false;
 
-		DiskHitListener dhl = gameObject.AddComponent("DiskHitListener") as DiskHitListener;
-		dhl.obj = relativityObject;
+		DiskHitListener hitListener = gameObject.AddComponent("DiskHitListener") as DiskHitListener;
+		hitListener.obj = relativityObject;
 
 		lastScale = -1;
 	}

@@ -19,20 +19,20 @@ public class RenderObject_Star : RenderObject
     /// </summary>
     public int CountTotalStarVariations()
     {
-        int num = 0;
-        while (Resources.Load("Stars/Star_"+num)!=null)
+        int count = 0;
+        while (Resources.Load("Stars/Star_"+count)!=null)
         {
-            num++;
+            count++;
         }
 
-        return num;
+        return count;
     }
 
     public override GameObject CreateGameObject()
     {
         // The index is the number of stars that follow this star in the heavy object list, plus
         // the current level, so stars and levels spread across the variants.
-        int ID = 0;
+        int index = 0;
         int total = CountTotalStarVariations();
         
         var star = relativityObject as Star;
@@ -45,18 +45,18 @@ public class RenderObject_Star : RenderObject
                     break;
                 obj = obj.Next;
                 if (obj is Star)
-                    ++ID;
+                    ++index;
             }
             if (game.CurrentFlowController != null)
-               ID += game.CurrentFlowController.GetLevel();
+               index += game.CurrentFlowController.GetLevel();
         }
         // If no star prefab exists the total is zero and this modulo throws.
-        int starID = ID % total;
+        int starID = index % total;
         
-        Object planetModelResource = Resources.Load("Stars/Star_"+starID);
-        if (planetModelResource != null)
+        Object starPrefab = Resources.Load("Stars/Star_"+starID);
+        if (starPrefab != null)
         {
-            return Object.Instantiate(planetModelResource) as GameObject;
+            return Object.Instantiate(starPrefab) as GameObject;
         }
         else
         {

@@ -17,15 +17,15 @@ public class RenderObject_WormholeDevice : RenderObject
 
     public override GameObject CreateGameObject()
 	{
-		UnityEngine.Object playerModelResource = Resources.Load (prefabToUse);
+		UnityEngine.Object prefab = Resources.Load (prefabToUse);
         
-        if (playerModelResource == null)
+        if (prefab == null)
         {
             Debug.LogError("Error loading prefab " + prefabToUse);
             return null;
         }
         
-		GameObject result = Object.Instantiate(playerModelResource) as GameObject;
+		GameObject result = Object.Instantiate(prefab) as GameObject;
 		return result;
 	}
 

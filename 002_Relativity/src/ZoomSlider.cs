@@ -89,8 +89,8 @@ public class ZoomSlider
     /// </summary>
     public void UpdateMotion(float elapsed)
     {
-        float zoomMax = 4.5f;
-        lastPerc = (CameraPan.singleton.cameraZoom - 0.5f) / zoomMax;
+        float zoomRange = 4.5f;
+        lastPerc = (CameraPan.singleton.cameraZoom - 0.5f) / zoomRange;
         float requestPos = CheckPressPosition();
         if (forcePos >= 0)
         {
@@ -123,7 +123,7 @@ public class ZoomSlider
             }
             SetPositionFromPerc(newPos);
 
-            float scrollZoom = (newPos * zoomMax) + 0.5f;
+            float scrollZoom = (newPos * zoomRange) + 0.5f;
             CameraPan.singleton.cameraZoom = scrollZoom;
         }
         else if(forcePos>=0)
