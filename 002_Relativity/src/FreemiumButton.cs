@@ -17,9 +17,7 @@ public class FreemiumButton : MonoBehaviour
 	/// </summary>
 	public Vector2 ComputeAllObjectScalers(bool apply)
 	{
-		Vector2 ret = itemButton.GetComponent<UIObjectScaler>().Compute(apply);
-			
-		return ret;
+		return itemButton.GetComponent<UIObjectScaler>().Compute(apply);
 	}
 	
 	public void SetItemButtonText(string text)

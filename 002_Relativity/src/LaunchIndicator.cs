@@ -15,8 +15,7 @@ public class LaunchIndicator : RelativityObject {
 	
 	override protected RenderObject CreateRenderObject()
 	{
-		RenderObject newObj = new RenderObject_Quad(this);
-		return newObj;
+		return new RenderObject_Quad(this);
 	}
 
 	

@@ -48,8 +48,7 @@ public class RenderObject_Prefab : RenderObject
             return null;
         }
         
-		GameObject result = Object.Instantiate(prefab) as GameObject;
-		return result;
+		return Object.Instantiate(prefab) as GameObject;
 	}
 
 	public override void StartRendering()

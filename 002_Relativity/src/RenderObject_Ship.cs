@@ -12,8 +12,7 @@ public class RenderObject_Ship : RenderObject_LoadedMesh
 
 	protected override Shader LoadShader()
 	{
-		GraphicsLOD lod = UserSettings.graphicsLOD;
-		switch (lod)
+		switch (UserSettings.graphicsLOD)
 		{
 			case GraphicsLOD.HIGH:
 			case GraphicsLOD.MED:

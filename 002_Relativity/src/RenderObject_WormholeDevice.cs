@@ -25,8 +25,7 @@ public class RenderObject_WormholeDevice : RenderObject
             return null;
         }
         
-		GameObject result = Object.Instantiate(prefab) as GameObject;
-		return result;
+		return Object.Instantiate(prefab) as GameObject;
 	}
 
 	public override void StartRendering()
