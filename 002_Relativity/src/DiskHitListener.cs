@@ -19,15 +19,15 @@ public class DiskHitListener : MonoBehaviour
 
 			if (pl != null)
 			{
-				SoundManager.The().PlaySFX(10); //Planet Click SFX
+				SoundManager.The().PlaySFX(SoundManager.SFX_OPEN); //Planet Click SFX
 				int selectFlags = 0;
-				// Selection flags 2 and 1 are both set for a planet tap.
-				selectFlags |= 2;
-				selectFlags |= 1;
+				// Flag_Close and Flag_MoveCamera are both set for a planet tap.
+				selectFlags |= Messenger.Flag_Close;
+				selectFlags |= Messenger.Flag_MoveCamera;
 				game.MainScreen.PlanetSelected(pl, selectFlags);
 			}
 			else if(sh != null && game.MainScreen.ControlledShip == null
-					&& sh.OwnerGod == 0 && game.MainScreen.CentralWheelMenu == null 
+					&& sh.OwnerGod == God.GOD_HUMAN && game.MainScreen.CentralWheelMenu == null 
 					&& sh.Fuel > 0.0f && sh.OnAutoPilot)
 			{
 				game.MainScreen.ControlledShip = sh;
@@ -40,8 +40,8 @@ public class DiskHitListener : MonoBehaviour
 	//Touch support
 	public static void UpdateRaycasts()
 	{
-		// Flag 2 on the main screen suppresses all world taps.
-		if(game.MainScreen != null && (game.MainScreen.Flags & 2) != 0)
+		// Flag_Paused on the main screen suppresses all world taps.
+		if(game.MainScreen != null && (game.MainScreen.Flags & RelativityScreen.Flag_Paused) != 0)
 			return;
 
 		DiskHitListener hitListener = null;

@@ -136,13 +136,13 @@ public class RenderObject
 		RelativityObject relObj = relativityObject;
 		if (relObj != null)
 		{
-			// The glow is only rebuilt when the owner changes; owner 1 gets the _squishian prefab,
+			// The glow is only rebuilt when the owner changes; owner GOD_ALIEN gets the _squishian prefab,
 			// any other non-negative owner the _toodian one. Needs gameObject to exist.
 			if (relObj.OwnerGod >= 0 && glow_OwnerGod != relObj.OwnerGod)
 			{
 				// Recreate the glow due to our owner change
 				DestroyGlow();
-				if (relObj.OwnerGod == 1)
+				if (relObj.OwnerGod == God.GOD_ALIEN)
 					glow = GameObject.Instantiate( Resources.Load(prefabPrefix + "_squishian")) as GameObject;
 				else
 					glow = GameObject.Instantiate( Resources.Load(prefabPrefix + "_toodian")) as GameObject;

@@ -33,7 +33,7 @@ public class RenderObject_Flag : RenderObject_LoadedMesh
 	
 	protected override string TextureName()
 	{
-		if (relativityObject.OwnerGod == 1)
+		if (relativityObject.OwnerGod == God.GOD_ALIEN)
 			return "Textures/squishflag";
 		else
 			return "Textures/toodflag";

@@ -107,8 +107,8 @@ public class RenderObject_Ship : RenderObject_LoadedMesh
 			lastScale = relativityObject.Radius;
 		}
 
-     	// Owner 1 gets a larger glow, 1.75 against 1.25 for every other owner.
-     	if (relativityObject.OwnerGod == 1)
+     	// Owner GOD_ALIEN gets a larger glow, 1.75 against 1.25 for every other owner.
+     	if (relativityObject.OwnerGod == God.GOD_ALIEN)
         {
 		    UpdateGlow("Textures/Planets/glow_y", 1.75f);
 		}

@@ -57,13 +57,13 @@ public class RenderObject_Sphere : RenderObject_LoadedMesh
 	public void SetupRandomRotationOffset() {
 		// A random angle in 0 to 2π picks a horizontal tilt axis, and a second draw in 0 to π
 		// picks how far to tilt.
-		var angle = (float)game.GeneralRandom.NextDouble()*3.14159265f*2f;
+		var angle = (float)game.GeneralRandom.NextDouble()*Mathf.PI*2f;
 
 		var offsetX = Mathf.Cos (angle);
 		var offsetZ = Mathf.Sin (angle);
 		rotationalOffsetAxis = new Vector3 (offsetX, 0f, offsetZ);
 
-		rotationalOffsetAmount = (float)game.GeneralRandom.NextDouble()*3.14159265f;
+		rotationalOffsetAmount = (float)game.GeneralRandom.NextDouble()*Mathf.PI;
 	}
 
 	public override void StartRendering()

@@ -16,7 +16,7 @@ public class RenderObject_Wormhole : RenderObject
         // The prefab is chosen from the owner and from whether this is the exit end, giving IN or
         // OUT.
         string inOrOut = wormhole.isEnd ? "OUT" : "IN";
-        if(wormhole.OwnerGod != 1)
+        if(wormhole.OwnerGod != God.GOD_ALIEN)
            return new RenderObject_Prefab(wormhole, "Wormhole/Wormhole_Toodian_"+inOrOut);
         else 
            return new RenderObject_Prefab(wormhole, "Wormhole/Wormhole_Squishian_"+inOrOut);

@@ -90,7 +90,7 @@ public class ZoomSlider
     public void UpdateMotion(float elapsed)
     {
         float zoomRange = 4.5f;
-        lastPerc = (CameraPan.singleton.cameraZoom - 0.5f) / zoomRange;
+        lastPerc = (CameraPan.singleton.cameraZoom - CameraPan.MIN_CAMERA_ZOOM) / zoomRange;
         float requestPos = CheckPressPosition();
         if (forcePos >= 0)
         {
@@ -123,7 +123,7 @@ public class ZoomSlider
             }
             SetPositionFromPerc(newPos);
 
-            float scrollZoom = (newPos * zoomRange) + 0.5f;
+            float scrollZoom = (newPos * zoomRange) + CameraPan.MIN_CAMERA_ZOOM;
             CameraPan.singleton.cameraZoom = scrollZoom;
         }
         else if(forcePos>=0)
