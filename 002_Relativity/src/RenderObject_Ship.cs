@@ -5,15 +5,14 @@ using UnityEngine;
 /// </summary>
 public class RenderObject_Ship : RenderObject_LoadedMesh
 {
-	public RenderObject_Ship(RelativityObject obj, string meshN) : base(obj, meshN)
+	public RenderObject_Ship(RelativityObject obj, string meshName) : base(obj, meshName)
 	{
 		lastScale = -1;
 	}
 
 	protected override Shader LoadShader()
 	{
-		GraphicsLOD lod = UserSettings.graphicsLOD;
-		switch (lod)
+		switch (UserSettings.graphicsLOD)
 		{
 			case GraphicsLOD.HIGH:
 			case GraphicsLOD.MED:
@@ -43,8 +42,8 @@ public class RenderObject_Ship : RenderObject_LoadedMesh
 		sphereCollider.radius = lastColliderSize;
 		sphereCollider.isTrigger = false;
 
-		DiskHitListener dhl = gameObject.AddComponent("DiskHitListener") as DiskHitListener;
-		dhl.obj = relativityObject;
+		DiskHitListener hitListener = gameObject.AddComponent("DiskHitListener") as DiskHitListener;
+		hitListener.obj = relativityObject;
 
 		lastScale = -1;
 	}
@@ -108,8 +107,8 @@ public class RenderObject_Ship : RenderObject_LoadedMesh
 			lastScale = relativityObject.Radius;
 		}
 
-     	// Owner 1 gets a larger glow, 1.75 against 1.25 for every other owner.
-     	if (relativityObject.OwnerGod == 1)
+     	// Owner GOD_ALIEN gets a larger glow, 1.75 against 1.25 for every other owner.
+     	if (relativityObject.OwnerGod == God.GOD_ALIEN)
         {
 		    UpdateGlow("Textures/Planets/glow_y", 1.75f);
 		}
