@@ -40,9 +40,9 @@ public class AutoPilotPopup : Popup
 		{
 			OnBackButtonPressed();
 		}
-		else if (game.CurrentFlowController.ActionAllowed(4, 6))
+		else if (game.CurrentFlowController.ActionAllowed(FlowController.Action_AutoPilotShip, FlowController.Area_AutoPilotMenu))
 		{
-			SoundManager.The().PlaySFX(10);
+			SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
 			mode = pressed;
 
 			int selectType = PlanetSelectionPopup.SelectType_Toodian;
@@ -64,7 +64,7 @@ public class AutoPilotPopup : Popup
 		}
 		else
 		{
-			SoundManager.The().PlaySFX(5);
+			SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
 		}
 		return true;
 	}
@@ -91,16 +91,16 @@ public class AutoPilotPopup : Popup
 
 	private void OnBackButtonPressed()
 	{
-		if (game.CurrentFlowController.ActionAllowed(2, 6))
+		if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_AutoPilotMenu))
 		{
-			SoundManager.The().PlaySFX(11);
+			SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
 			PreviousPopup.NextPopup = null;
 			PreviousPopup.AddToScene();
 		}
 		else
 		{
-			SoundManager.The().PlaySFX(5);
+			SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
 		}
 	}
 }

@@ -47,16 +47,16 @@ public class HelpMenuPopup : NewSelectionPopup {
 	{
 		switch(selectedMenuItem)
 		{
-		// Continue and Mission Briefing clear flag bit 2 (set by the pause menu) and drop the
+		// Continue and Mission Briefing clear Flag_Paused (set by the pause menu) and drop the
 		// pause popup, so the help menu closes along with it.
 		case OPTION_CONTINUE:
 			game.MainScreen.PausePopup = null;
-			game.MainScreen.Flags &= ~2;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 			return;
 						
 		case OPTION_MISSION:
 			game.MainScreen.PausePopup = null;
-			game.MainScreen.Flags &= ~2;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_Paused;
 			game.CurrentFlowController.ShowMissionBrief();
 			return; 
 			

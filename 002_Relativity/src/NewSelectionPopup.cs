@@ -28,7 +28,7 @@ public class NewSelectionPopup : Popup
 		widthPerc = 0.6f;
 		
 		// Every selection popup plays this sound as it is built.
-		SoundManager.The().PlaySFX(18, -1f);
+		SoundManager.The().PlaySFX(SoundManager.SFX_POP_UP, -1f);
 	}
 	
 	/// <summary>

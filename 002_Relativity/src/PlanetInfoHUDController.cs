@@ -36,9 +36,9 @@ public class PlanetInfoHUDController : PopupController {
 	
 	public void SetExtraInfo(Planet plan) {
 		if (infoLabel != null) {
-			// An OwnerGod of 1 gets the slime text, any negative value is treated as unowned, and
-			// every other owner leaves the label empty.
-			if (plan.OwnerGod == 1) {
+			// An OwnerGod of GOD_ALIEN gets the slime text, any negative value is treated as unowned,
+			// and every other owner leaves the label empty.
+			if (plan.OwnerGod == God.GOD_ALIEN) {
 				infoLabel.text = "Squishian\nPlanet!";
 				infoLabel.text += "\n\nThis Planet";
 				infoLabel.text += "\nis covered in";

@@ -22,7 +22,7 @@ class SimplePopup : MonoBehaviour
 	
 	public static void Show(string text,string buttonText, Callback cb=null)
 	{
-		SoundManager.The().PlaySFX(18, -1f);
+		SoundManager.The().PlaySFX(SoundManager.SFX_POP_UP, -1f);
 		
 		GameObject go = new GameObject();
 		go.name = "SimplePopup";

@@ -17,7 +17,7 @@ public class UnlockPopup : NewSelectionPopup {
 		passParam = pass;
 		AddControls();
 		
-		SoundManager.The().PlaySFX(18, -1f);
+		SoundManager.The().PlaySFX(SoundManager.SFX_POP_UP, -1f);
 	}
 
 	public override void AddControls()

@@ -37,9 +37,9 @@ public abstract class WheelMenuPopup : SelectionPopup
 
 	public void OnBackButtonPressed()
 	{
-		if (game.CurrentFlowController.ActionAllowed(2, backArea))
+		if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, backArea))
 		{
-			SoundManager.The().PlaySFX(11);
+			SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
 			PreviousPopup.NextPopup = null;
 			PreviousPopup.AddToScene();
@@ -47,7 +47,7 @@ public abstract class WheelMenuPopup : SelectionPopup
 		}
 		else
 		{
-			SoundManager.The().PlaySFX(5);
+			SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
 		}
 	}
 

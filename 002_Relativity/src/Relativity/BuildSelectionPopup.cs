@@ -312,9 +312,9 @@ namespace Relativity
 
         public void OnBackButtonPressed()
         {
-            if (game.CurrentFlowController.ActionAllowed(2, 5) == true)
+            if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_BuildMenu) == true)
             {
-                SoundManager.The().PlaySFX(11);
+                SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
                 // Unlinks this popup so the previous one shows with no child.
                 PreviousPopup.NextPopup = null;
@@ -324,7 +324,7 @@ namespace Relativity
             else
             {
                 // Action refused by the flow controller; plays the rejection sound instead.
-                SoundManager.The().PlaySFX(5);
+                SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
             }
         }
 

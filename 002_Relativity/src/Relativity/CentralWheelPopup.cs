@@ -42,8 +42,9 @@ namespace Relativity
 
         void ButtonPressed(int index)
         {
-            // Buttons act only when the looked-at object has type 1, which is then cast to Planet.
-            if (game.MainScreen.LookAtObject.Object.Type == 1)
+            // Buttons act only when the looked-at object is an ObjectType_Planet, which is then cast
+            // to Planet.
+            if (game.MainScreen.LookAtObject.Object.Type == RelativityObject.ObjectType_Planet)
             {
                 Planet	planet = (Planet)game.MainScreen.LookAtObject.Object;
 			
@@ -52,9 +53,9 @@ namespace Relativity
                 case 0:		// ships
                     // Each submenu opens only if the flow controller allows the action; a refused
                     // one does nothing and plays no sound.
-                    if (game.CurrentFlowController.ActionAllowed(1, 2) == true)
+                    if (game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_ShipsMenu) == true)
                     {
-                        SoundManager.The().PlaySFX(10);
+                        SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
 
                         ShipSelectionPopup		popup = new ShipSelectionPopup(planet, 10);
                         popup.SetCentreAndMargin(200, 130);
@@ -69,9 +70,9 @@ namespace Relativity
                     break;
 
                 case 1:
-                    if (game.CurrentFlowController.ActionAllowed(1, 4) == true)
+                    if (game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_InventionsMenu) == true)
                     {
-                        SoundManager.The().PlaySFX(10);
+                        SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
 
                         InventionSelectionPopup		popup = new InventionSelectionPopup(planet, 15);
                         popup.SetCentreAndMargin(200, 130);
@@ -83,7 +84,7 @@ namespace Relativity
                     break;
 
                 case 2:
-                    if (game.CurrentFlowController.ActionAllowed(1, 5) == true)
+                    if (game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_BuildMenu) == true)
                     {
                         // The build menu plays its sound after opening rather than before.
                         BuildSelectionPopup		popup = new BuildSelectionPopup(planet, 15);
@@ -92,13 +93,13 @@ namespace Relativity
                         nextPopup = popup;
                         popup.PreviousPopup = this;
                         game.CurrentFlowController.MenuOpened(popup);
-                        SoundManager.The().PlaySFX(10);
+                        SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
                     }
                     break;
                 case 3:		// engineering (weapons)
-                    if (game.CurrentFlowController.ActionAllowed(1, 3) == true)
+                    if (game.CurrentFlowController.ActionAllowed(FlowController.Action_OpenMenu, FlowController.Area_WeaponsMenu) == true)
                     {
-                        SoundManager.The().PlaySFX(10);
+                        SoundManager.The().PlaySFX(SoundManager.SFX_OPEN);
 
                         WeaponSelectionPopup		popup = new WeaponSelectionPopup(planet, 15);
                         popup.SetCentreAndMargin(200, 130);
@@ -112,16 +113,16 @@ namespace Relativity
                     // Closing is ignored while a submenu is open.
                     if (nextPopup == null)
                     {
-                        if (game.CurrentFlowController.ActionAllowed(2, 1) == true)
+                        if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_CentralWheel) == true)
                         {
-                            SoundManager.The().PlaySFX(11);
+                            SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
                             game.MainScreen.CentralWheelMenu.Destroy(false);
                             game.MainScreen.CentralWheelMenu = null;
                         }
                         else
                         {
-                            SoundManager.The().PlaySFX(5);
+                            SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
                         }
                     }
                     break;
@@ -135,16 +136,16 @@ namespace Relativity
             // caller to stop, and unlike button 4 it does not call Destroy here.
             if (button == 3 && nextPopup == null)
             {
-                if (game.CurrentFlowController.ActionAllowed(2, 1) == true)
+                if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_CentralWheel) == true)
                 {
-                    SoundManager.The().PlaySFX(11);
+                    SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
                     game.MainScreen.CentralWheelMenu = null;
                     return false;
                 }
                 else
                 {
-                    SoundManager.The().PlaySFX(5);
+                    SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
                 }
             }
             return base.PassButtonPress(button, gameTime);

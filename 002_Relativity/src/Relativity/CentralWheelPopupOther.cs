@@ -35,23 +35,23 @@ namespace Relativity
 
         void ButtonPressed(int index)
         {
-            if (game.MainScreen.LookAtObject.Object.Type == 1)
+            if (game.MainScreen.LookAtObject.Object.Type == RelativityObject.ObjectType_Planet)
             {
                 switch(index)
                 {					
                 case 4:		// next menu back
                     if (nextPopup == null)
                     {
-                        if (game.CurrentFlowController.ActionAllowed(2, 1) == true)
+                        if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_CentralWheel) == true)
                         {
-                            SoundManager.The().PlaySFX(11);
+                            SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
                             game.MainScreen.CentralWheelMenu.Destroy(false);
                             game.MainScreen.CentralWheelMenu = null;
                         }
                         else
                         {
-                            SoundManager.The().PlaySFX(5);
+                            SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
                         }
                     }
                     break;
@@ -63,16 +63,16 @@ namespace Relativity
         {
             if (button == 3 && nextPopup == null)
             {
-                if (game.CurrentFlowController.ActionAllowed(2, 1) == true)
+                if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_CentralWheel) == true)
                 {
-                    SoundManager.The().PlaySFX(11);
+                    SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE);
 
                     game.MainScreen.CentralWheelMenu = null;
                     return false;
                 }
                 else
                 {
-                    SoundManager.The().PlaySFX(5);
+                    SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE);
                 }
             }
             return base.PassButtonPress(button, gameTime);

@@ -259,9 +259,9 @@ namespace Relativity {
 		/// <summary>Go back to the previous popup screen</summary>
 		public void OnBackButtonPressed()
 		{
-			if (game.CurrentFlowController.ActionAllowed(2, 4))
+			if (game.CurrentFlowController.ActionAllowed(FlowController.Action_CloseMenu, FlowController.Area_InventionsMenu))
 			{
-				SoundManager.The().PlaySFX(11, -1.0f);
+				SoundManager.The().PlaySFX(SoundManager.SFX_CLOSE, -1.0f);
 				PreviousPopup.NextPopup = null;
 				PreviousPopup.AddToScene();
 				game.CurrentFlowController.InventionPopOpen = false;
@@ -271,7 +271,7 @@ namespace Relativity {
 			}
 			else
 			{
-				SoundManager.The().PlaySFX(5, -1.0f);
+				SoundManager.The().PlaySFX(SoundManager.SFX_NEGATIVE, -1.0f);
 			}
 		}
 		

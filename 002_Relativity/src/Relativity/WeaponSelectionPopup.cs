@@ -11,7 +11,7 @@ namespace Relativity
     {
         int[]		weaponIdxs;
 
-        public WeaponSelectionPopup(Planet plan, int max) : base(plan, max, 3)
+        public WeaponSelectionPopup(Planet plan, int max) : base(plan, max, FlowController.Area_WeaponsMenu)
         {
             weaponIdxs = new int[max];
         }
@@ -82,7 +82,7 @@ namespace Relativity
         {
             PlayerPlanet	plyPlanet = planet.PlayerPlanet;
             if (button == 0 && plyPlanet != null && currentSelected >= 0 && currentSelected < numSelections
-                && game.CurrentFlowController.ActionAllowed(3, 3))
+                && game.CurrentFlowController.ActionAllowed(FlowController.Action_LaunchShip, FlowController.Area_WeaponsMenu))
             {
                 Ship	ship = new Ship();
                 int		buildId = weaponIdxs[currentSelected];
