@@ -36,14 +36,14 @@ public class HelpBuildMenuPopup : NewSelectionPopup
 		TextPopup text = new TextPopup ();
 		((TextPopupController)text.PopupController).SetParams (TextPopupType.Fullscreen, TextPopupButtonLayout.CenterOnly);
 		text.MessageTo = this;
-		string f = "Inventions/BuildText0" + buildIdx;
+		string fileName = "Inventions/BuildText0" + buildIdx;
 		// Files are named with two digits: index 3 loads BuildText03 and index 10 loads
 		// BuildText10.
 		if (buildIdx > 9)
 		{
-			f = "Inventions/BuildText" + buildIdx;
+			fileName = "Inventions/BuildText" + buildIdx;
 		}
-		text.AddTextFrom (f, 0,3, true);
+		text.AddTextFrom (fileName, 0,3, true);
 		
 		NextPopup = text;
 	}

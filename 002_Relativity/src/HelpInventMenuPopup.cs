@@ -13,9 +13,9 @@ public class HelpInventMenuPopup : NewSelectionPopup {
 	
 	private int[] inventIdxs;
 	
-	public HelpInventMenuPopup(bool un)
+	public HelpInventMenuPopup(bool showUnlockables)
 	{	
-		unlocks = un;
+		unlocks = showUnlockables;
 		
 		buttonHeight = 0.06f;
 	

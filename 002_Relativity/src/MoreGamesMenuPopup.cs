@@ -21,10 +21,10 @@ class MoreGamesMenuPopup : MonoBehaviour
 		GameObject go = new GameObject();
 		go.name = "MoreGames";
 		
-		MoreGamesMenuPopup ab = go.AddComponent<MoreGamesMenuPopup>();
-		ab.Init(cb);
+		MoreGamesMenuPopup popup = go.AddComponent<MoreGamesMenuPopup>();
+		popup.Init(cb);
 		
-		return ab;
+		return popup;
 	}
 	
 	protected void Init(Callback cb)

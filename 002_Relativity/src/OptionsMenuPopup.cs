@@ -43,9 +43,9 @@ class OptionsMenuPopup : MonoBehaviour
 	
 		go.name = "OptionsMenuPopup";
 		
-		OptionsMenuPopup ab = go.AddComponent<OptionsMenuPopup>();
-		ab.Init(cb);
-		return ab;
+		OptionsMenuPopup popup = go.AddComponent<OptionsMenuPopup>();
+		popup.Init(cb);
+		return popup;
 	}
 	
 	/// <summary>
@@ -122,14 +122,14 @@ class OptionsMenuPopup : MonoBehaviour
 		{
 			case OPTION_GLOD:
 			// Detail level goes up by one and stops at 2, e.g. 2 stays 2.
-			int gv = (int)UserSettings.graphicsLOD;
-			gv++;
+			int lod = (int)UserSettings.graphicsLOD;
+			lod++;
 			
 			int max = 3;
 			
-			if(gv >= max)
-				gv = max-1;
-			UserSettings.graphicsLOD = (GraphicsLOD)gv;
+			if(lod >= max)
+				lod = max-1;
+			UserSettings.graphicsLOD = (GraphicsLOD)lod;
 			// Parallax is removed whenever the detail level changes, even when the value stays the
 			// same.
 			game.MainScreen.RemoveParallax();
@@ -175,12 +175,12 @@ class OptionsMenuPopup : MonoBehaviour
 		{
 			case OPTION_GLOD:
 			// Lowest detail level is 0.
-			int gv = (int)UserSettings.graphicsLOD;
-			gv--;
-			if(gv < 0)
-				gv = 0;
+			int lod = (int)UserSettings.graphicsLOD;
+			lod--;
+			if(lod < 0)
+				lod = 0;
 			
-			UserSettings.graphicsLOD = (GraphicsLOD)gv;
+			UserSettings.graphicsLOD = (GraphicsLOD)lod;
 			game.MainScreen.RemoveParallax();
 			break;
 			
@@ -223,22 +223,22 @@ class OptionsMenuPopup : MonoBehaviour
 				continue;
 			
 			// The plus and minus buttons are looked up again every frame.
-			UIControl_Button plusThing = optionEntries[i].FindControl<UIControl_Button>("opt_plus_button");
+			UIControl_Button plusButton = optionEntries[i].FindControl<UIControl_Button>("opt_plus_button");
 			
-			if(plusThing != null)
+			if(plusButton != null)
 			{
-				if(plusThing.Clicked())
+				if(plusButton.Clicked())
 				{
 					PlusButtonPressed(i);
 				}
 			}
 			
 			
-			UIControl_Button minusThing = optionEntries[i].FindControl<UIControl_Button>("opt_minus_button");
+			UIControl_Button minusButton = optionEntries[i].FindControl<UIControl_Button>("opt_minus_button");
 			
-			if(minusThing != null)
+			if(minusButton != null)
 			{
-				if(minusThing.Clicked())
+				if(minusButton.Clicked())
 				{
 					MinusButtonPressed(i);
 				}

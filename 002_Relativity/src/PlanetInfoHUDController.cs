@@ -16,9 +16,9 @@ public class PlanetInfoHUDController : PopupController {
 	/// The sprite name is "happy" followed by the level, so each level used needs a matching sprite
 	/// in the atlas.
 	/// </summary>
-	public void SetHappiness(int happyinessLevel) {		
+	public void SetHappiness(int happinessLevel) {		
 		if (faceSprite != null) {
-			faceSprite.spriteName = "happy" + happyinessLevel;
+			faceSprite.spriteName = "happy" + happinessLevel;
 		}
 	}
 	

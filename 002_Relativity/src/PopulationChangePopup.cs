@@ -5,19 +5,19 @@ public class PopulationChangePopup : Popup
 {
 	public UIControl_Container label = null;
 	public static bool startInactive = false;
-	RelativityObject thisObj = null;
+	RelativityObject target = null;
 	float startPop;
 	float endPop;
 	float totalTime;
 	float time;
 	
-	public PopulationChangePopup(RelativityObject Planet, float start, float end, float t) : base()
+	public PopulationChangePopup(RelativityObject target, float start, float end, float t) : base()
 	{
 		startPop = start;
 		endPop = end;
 		time = t;
 		totalTime = t;
-		thisObj = Planet;
+		this.target = target;
 	}
 	
 	public override GameObject GetPrefab()
@@ -59,9 +59,9 @@ public class PopulationChangePopup : Popup
 	public override void Update(float elapsed)
 	{
 		base.Update(elapsed);
-		if (thisObj == null)
+		if (target == null)
 			return;
-		Vector3 viewPos = Camera.main.WorldToViewportPoint(thisObj.Position3D);
+		Vector3 viewPos = Camera.main.WorldToViewportPoint(target.Position3D);
         // z > 0 excludes points behind the camera, which can still map inside 0..1 on x and y.
         bool isInView = viewPos.z > 0 && viewPos.x > 0.0f && viewPos.x < 1.0f && viewPos.y > 0.0f && viewPos.y < 1.0f;
 		if (isInView)

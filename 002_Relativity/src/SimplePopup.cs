@@ -27,8 +27,8 @@ class SimplePopup : MonoBehaviour
 		GameObject go = new GameObject();
 		go.name = "SimplePopup";
 		
-		SimplePopup ab = go.AddComponent<SimplePopup>();
-		ab.Init(cb,text,buttonText);
+		SimplePopup popup = go.AddComponent<SimplePopup>();
+		popup.Init(cb,text,buttonText);
 	}
 	
 	protected void Init(Callback cb, string text, string buttonText)
