@@ -116,9 +116,8 @@ public class CentralWheelPopupController : PopupController
 	
 	void ButtonClicked(object sender)
 	{
-		List<ButtonPressedEventHandler> alternateHandlers = new List<ButtonPressedEventHandler>(buttonEventHandlers);
 		// Index is -1 if the sender is not one of this wheel's handlers.
-		int index = alternateHandlers.IndexOf((ButtonPressedEventHandler)sender);
+		int index = buttonEventHandlers.IndexOf((ButtonPressedEventHandler)sender);
 		if(buttonClicked != null)
 			buttonClicked(index);
 	}

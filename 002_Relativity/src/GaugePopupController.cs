@@ -37,15 +37,13 @@ public class GaugePopupController : PopupController
     {
         // Relies on the order of child sprites: index 0 is tinted as the outer sprite and index 1
         // as the inner one. The slider needs at least two.
-        UISprite[] list = slider.GetComponentsInChildren<UISprite>();
-        UISprite it = list[1];
-        it.color = color;
+        UISprite[] sprites = slider.GetComponentsInChildren<UISprite>();
+        sprites[1].color = color;
     }
 
     public void SetOuterTint(Color color)
     {
-        UISprite[] list = slider.GetComponentsInChildren<UISprite>();
-        UISprite it = list[0];
-        it.color = color;
+        UISprite[] sprites = slider.GetComponentsInChildren<UISprite>();
+        sprites[0].color = color;
     }
 }

@@ -19,9 +19,7 @@ public class PlanetHUDPopup : Popup
 	
 	public UIControl_Container CreatePlanetProgress()
 	{
-		UIControl_Container planetProgressIndicator = UISystem.CreateControl<UIControl_Container>("StatusIndicator");
-		
-		return planetProgressIndicator;
+		return UISystem.CreateControl<UIControl_Container>("StatusIndicator");
 	}
 
 	/// <summary>

@@ -47,8 +47,7 @@ public class SelectionPopup : TextPopup
         {
             if (moveTimer > 0.0f)
             {
-                float dT = gameTime;
-                moveTimer -= dT;
+                moveTimer -= gameTime;
             }
             else
             {

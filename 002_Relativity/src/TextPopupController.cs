@@ -54,7 +54,7 @@ public class TextPopupController : PopupController {
 		backgroundUIStretch.relativeSize = relativeSize;
 		textScroller.ScreenPercentage = relativeSize - innerBorder;
 		textUIStretchTransform.relativeLocalPosition = relativePosition - innerOffset;
-		backgroundStretchTransform.relativeLocalPosition = relativePosition;;
+		backgroundStretchTransform.relativeLocalPosition = relativePosition;
 		
 		for (int i = 0; i < ButtonsGO.Length; i++) {
 			// Each button sits at the bottom edge of the background, which is its centre y minus
@@ -64,8 +64,8 @@ public class TextPopupController : PopupController {
 	}
 	
 	void FixedUpdate() {
-		// The timer is never reset in the code shown, so re-showing the popup will not delay the
-		// buttons again. Inside a fixed step deltaTime is the fixed step.
+		// The timer is never reset, so re-showing the popup will not delay the buttons again.
+		// Inside a fixed step deltaTime is the fixed step.
 		timerCounter += Time.deltaTime;
 		
 		// Only ButtonsGO[1], the centre button, is revealed on a timer, and only for layouts that
