@@ -22,13 +22,13 @@ class SimplePopup : MonoBehaviour
 	
 	public static void Show(string text,string buttonText, Callback cb=null)
 	{
-		SoundManager.The().PlaySFX(18, -1f);
+		SoundManager.The().PlaySFX(SoundManager.SFX_POP_UP, -1f);
 		
 		GameObject go = new GameObject();
 		go.name = "SimplePopup";
 		
-		SimplePopup ab = go.AddComponent<SimplePopup>();
-		ab.Init(cb,text,buttonText);
+		SimplePopup popup = go.AddComponent<SimplePopup>();
+		popup.Init(cb,text,buttonText);
 	}
 	
 	protected void Init(Callback cb, string text, string buttonText)
