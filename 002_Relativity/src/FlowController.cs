@@ -624,12 +624,12 @@ public class FlowController : Messenger {
 			planet.Position = new Vector2 (0f, 0f) + position + direction * radius;
 			planet.Mass = planet.Radius * (0.4f * (1f + (float)random.NextDouble () * 0.2f));
 			// The speed for a circular orbit comes from the same 12 * Gravity term passed to
-			// SetOribitHold. The velocity is the direction rotated 90 degrees, which makes every
+			// SetOrbitHold. The velocity is the direction rotated 90 degrees, which makes every
 			// orbit run counter-clockwise.
 			float velocity = Mathf.Sqrt(12f * star.Gravity / radius);
 			planet.MaxPopulation = planet.Radius * 2000f + (float)random.NextDouble () * planet.Radius * 1000f;
 			
-			planet.SetOribitHold (star, radius, 0.04f, 2f, 12f * star.Gravity);
+			planet.SetOrbitHold (star, radius, 0.04f, 2f, 12f * star.Gravity);
 			planet.Velocity = new Vector2(-direction.y*velocity, direction.x*velocity);
 			
 			float habitable = (float)random.NextDouble ();
@@ -675,7 +675,7 @@ public class FlowController : Messenger {
 			float velocity = Mathf.Sqrt(12f * star.Gravity / radius);
 			planet.MaxPopulation = planet.Radius * 2000f + (float)random.NextDouble () * planet.Radius * 1000f;
 			
-			planet.SetOribitHold (star, radius, 0.04f, 2f, 12f * star.Gravity);
+			planet.SetOrbitHold (star, radius, 0.04f, 2f, 12f * star.Gravity);
 			planet.Velocity = new Vector2(-direction.y*velocity, direction.x*velocity);
 			
 			float habitable = (float)random.NextDouble ();
@@ -731,7 +731,7 @@ public class FlowController : Messenger {
 			float velocity = Mathf.Sqrt(12f * star.Gravity / radius);
 			planet.MaxPopulation = planet.Radius * 1500f + (float)random.NextDouble () * planet.Radius * 500f;
 			
-			planet.SetOribitHold (star, radius, 0.04f, 2f, 12f * star.Gravity);
+			planet.SetOrbitHold (star, radius, 0.04f, 2f, 12f * star.Gravity);
 			planet.Velocity = new Vector2(-direction.y*velocity, direction.x*velocity);
 			
 			float habitable = (float)random.NextDouble ();

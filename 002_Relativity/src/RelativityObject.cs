@@ -711,7 +711,7 @@ public abstract partial class RelativityObject
 		return retval;
 	}
 
-	public void SetOribitHold(RelativityObject orb, float dist, float stren, float maxDist, float grav)
+	public void SetOrbitHold(RelativityObject orb, float dist, float stren, float maxDist, float grav)
 	{
 		orbitHoldGrav = grav;
 		orbits = new ObjectLink(orb);
