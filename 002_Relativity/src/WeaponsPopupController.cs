@@ -65,7 +65,7 @@ public class WeaponsPopupController : PopupController {
 	
 	
 	
-	void CreateButton(string shipName) {
+	void CreateButton(string text) {
 		GameObject newButton = NGUITools.AddChild(menuList.GridGameObject, buttonPrefab);
 		newButton.AddComponent("UIDragPanelContents");
 		BoxCollider coll = newButton.GetComponentInChildren<BoxCollider>();
@@ -73,7 +73,7 @@ public class WeaponsPopupController : PopupController {
 		Transform trans = newButton.transform.GetChild(0);
 		trans.localScale = new Vector3(buttonWidth, trans.localScale.y, trans.localScale.z);
 		UILabel label = newButton.GetComponentInChildren<UILabel>();
-		label.text = shipName;
+		label.text = text;
 		ButtonPressedEventHandler buttonEventHandler = newButton.GetComponent<ButtonPressedEventHandler>();
 		buttonEventHandler.buttonClicked = BuildPressed;
 		NGUITools.SetActive(newButton, false);
