@@ -44,9 +44,9 @@ public class PlanetInfoHUDController : PopupController {
 				infoLabel.text += "\nis covered in";
 				infoLabel.text += "\npink slime!";
 			} else if (plan.OwnerGod < 0) {
-				// The first check compares against the terraform level of Gods[0], so a planet
+				// The first check compares against the terraform level of the human god, so a planet
 				// within reach shows as habitable before the raw habitability bands are tried.
-				if (plan.HabitableLevel <= game.Gods[0].TerraformLevel) {
+				if (plan.HabitableLevel <= game.Gods[God.GOD_HUMAN].TerraformLevel) {
 					infoLabel.text = "This Planet is";
 					infoLabel.text += "\nHabitable.";
 					infoLabel.text += "\n\nGet over here";

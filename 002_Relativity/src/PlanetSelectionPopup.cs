@@ -163,12 +163,12 @@ public class PlanetSelectionPopup : SelectionPopup
 			
 			// The player's planets are packed from slot 0; count can lag i when the looked-at
 			// planet is skipped.
-			for (i = 0; i < game.Gods[0].NumPlanets; i++) {
+			for (i = 0; i < game.Gods[God.GOD_HUMAN].NumPlanets; i++) {
 				// Stops at the array size to avoid writing past planets.
 				if (i >= maxPlanet)
 					break;
 
-				Planet plan = game.Gods[0].Planets [i];
+				Planet plan = game.Gods[God.GOD_HUMAN].Planets [i];
 				
 				// In autopilot with the central wheel open, the planet already being looked at is
 				// left out so it can't be picked as its own destination.
@@ -177,16 +177,16 @@ public class PlanetSelectionPopup : SelectionPopup
 					continue;
 				}
 				
-				planets [count] = game.Gods[0].Planets [i];
+				planets [count] = game.Gods[God.GOD_HUMAN].Planets [i];
 				count++;
 			}
 			break;
 		case SelectType_Enemy:
-			for (i = 0; i < game.Gods[1].NumPlanets; i++) {
+			for (i = 0; i < game.Gods[God.GOD_ALIEN].NumPlanets; i++) {
 				if (i >= maxPlanet)
 					break;
 				
-				planets [i] = game.Gods[1].Planets [i];
+				planets [i] = game.Gods[God.GOD_ALIEN].Planets [i];
 			}
 			break;
 		case SelectType_UnInhabited:
@@ -201,7 +201,7 @@ public class PlanetSelectionPopup : SelectionPopup
 					
 					// Only unowned planets the player can currently settle, given its terraform
 					// level, are listed.
-					if (plan.OwnerGod < 0 && plan.HabitableLevel <= game.Gods[0].TerraformLevel) {
+					if (plan.OwnerGod < 0 && plan.HabitableLevel <= game.Gods[God.GOD_HUMAN].TerraformLevel) {
 						planets [listIdx] = plan;
 						listIdx++;
 						

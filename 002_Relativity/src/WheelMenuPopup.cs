@@ -1,7 +1,7 @@
 /// <summary>
 /// A list menu opened from a planet's central wheel, as the build and invention menus are: the
-/// ship stops responding while it shows (flag 32), flag 512 stays set until back is pressed, and
-/// back, where the flow controller allows it, returns to the wheel.
+/// galaxy map hides while it shows (Flag_RenderMap), Flag_DontRenderShipHUD stays set until back
+/// is pressed, and back, where the flow controller allows it, returns to the wheel.
 /// </summary>
 public abstract class WheelMenuPopup : SelectionPopup
 {
@@ -12,27 +12,27 @@ public abstract class WheelMenuPopup : SelectionPopup
 		planet = plan;
 		backArea = area;
 		SetNumberOfLines(max);
-		game.MainScreen.Flags |= 512;
+		game.MainScreen.Flags |= RelativityScreen.Flag_DontRenderShipHUD;
 	}
 
 	public abstract void FillList();
 
 	public override void AddToScene()
 	{
-		game.MainScreen.Flags &= ~32;
+		game.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
 		base.AddToScene();
 	}
 
 	public override void RemoveFromScene()
 	{
 		base.RemoveFromScene();
-		game.MainScreen.Flags |= 32;
+		game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 	}
 
 	public override void DisableInScene()
 	{
 		base.DisableInScene();
-		game.MainScreen.Flags |= 32;
+		game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
 	}
 
 	public void OnBackButtonPressed()
@@ -43,7 +43,7 @@ public abstract class WheelMenuPopup : SelectionPopup
 
 			PreviousPopup.NextPopup = null;
 			PreviousPopup.AddToScene();
-			game.MainScreen.Flags &= ~512;
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_DontRenderShipHUD;
 		}
 		else
 		{

@@ -36,7 +36,7 @@ namespace Relativity
             prefab = UIPrefabReference.Instance.BuildMenu;
 		
             // Flag 512 is cleared again only in OnBackButtonPressed.
-            game.MainScreen.Flags |= 512;
+            game.MainScreen.Flags |= RelativityScreen.Flag_DontRenderShipHUD;
         }
 
         public Planet			Planet
@@ -293,7 +293,7 @@ namespace Relativity
         {
             // Flag 32 is cleared while this popup is shown and set again when it is removed or
             // disabled.
-            game.MainScreen.Flags &= ~32;
+            game.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap;
             base.AddToScene();
             ((BuildPopupController)controller).popup = this;
         }
@@ -301,13 +301,13 @@ namespace Relativity
         public override void RemoveFromScene()
         {
             base.RemoveFromScene();
-            game.MainScreen.Flags |= 32;
+            game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
         }
 
         public override void DisableInScene()
         {
             base.DisableInScene();
-            game.MainScreen.Flags |= 32;
+            game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap;
         }
 
         public void OnBackButtonPressed()
@@ -319,7 +319,7 @@ namespace Relativity
                 // Unlinks this popup so the previous one shows with no child.
                 PreviousPopup.NextPopup = null;
                 PreviousPopup.AddToScene();
-                game.MainScreen.Flags &= ~512;
+                game.MainScreen.Flags &= ~RelativityScreen.Flag_DontRenderShipHUD;
             }
             else
             {

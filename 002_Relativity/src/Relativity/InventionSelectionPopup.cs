@@ -43,7 +43,7 @@ namespace Relativity {
 			inventionIds = new int[max];
 			queueInControl = false;
 			
-			game.MainScreen.Flags |= 512; // marks the invention popup as open
+			game.MainScreen.Flags |= RelativityScreen.Flag_DontRenderShipHUD; // marks the invention popup as open
 		}
 		
 		public Planet Planet
@@ -232,7 +232,7 @@ namespace Relativity {
 		{
 			// The static instance is set before the base method runs, so it exists while the popup
 			// is being shown.
-			game.MainScreen.Flags &= ~32; // this makes the ship not respond when a popup is there
+			game.MainScreen.Flags &= ~RelativityScreen.Flag_RenderMap; // this hides the galaxy map when a popup is there
 			inventionSelectionPopup = this;
 			base.AddToScene();
 			SetUIWidgetsAlphaOverTime( 1.0f, -1.0f );
@@ -245,7 +245,7 @@ namespace Relativity {
 		{
 			inventionSelectionPopup = null;
 			base.RemoveFromScene();
-			game.MainScreen.Flags |= 32; // this allows the ship to respond again since there is no popups
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap; // this shows the galaxy map again since there is no popups
 		}
 		
 		/// <summary>Disable the popup in the scene</summary>
@@ -253,7 +253,7 @@ namespace Relativity {
 		{
 			inventionSelectionPopup = null;
 			base.DisableInScene();
-			game.MainScreen.Flags |= 32; // this allows the ship to respond again since there is no popups
+			game.MainScreen.Flags |= RelativityScreen.Flag_RenderMap; // this shows the galaxy map again since there is no popups
 		}
 
 		/// <summary>Go back to the previous popup screen</summary>
@@ -267,7 +267,7 @@ namespace Relativity {
 				game.CurrentFlowController.InventionPopOpen = false;
 				// Only the back button clears flag 512; RemoveFromScene and DisableInScene leave
 				// it set.
-				game.MainScreen.Flags &= ~512; // this updates that the invention popup is gone to enable the research visuals update again
+				game.MainScreen.Flags &= ~RelativityScreen.Flag_DontRenderShipHUD; // this updates that the invention popup is gone to enable the research visuals update again
 			}
 			else
 			{
